@@ -1,0 +1,18 @@
+namespace TelveVo.Licensor
+{
+  /// <summary>
+  /// Format of a code passed to INetworkServer.CalculateCodeHash.
+  /// </summary>
+  public enum InputFormat
+  {
+    /// <summary>
+    /// Activation code format is set of signed vectors.
+    /// </summary>
+    Vector,
+
+    /// <summary>
+    /// Acticiation code format is moddified binary surface.
+    /// </summary>
+    Surface
+  }
+}

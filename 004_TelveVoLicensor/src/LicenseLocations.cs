@@ -1,0 +1,17 @@
+using System;
+
+namespace TelveVo.Licensor
+{
+  /// <summary>
+  /// Flags, so callers may combine locations; None means the feature is not held anywhere.
+  /// </summary>
+  [Flags]
+  public enum LicenseLocations
+  {
+    None = 0,
+    LocalStore = 1,
+    LicenseServer = 2,
+    All = LocalStore | LicenseServer
+  }
+
+}

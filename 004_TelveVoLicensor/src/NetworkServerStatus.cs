@@ -1,0 +1,24 @@
+namespace TelveVo.Licensor
+{
+  /// <summary>
+  /// Connected is zero and so is the default; NotDefined means the server state has not been
+  /// confirmed.
+  /// </summary>
+  public enum NetworkServerStatus
+  {
+    /// <summary>
+    /// Connected to network server - it is listening the connections.
+    /// </summary>
+    Connected = 0,
+
+    /// <summary>
+    /// Connection suspended due to errors.
+    /// </summary>
+    NotConnected,
+
+    /// <summary>
+    /// Unknow state - no confirmation about server state.
+    /// </summary>
+    NotDefined
+  }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace VcLicenseManager.ViewModel
+{
+	internal class ViewModelBase : INotifyPropertyChanged
+	{
+		/// <summary>
+		/// 跟相关property挂钩的事件，OnPropertyChanged被调时出发
+		/// </summary>
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>
+		/// 触发某属性已改变事件
+		/// </summary>
+		/// <param name="propertyName">属性名称</param>
+		protected void OnPropertyChanged([CallerMemberName]string propertyName = null)
+		{
+			if (_suspendCount > 0)
+			{
+				// The set keeps each name once, however often it changes while suspended.
+				_changedProperties.Add(propertyName);
+			}
+			else
+			{
+				if (null != PropertyChanged)
+					PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+
+		#region Event Queue
+		private int _suspendCount;
+		private HashSet<string> _changedProperties;
+
+		private class SuspendInstance : IDisposable
+		{
+			private ViewModelBase _owner;
+
+			public SuspendInstance(ViewModelBase owner)
+			{
+				this._owner = owner;
+				// Only the outermost scope creates the set; nested scopes add to it.
+				if (Interlocked.Increment(ref this._owner._suspendCount) == 1)
+				{
+					this._owner._changedProperties = new HashSet<string>();
+				}
+			}
+
+			public void Dispose()
+			{
+				if (this._owner != null)
+				{
+					// Events resume only when the last open scope is disposed.
+					if (Interlocked.Decrement(ref this._owner._suspendCount) == 0)
+					{
+						this._owner.ResumeEvents();
+					}
+
+					// Clearing the owner makes a repeated Dispose do nothing, so the count drops
+					// only once per scope.
+					this._owner = null;
+				}
+			}
+		}
+
+		protected IDisposable SuspendChangeEvents()
+		{
+			return new SuspendInstance(this);
+		}
+
+		private void ResumeEvents()
+		{
+			if (_changedProperties != null)
+			{
+				var values = _changedProperties;
+				this._changedProperties = null;
+				foreach (var value in values)
+				{
+					if (null != PropertyChanged)
+						PropertyChanged(this, new PropertyChangedEventArgs(value));
+				}
+			}
+		}
+		#endregion
+	}
+}

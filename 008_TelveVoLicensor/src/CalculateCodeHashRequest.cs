@@ -1,0 +1,58 @@
+namespace TelveVo.Licensor
+{
+    internal class CalculateCodeHashRequest : Request
+    {
+        private string _code;
+        private InputFormat _inputFormat;
+        private string _hash;
+
+        public CalculateCodeHashRequest(string code, InputFormat inputFormat)
+        {
+            bool s = false;
+            try
+            {
+                this._code = code;
+                this._inputFormat = inputFormat;
+                this._hash = null;
+                s = true;
+            }
+            finally
+            {
+                if (!s)
+                    base.Dispose(true);
+            }
+        }
+
+        public string Hash
+        {
+            get
+            {
+                return this._hash;
+            }
+        }
+
+        /// <summary>
+        /// Normal input is decoded first, so the hash covers the decoded text; any other format is
+        /// hashed exactly as given.
+        /// </summary>
+        protected override void DoRequest()
+        {
+            string s;
+            string licenseString = (string)null;
+            string numString = (string)null;
+            switch (this._inputFormat)
+            {
+                case InputFormat.Normal:
+                    licenseString = (string)null;
+                    numString = (string)null;
+                    // Only the returned string is hashed; the two out values are discarded.
+                    s = Licensor.DecodeLicenseString(this._code, out licenseString, out numString);
+                    break;
+                default:
+                    s = this._code;
+                    break;
+            }
+            this._hash = Request.CalculateHash(s);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace TelveVo.Licensor
+{
+    /// <summary>
+    /// Request naming the license whose expired commuter code should be cleaned up.
+    /// </summary>
+    internal class CleanExpiredCommuterCodeRequest : Request
+    {
+        private LicenseInfo _licenseInfo;
+
+        public CleanExpiredCommuterCodeRequest(LicenseInfo licenseInfo)
+        {
+            bool s = false;
+            try
+            {
+                this._licenseInfo = licenseInfo;
+                s = true;
+            }
+            finally
+            {
+                if (!s)
+                    base.Dispose(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace TelveVo.Licensor
+{
+    /// <summary>
+    /// Request that turns a machine id part into a lock code; GetLockCode returns null until it has
+    /// run.
+    /// </summary>
+    internal class GetLockCodeFromMachineIdRequest : Request
+    {
+        private string _lockCode;
+        private string _machineId;
+
+        public GetLockCodeFromMachineIdRequest(string machineId)
+        {
+            bool s = false;
+            try
+            {
+                this._machineId = machineId;
+                s = true;
+            }
+            finally
+            {
+                if (!s)
+                    base.Dispose(true);
+            }
+        }
+
+        public string GetLockCode()
+        {
+            return this._lockCode;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace TelveVo.Licensor
+{
+	/// <summary>
+	/// Represents one license handle manager by the LicensorServer.exe
+	/// </summary>
+	struct HandleEntry
+	{
+		/// <summary>
+		/// Licensor license system handle
+		/// </summary>
+		public UInt32 Handle;
+
+		/// <summary>
+		/// Feature name that this handle is targeted to
+		/// </summary>
+		public string FeatureName;
+		/// <summary>
+		/// Feature version that this handle is targeted to
+		/// </summary>
+		public string FeatureVersion;
+		/// <summary>
+		/// From where the this license was loaded
+		/// </summary>
+		public LicenseLocations Source;
+	}
+}

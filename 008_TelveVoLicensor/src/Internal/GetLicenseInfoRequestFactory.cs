@@ -1,0 +1,95 @@
+namespace TelveVo.Licensor.Internal
+{
+	#region (C++ namespace aliases inserted by Code-O-Delete tool)
+	#endregion
+	#region (extern class declarations inserted by Code-O-Delete tool)
+	#endregion
+	#region (includes inserted by Code-O-Delete tool)
+	#endregion
+	using System.ComponentModel.Composition;
+	using TelveVo.Licensor.Internal.API;
+	#region (using directives inserted by Code-O-Delete tool)
+	#endregion
+
+	/// <summary>
+	/// Builds license info requests from explicitly given dependencies.
+	/// </summary>
+	internal class GetLicenseInfoRequestCreatorBase
+	{
+        protected GetLicenseInfoRequest
+        BuildLicenseInfoRequest(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager,
+                                IFactory<ILicenseInfoImpl> licenseInfoImplFactory)
+        {
+            return new GetLicenseInfoRequest(nativeInfoApi, serverConnectionManager, licenseInfoImplFactory);
+        }
+	}
+
+	/// <summary>
+	/// Supplies the imported factory that makes one license info object for each record read.
+	/// </summary>
+	internal class GetLicenseInfoRequestCreatorWithInfoFactory : GetLicenseInfoRequestCreatorBase
+	{
+        [Import(typeof(IFactory<ILicenseInfoImpl>))]
+        private IFactory<ILicenseInfoImpl> _licenseInfoImplFactory;
+
+        protected GetLicenseInfoRequest
+        BuildLicenseInfoRequestWithInfoFactory(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager)
+        {
+            // Read at build time, so each request gets the factory MEF has composed into this
+            // part.
+            IFactory<ILicenseInfoImpl> licenseInfoImplFactory = _licenseInfoImplFactory;
+            return new GetLicenseInfoRequest(nativeInfoApi, serverConnectionManager, licenseInfoImplFactory);
+        }
+	}
+
+	/// <summary>
+	/// Adds the imported connection manager, which the request uses to pick the internal or network
+	/// store.
+	/// </summary>
+	internal class GetLicenseInfoRequestCreatorWithConnections : GetLicenseInfoRequestCreatorWithInfoFactory
+	{
+        [Import(typeof(IServerConnectionManager))]
+        private IServerConnectionManager _serverConnectionManager;
+
+        protected GetLicenseInfoRequest
+        BuildLicenseInfoRequestFromConnections(INativeInfoApi nativeInfoApi)
+        {
+            return BuildLicenseInfoRequestWithInfoFactory(nativeInfoApi, _serverConnectionManager);
+        }
+	}
+
+	/// <summary>
+	/// Adds the imported native API, the last dependency, so the exported factory needs no
+	/// arguments.
+	/// </summary>
+	internal class GetLicenseInfoRequestCreatorWithNativeApi : GetLicenseInfoRequestCreatorWithConnections
+	{
+        [Import(typeof(INativeInfoApi))]
+        private INativeInfoApi _nativeInfoApi;
+
+        protected GetLicenseInfoRequest
+        BuildLicenseInfoRequestFromNativeApi()
+        {
+            return BuildLicenseInfoRequestFromConnections(_nativeInfoApi);
+        }
+	}
+
+	/// <summary>
+	/// Exported for MEF; each call returns a new request with an empty license list.
+	/// </summary>
+	[Export(typeof(IFactory<IGetLicenseInfoRequest>))]
+	internal class GetLicenseInfoRequestFactory : GetLicenseInfoRequestCreatorWithNativeApi, IFactory<IGetLicenseInfoRequest>
+	{
+        #region (member class inits inserted by Code-O-Delete tool)
+		#region (CreateInstance method inserted by Code-O-Delete tool)
+        public virtual IGetLicenseInfoRequest
+        CreateInstance()
+		#region (CreateInstance method body)
+        {
+		    return BuildLicenseInfoRequestFromNativeApi();
+        }
+		#endregion (CreateInstance method body)
+		#endregion (CreateInstance method inserted by Code-O-Delete tool)
+		#endregion (member class inits inserted by Code-O-Delete tool)
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Runtime.InteropServices;
+
+namespace TelveVo.Licensor
+{
+    /// <summary>
+    /// Exported through MEF so that consumers can get IMachineIdFactory without referring to this
+    /// type.
+    /// </summary>
+    [Export(typeof(IMachineIdFactory))]
+    internal class MachineIdFactory : IMachineIdFactory
+    {
+        public virtual bool IsThisMachineImplemented
+        {
+            [return: MarshalAs(UnmanagedType.U1)] get
+            {
+                return true;
+            }
+        }
+
+        public virtual IMachineId ThisMachine
+        {
+            get
+            {
+                return (IMachineId)MachineId.ThisMachine;
+            }
+        }
+
+        /// <summary>
+        /// Throws InvalidCastException when the string does not have three or four colon-separated
+        /// fields.
+        /// </summary>
+        public virtual IMachineId Parse(string idString)
+        {
+            return (IMachineId)MachineId.Parse(idString);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool TryParse(string idString, out IMachineId dest)
+        {
+            MachineId dest1 = (MachineId)null;
+            bool parsed = MachineId.TryParse(idString, out dest1);
+            dest = (IMachineId)dest1;
+            return parsed;
+        }
+
+        /// <summary>
+        /// Expects exactly 40 bytes: the first 20 become the id and the last 20 the secret; any
+        /// other length throws ArgumentException.
+        /// </summary>
+        public virtual IMachineId Generate(string hostName, byte[] data)
+        {
+            if (data.Length != 40)
+                throw new ArgumentException();
+            byte[] numArray1 = new byte[20];
+            byte[] numArray2 = new byte[20];
+            Array.ConstrainedCopy((Array)data, 0, (Array)numArray1, 0, 20);
+            Array.ConstrainedCopy((Array)data, 20, (Array)numArray2, 0, 20);
+            return (IMachineId)MachineId.Generate(hostName, numArray1, numArray2);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace TelveVo.Licensor
+{
+    /// <summary>
+    /// Request that gives back a license using the handle returned when it was granted.
+    /// </summary>
+    internal class ReleaseLicenseRequest : LicenseRequest
+    {
+        private uint _handle;
+
+        public ReleaseLicenseRequest(uint handle)
+        {
+            bool s = false;
+            try
+            {
+                this._handle = handle;
+                s = true;
+            }
+            finally
+            {
+                if (!s)
+                    base.Dispose(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+
+namespace TelveVo.Licensor
+{
+    internal partial class RevokeByPermissionRequest : Request
+    {
+        /// <summary>
+        /// Revokes the listed features using a permission ticket; the revocation ticket and any
+        /// error are kept to be read after the request.
+        /// </summary>
+        private string _permissionTicket;
+        private FeatureEntry[] _affectedFeatures;
+        private string _revocationTicket;
+        private Exception _error;
+
+        public RevokeByPermissionRequest(string permissionTicket, FeatureEntry[] affectedFeatures)
+        {
+            bool s = false;
+            try
+            {
+                this._permissionTicket = permissionTicket;
+                this._affectedFeatures = affectedFeatures;
+                s = true;
+            }
+            finally
+            {
+                if (!s)
+                    base.Dispose(true);
+            }
+        }
+
+        public string GetRevocationTicket()
+        {
+            return this._revocationTicket;
+        }
+
+        public Exception GetError()
+        {
+            return this._error;
+        }
+
+        protected override void DoRequest()
+        {
+            // Which revoke path is taken depends only on whether the handler is in local mode.
+            if (RequestHandler.IsLocalMode())
+                this.DoStandaloneRevoke();
+            else
+                this.DoNetworkRevoke();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace TelveVo.Licensor
+{
+    internal class TerminateRequest : Request
+    {
+        public TerminateRequest()
+        {
+        }
+
+        protected override void DoRequest()
+        {
+            RequestHandler.Terminate();
+        }
+    }
+}
