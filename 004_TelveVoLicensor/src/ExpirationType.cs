@@ -19,5 +19,10 @@ namespace TelveVo.Licensor
     /// Client license will expire X days to the day of first use (dd.mm.yyyy).
     /// </summary>
     EvaluationPeriod,
+
+    // The names the licensor and the server module use for the same rules.
+    NoExpiration = Perpetual,
+    Date = EndDate,
+    Trial = EvaluationPeriod,
   }
 }

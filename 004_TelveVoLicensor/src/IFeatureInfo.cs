@@ -1,7 +1,7 @@
 namespace TelveVo.Licensor
 {
   /// <summary>
-  /// Seat counts for one feature version: total, issued, commuted and commuter seats available.
+  /// Seat counts for one feature version: total, issued, borrowed and seats available to borrow.
   /// </summary>
   public interface IFeatureInfo
   {
@@ -13,8 +13,8 @@ namespace TelveVo.Licensor
 
     int IssuedLicenseCount { get; }
 
-    int CommutedLicenseCount { get; }
+    int BorrowedLicenseCount { get; }
 
-    int CommuterLicensesAvailableCount { get; }
+    int BorrowableLicensesAvailableCount { get; }
   }
 }

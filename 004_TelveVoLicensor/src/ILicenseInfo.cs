@@ -52,9 +52,9 @@ namespace TelveVo.Licensor
     bool IsAvailable { get; }
 
     /// <summary>
-    /// Commuter code flag.
+    /// Borrowed (commuter) license flag.
     /// </summary>
-    bool IsCommuterCode { get; }
+    bool IsBorrowedLicense { get; }
 
     /// <summary>
     /// Network license flag.
@@ -86,13 +86,13 @@ namespace TelveVo.Licensor
     /// <value>
     /// <c>0</c> when not commuted or not a network license.
     /// </value>
-    int CommuterCount { get; }
+    int BorrowedLicenseCount { get; }
 
     /// <summary>
     /// Tells how long license can be checked out. Note that this value cannot be defined for license,
     /// so value is mere recommendation of what is set in license code.
     /// </summary>
-    int MaximumCheckOutTimeDays { get; }
+    int MaximumBorrowTimeDays { get; }
 
     /// <summary>
     /// Tells if this license is renewable.
@@ -150,7 +150,7 @@ namespace TelveVo.Licensor
     /// <summary>
     /// Tells which server issued the commuter code.
     /// </summary>
-    string CommuterCodeIssuingServer { get; }
+    string BorrowedLicenseIssuingServer { get; }
 
     /// <summary>
     /// Clients holding leases on this license.

@@ -124,23 +124,21 @@ namespace TelveVo.Licensor
     bool AddLicense(string licenseCode);
 
     /// <summary>
-    /// Adds a commuter license to library.
+    /// Adds a borrowed (commuter) license to library.
     /// </summary>
-    /// <param name="commuterLicenseCode">Commuter license key.</param>
+    /// <param name="borrowedLicense">Borrowed license key.</param>
     /// <returns>
     /// <see langword="true" />, if license was added, <see langword="false" /> otherwise.
     /// </returns>
-    bool AddCommuterLicense(string commuterLicenseCode);
+    bool AddBorrowedLicense(string borrowedLicense);
 
     /// <summary>
     /// Deactivates one or more held licenses.
     /// </summary>
     /// <param name="features">Features to deactivate.</param>
     /// <param name="permissionTicket">Permission ticket to be used on the network server</param>
-    /// <returns>
-    /// Result code, if operation was succesful.
-    /// </returns>
-    string DeactivateLicenses(IEnumerable<FeatureEntry> features, string permissionTicket);
+    /// <param name="storeConfirmationTicket">Receives the result code (confirmation ticket) as soon as it is known.</param>
+    void DeactivateLicenses(IEnumerable<FeatureEntry> features, string permissionTicket, Action<string> storeConfirmationTicket);
 
     /// <summary>
     /// Deactivates one ore more held licenses. Execptions are returned as value.
@@ -153,14 +151,14 @@ namespace TelveVo.Licensor
     (string Result, Exception Exception) DeactivateLicensesNoThrow(IEnumerable<FeatureEntry> features, string permissionTicket);
 
     /// <summary>
-    /// Checks out (as commuter license) one ore more held net client licenses.
+    /// Borrows (checks out as commuter license) one ore more held net client licenses.
     /// </summary>
-    IEnumerable<FeatureEntry> CheckOutLicenses(IEnumerable<FeatureEntry> features, int days, out Exception error);
+    IEnumerable<FeatureEntry> BorrowLicenses(IEnumerable<FeatureEntry> features, int days, out Exception error);
 
     /// <summary>
-    /// Checks in one ore more held network client licenses.
+    /// Returns (checks in) one ore more borrowed licenses.
     /// </summary>
-    IEnumerable<FeatureEntry> CheckInLicenses(IEnumerable<FeatureEntry> features, out Exception error);
+    IEnumerable<FeatureEntry> ReturnLicenses(IEnumerable<FeatureEntry> features, out Exception error);
 
     /// <summary>
     /// Remove held licenses and product key for this license store.

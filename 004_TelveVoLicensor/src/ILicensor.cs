@@ -78,7 +78,7 @@ namespace TelveVo.Licensor
     /// <summary>
     /// Gets the collection of active licenses.
     /// </summary>
-    IDictionary<string, string> ActiveProducts { get; }
+    IEnumerable<IActiveProductEntry> ActiveProducts { get; }
 
     /// <summary>
     /// Gets the session settings.

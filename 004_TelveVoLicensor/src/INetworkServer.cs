@@ -9,7 +9,8 @@ namespace TelveVo.Licensor
     /// Initializes network server.
     /// </summary>
     /// <param name="portNumber">Port number.</param>
-    void Initialize(int portNumber);
+    /// <param name="settings">Session settings, e.g. <see cref="LicensorSessionSettings.DefaultSettings" />.</param>
+    void Initialize(int portNumber, ILicensorSessionSettings settings);
 
     /// <summary>
     /// Terminates network server.
@@ -20,7 +21,6 @@ namespace TelveVo.Licensor
     /// Calculate code hash for given input data.
     /// </summary>
     /// <param name="code">Code to hash.</param>
-    /// <param name="inputFormat">Code format to be hashed.</param>
-    string CalculateCodeHash(string code, InputFormat inputFormat);
+    string CalculateCodeHash(string code);
   }
 }

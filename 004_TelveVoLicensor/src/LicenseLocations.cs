@@ -11,7 +11,14 @@ namespace TelveVo.Licensor
     None = 0,
     LocalStore = 1,
     LicenseServer = 2,
-    All = LocalStore | LicenseServer
+    All = LocalStore | LicenseServer,
+
+    // The licensor's names: its internal store, the network server, the stored codes and every
+    // place a license may be held.
+    Internal = LocalStore,
+    Network = LicenseServer,
+    Persistent = LocalStore,
+    Held = All
   }
 
 }

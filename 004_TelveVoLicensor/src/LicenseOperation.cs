@@ -8,6 +8,17 @@ namespace TelveVo.Licensor
     DeactivateLicense = 0,
     CommuteNetworkLicense,
     ReturnCommuterCode,
-    DisconnectNetworkLicense
+    DisconnectNetworkLicense,
+
+    /// <summary>
+    /// License codes are removed from the store.
+    /// </summary>
+    OperationStore,
+
+    // The licensor's names for the operations above.
+    Free = DeactivateLicense,
+    Reserve = CommuteNetworkLicense,
+    Commute = ReturnCommuterCode,
+    Disconnect = DisconnectNetworkLicense
   }
 }

@@ -34,5 +34,9 @@ namespace TelveVo.Licensor
     /// must be run on another machine which has network connectivity.
     /// </summary>
     RemoteCommuterCode,
+
+    // The licensor's names: a network seat that may be borrowed, and a borrowed (commuter) one.
+    Temporary = NetworkLicense,
+    Borrowed = CommuterLicense,
   }
 }

@@ -18,6 +18,10 @@ namespace TelveVo.Licensor
     /// <summary>
     /// Not use network server at all.
     /// </summary>
-    DoNotUse
+    DoNotUse,
+
+    // The licensor's names for a background reacquire and for a network client request.
+    Default = UseAlways,
+    Client = UseAlways
   }
 }

@@ -19,6 +19,12 @@ namespace TelveVo.Licensor
     /// <summary>
     /// Unknow state - no confirmation about server state.
     /// </summary>
-    NotDefined
+    NotDefined,
+
+    // The licensor's names: a server that is not used is not connected, and one not confirmed
+    // since the last reset or error is undefined.
+    Ok = Connected,
+    Disabled = NotConnected,
+    Error = NotDefined
   }
 }

@@ -29,4 +29,20 @@ namespace TelveVo.Licensor
             return this._lockCode;
         }
     }
+
+    internal partial class MachineId
+    {
+        /// <summary>
+        /// Each read runs a new request; nothing is cached.
+        /// </summary>
+        public string LockCode
+        {
+            get
+            {
+                GetLockCodeFromMachineIdRequest request = new GetLockCodeFromMachineIdRequest(this._idPart);
+                RequestHandler.ExecuteRequest((Request)request);
+                return request.GetLockCode();
+            }
+        }
+    }
 }

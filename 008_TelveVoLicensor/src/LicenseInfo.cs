@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using TelveVo.Licensor.Internal;
 using TelveVo.Licensor.Internal.API;
+using TelveVo.Licensor.Utility;
 
 namespace TelveVo.Licensor
 {
@@ -30,6 +31,34 @@ namespace TelveVo.Licensor
             _getBorrowedLicenseInfoRequestFactory = getBorrowedLicenseInfoRequestFactory;
             _issueRemoteBorrowedLicenseRequestFactory = issueRemoteBorrowedLicenseRequestFactory;
         }
+
+        /// <summary>
+        /// Takes the license's own data from the native record. Its vendor data is read as a key=value
+        /// map with the keys the server data uses for a product's active key ("activeKey", "product");
+        /// an absent key gives "", the form a manually activated license shows.
+        /// </summary>
+        public virtual void Initialize(ref NativeLicenseInfo info, ref NativeFeatureSummaryInfo finfo)
+        {
+            _featureName = info.Feature.Name;
+            _featureVersion = info.Feature.Version;
+            _licenseHash = info.LicenseHash;
+            _startDate = info.StartDate;
+            _licenseType = info.LicenseType;
+            _licenseCount = info.LicenseCount;
+            _maxBorrowDays = info.MaxBorrowTimeDays;
+            _expirationType = info.IsEvaluationLicense ? ExpirationType.Trial : info.EndDate.HasValue ? ExpirationType.Date : ExpirationType.NoExpiration;
+            _expirationDate = info.EndDate.GetValueOrDefault();
+            _expirationTimeLeft = TimeSpan.FromDays(Math.Max(0, info.EvaluationCalendarDaysLeft));
+            _isValid = _expirationType == ExpirationType.Date ? _expirationDate >= DateTime.Now : _expirationType != ExpirationType.Trial || info.EvaluationCalendarDaysLeft > 0;
+            var vendorInfo = new SfntStringFilter().DecodeStringMap(info.VendorInfo ?? string.Empty);
+            _productKey = vendorInfo.TryGetValue("activeKey", out var productKey) ? productKey : string.Empty;
+            _productName = vendorInfo.TryGetValue("product", out var productName) ? productName : string.Empty;
+            resetClientInfo();
+        }
+
+        public virtual bool IsBorrowedLicense => _licenseType == LicenseType.Borrowed;
+
+        public virtual bool IsNetworkLicense => _licenseType == LicenseType.NetworkLicense;
 
         public virtual String FeatureName
         {
@@ -67,9 +96,9 @@ namespace TelveVo.Licensor
         {
             get
             {
-                // Gives the date only for DATE expiry. For any other type this returns null, even
+                // Gives the date only for Date expiry. For any other type this returns null, even
                 // if the field holds a value.
-                if(_expirationType==ExpirationType.DATE)
+                if(_expirationType==ExpirationType.Date)
                 {
                     return _expirationDate;
                 }
@@ -81,8 +110,8 @@ namespace TelveVo.Licensor
         {
             get
             {
-                // Gives the time left only for DURATION expiry. Otherwise this returns null.
-                if (_expirationType == ExpirationType.DURATION)
+                // Gives the time left only for Trial (duration) expiry. Otherwise this returns null.
+                if (_expirationType == ExpirationType.Trial)
                 {
                     return _expirationTimeLeft;
                 }
@@ -204,9 +233,9 @@ namespace TelveVo.Licensor
         {
             get
             {
-                // Returns a date only when the product key expires by DATE. Otherwise this returns
+                // Returns a date only when the product key expires by Date. Otherwise this returns
                 // null.
-                if (_productKeyExpirationType == ExpirationType.DATE)
+                if (_productKeyExpirationType == ExpirationType.Date)
                 {
                      return _productKeyExpirationDate;
                 }
@@ -285,9 +314,9 @@ namespace TelveVo.Licensor
 
         public virtual void Return()
         {
-            // Only a BORROWED license can be returned. Other types fail before any request is
+            // Only a Borrowed license can be returned. Other types fail before any request is
             // sent.
-            if (_licenseType != LicenseType.BORROWED)
+            if (_licenseType != LicenseType.Borrowed)
             {
                 throw new InvalidOperationException(I18n.GetString(128u));
             }
@@ -300,8 +329,8 @@ namespace TelveVo.Licensor
 
         public virtual void Borrow(Int32 borrowTimeDays)
         {
-            // Only a BORROWABLE license can be lent. Borrowed or other types throw here.
-            if (_licenseType != LicenseType.BORROWABLE)
+            // Only a Temporary (borrowable network) license can be lent. Borrowed or other types throw here.
+            if (_licenseType != LicenseType.Temporary)
             {
                 throw new InvalidOperationException(I18n.GetString(118u));
             }
@@ -315,9 +344,9 @@ namespace TelveVo.Licensor
 
         public virtual String IssueRemoteBorrowedLicense(String targetComputerLockCode, Int32 borrowTimeDays)
         {
-            // Uses the same BORROWABLE rule as Borrow, so a seat that is already borrowed cannot
+            // Uses the same Temporary rule as Borrow, so a seat that is already borrowed cannot
             // be issued onward.
-            if (_licenseType != LicenseType.BORROWABLE)
+            if (_licenseType != LicenseType.Temporary)
             {
                 throw new InvalidOperationException(I18n.GetString(118u));
             }
@@ -342,8 +371,6 @@ namespace TelveVo.Licensor
             cleanReq.LicenseInfo = this;
             _requestHandler.ExecuteRequest(cleanReq);
         }
-
-        public virtual IEmsInfo EmsInfo { get { return _emsInfo; } }
 
         /// <summary>
         /// Clears cached client data so the next read of BorrowedLicenseCount or Clients fetches
@@ -381,7 +408,6 @@ namespace TelveVo.Licensor
         private TimeSpan _expirationTimeLeft;
         private DateTime? _maintenanceEndDate;
         private String _productKeyLicenseType;
-        private EmsInfo _emsInfo;
         private ExpirationType _productKeyExpirationType;
         private ExpirationType _expirationType;
         private LicenseType _licenseType;

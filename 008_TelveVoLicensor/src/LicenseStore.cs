@@ -11,11 +11,11 @@ using TelveVo.Licensor.Internal.API;
 namespace TelveVo.Licensor
 {
     /// <summary>
-    /// Exported through MEF under ILicenseStoreImpl. The private constructor is used only by
+    /// Exported through MEF under ILicenseStoreInternal. The private constructor is used only by
     /// composition through ImportingConstructor.
     /// </summary>
-    [Export(typeof(ILicenseStoreImpl))]
-    class LicenseStore : ILicenseStoreImpl, IDisposable
+    [Export(typeof(ILicenseStoreInternal))]
+    class LicenseStore : ILicenseStoreInternal, IDisposable
     {
         [ImportingConstructor]
         private LicenseStore(
@@ -207,6 +207,24 @@ namespace TelveVo.Licensor
             _requestHandler.ExecuteRequest(request);
 
             return request.BorrowedLicenseWasAdded;
+        }
+
+        /// <summary>
+        /// DeactivateLicenses with the confirmation ticket returned; an error comes back beside the
+        /// ticket, which is kept when the native side gave one before failing.
+        /// </summary>
+        public virtual (string Result, Exception Exception) DeactivateLicensesNoThrow(IEnumerable<FeatureEntry> features, string permissionTicket)
+        {
+            string confirmationTicket = null;
+            try
+            {
+                DeactivateLicenses(features, permissionTicket, ticket => confirmationTicket = ticket);
+                return (confirmationTicket, null);
+            }
+            catch (Exception ex)
+            {
+                return (confirmationTicket, ex);
+            }
         }
 
         public virtual void DeactivateLicenses(IEnumerable<FeatureEntry> features, string permissionTicket, Action<string> storeConfirmationTicket)
@@ -532,7 +550,7 @@ namespace TelveVo.Licensor
                             _notifyServer.NotifyReturn(licenseBatch);
                             if (maximums == 0)
                             {
-                                error = new BorrowedLicensesNotAvailableException(I18n.GetString(136));
+                                error = new CommuterLicensesNotAvailableException(I18n.GetString(136));
                             }
                             else
                             {
@@ -544,7 +562,7 @@ namespace TelveVo.Licensor
                     }
                     else
                     {
-                        error = new BorrowedLicensesNotAvailableException(I18n.GetString(136));
+                        error = new CommuterLicensesNotAvailableException(I18n.GetString(136));
                         _notifyServer.NotifyReturn(licenseBatch);
                         return result;
                     }
@@ -573,7 +591,7 @@ namespace TelveVo.Licensor
             {
                 // Some requested feature was not held. No server or client notification was sent,
                 // so none has to be undone.
-                error = new BorrowedLicensesNotAvailableException(I18n.GetString(136));
+                error = new CommuterLicensesNotAvailableException(I18n.GetString(136));
             }
             return result;
         }

@@ -12,7 +12,7 @@ namespace TelveVo.Licensor
     {
         protected IClientManager _clientManager;
         protected ICurrentLicensorSessionSettings _currentLicensorSessionSettings;
-        protected ILicenseStoreImpl _licenseStoreImpl;
+        protected ILicenseStoreInternal _licenseStoreImpl;
         protected ILicensorConfiguration _licensorConfiguration;
         protected IProductKeyTracker _productKeyTracker;
         protected IRenewalService _renewalService;
@@ -25,7 +25,7 @@ namespace TelveVo.Licensor
 
         public Licensor(IClientManager clientManager,
                         ICurrentLicensorSessionSettings currentLicensorSessionSettings,
-                        ILicenseStoreImpl licenseStoreImpl,
+                        ILicenseStoreInternal licenseStoreImpl,
                         ILicensorConfiguration licensorConfiguration,
                         IProductKeyTracker productKeyTracker,
                         IRenewalService renewalService,
@@ -173,10 +173,10 @@ namespace TelveVo.Licensor
                                                string featureVersion)
         {
             // The challenge passed on is null and the response is discarded; callers that need the
-            // response use the overload with the ref parameter.
-            string response = null;
+            // response use the overload with the out parameter.
+            string response;
 
-            return RequestLicense(networkServerMode, featureName, featureVersion, null, ref response);
+            return RequestLicense(networkServerMode, featureName, featureVersion, null, out response);
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace TelveVo.Licensor
         /// 
         /// <returns>Feature license object.</returns>
         public virtual ILicense RequestLicense(
-                NetworkServerMode networkServerMode, string featureName, string featureVersion, string challenge, ref string response)
+                NetworkServerMode networkServerMode, string featureName, string featureVersion, string challenge, out string response)
         {
             // Checked before any request is built, so calling this on an uninitialized session
             // throws InvalidOperationException and sends nothing.
@@ -337,9 +337,7 @@ namespace TelveVo.Licensor
         public virtual NotifyRenewalFailureResult NotifyLicenseRenewalFailed(int graceTimeSecondsLeft,
                                                                           IList<DelinquentHandle> delinquentHandles)
         {
-            var args = new LicenseCheckFailedEventArgs();
-            args.GraceTimeSecondsLeft = graceTimeSecondsLeft;
-            args.DelinquentHandles = delinquentHandles;
+            var args = new LicenseCheckFailedEventArgs(graceTimeSecondsLeft, delinquentHandles);
             raise_LicenseCheckFailed(this, args);
             if (args.IsCountdownAbortRequested)
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,7 +12,7 @@ namespace TelveVo.Licensor
     /// Machine identifier made of an optional host name, an id part, an optional secret and a
     /// checksum, written as text joined by colons.
     /// </summary>
-    internal class MachineId : IMachineId
+    internal partial class MachineId : IMachineId
     {
         private static object _thisMachineLock = new object();
         private static MachineId _thisMachine = (MachineId)null;
@@ -18,6 +20,27 @@ namespace TelveVo.Licensor
         private string _idPart;
         private string _secret;
         private string _checksum;
+
+        /// <summary>
+        /// This machine's id: its name, and id bytes hashed from its name and network adapter
+        /// addresses; the secret is hashed from the id bytes. Made once per process.
+        /// </summary>
+        public static MachineId ThisMachine
+        {
+            get
+            {
+                lock (_thisMachineLock)
+                {
+                    if (_thisMachine == null)
+                    {
+                        var addresses = NetworkInterface.GetAllNetworkInterfaces().Select(adapter => adapter.GetPhysicalAddress().ToString()).OrderBy(address => address, StringComparer.Ordinal);
+                        byte[] idPart = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + ":" + string.Join(",", addresses)));
+                        _thisMachine = Generate(Environment.MachineName, idPart, SHA1.Create().ComputeHash(idPart));
+                    }
+                    return _thisMachine;
+                }
+            }
+        }
 
         /// <summary>
         /// The checksum is taken over the raw bytes before encoding, so IsValid must decode both
@@ -125,19 +148,6 @@ namespace TelveVo.Licensor
             get
             {
                 return this._secret;
-            }
-        }
-
-        /// <summary>
-        /// Each read runs a new request; nothing is cached.
-        /// </summary>
-        public string LockCode
-        {
-            get
-            {
-                GetLockCodeFromMachineIdRequest request = new GetLockCodeFromMachineIdRequest(this._idPart);
-                RequestHandler.ExecuteRequest((Request)request);
-                return request.GetLockCode();
             }
         }
 

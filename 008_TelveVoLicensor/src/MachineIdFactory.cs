@@ -1,15 +1,17 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Runtime.InteropServices;
+using TelveVo.Licensor.Internal.API;
 
 namespace TelveVo.Licensor
 {
     /// <summary>
     /// Exported through MEF so that consumers can get IMachineIdFactory without referring to this
-    /// type.
+    /// type; the licensor's requests get this machine's id from it as IComputerIdFactory.
     /// </summary>
     [Export(typeof(IMachineIdFactory))]
-    internal class MachineIdFactory : IMachineIdFactory
+    [Export(typeof(IComputerIdFactory))]
+    internal class MachineIdFactory : IMachineIdFactory, IComputerIdFactory
     {
         public virtual bool IsThisMachineImplemented
         {
@@ -26,6 +28,8 @@ namespace TelveVo.Licensor
                 return (IMachineId)MachineId.ThisMachine;
             }
         }
+
+        public virtual IMachineId ThisComputer => ThisMachine;
 
         /// <summary>
         /// Throws InvalidCastException when the string does not have three or four colon-separated

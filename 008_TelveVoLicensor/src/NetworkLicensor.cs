@@ -22,7 +22,7 @@ namespace TelveVo.Licensor
         [ImportingConstructor]
         public NetworkLicensor([Import] IClientManager clientManager,
                                [Import] ICurrentLicensorSessionSettings currentLicensorSessionSettings,
-                               [Import] ILicenseStoreImpl licenseStoreImpl,
+                               [Import] ILicenseStoreInternal licenseStoreImpl,
                                [Import] ILicensorConfiguration licensorConfiguration,
                                [Import] IProductKeyTracker productKeyTracker,
                                [Import] IRenewalService renewalService,

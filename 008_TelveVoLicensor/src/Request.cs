@@ -393,7 +393,7 @@ namespace TelveVo.Licensor
 		/// The event changes only when the request crosses between active (Processing or Requested)
 		/// and inactive: leaving active sets it, and entering active resets it.
 		/// </summary>
-		internal void SetState(RequestState state)
+		public void SetState(RequestState state)
 		{
 			Monitor.Enter(_lock);
 			try
@@ -425,7 +425,7 @@ namespace TelveVo.Licensor
 		/// <summary>
 		/// Always marks the request Completed and signals waiters, whatever the previous state was.
 		/// </summary>
-		internal void SetError(Exception exception)
+		public void SetError(Exception exception)
 		{
 			Monitor.Enter(_lock);
 			try

@@ -18,7 +18,7 @@ namespace TelveVo.Licensor
         [ImportingConstructor]
         public StandaloneLicensor([Import] IClientManager clientManager,
                               [Import] ICurrentLicensorSessionSettings currentLicensorSessionSettings,
-                              [Import] ILicenseStoreImpl licenseStoreImpl,
+                              [Import] ILicenseStoreInternal licenseStoreImpl,
                               [Import] ILicensorConfiguration licensorConfiguration,
                               [Import] IProductKeyTracker productKeyTracker,
                               [Import] IRenewalService renewalService,

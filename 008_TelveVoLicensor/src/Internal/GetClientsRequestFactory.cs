@@ -15,7 +15,7 @@ namespace TelveVo.Licensor.Internal
 	/// Base for the clients request factory; holds the imported client info factory that every
 	/// built request shares.
 	/// </summary>
-	internal class GetClientsRequestCreatorBase : go
+	internal class GetClientsRequestCreatorBase
 	{
         /// <summary>
         /// Filled in by MEF composition, so it stays null until the container has satisfied this

@@ -111,6 +111,8 @@ namespace TelveVo.Licensor.Internal
 		}
 		#endregion (FeatureVersion property body)
 
+		public virtual IFeatureInfo[] InfoObjects => new List<IFeatureInfo>(_featureInfoMap.Values).ToArray();
+
 		#region (member functions inserted by Code-O-Delete tool)
         protected override void
         DoRequest()

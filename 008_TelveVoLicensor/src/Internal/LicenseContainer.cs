@@ -21,6 +21,22 @@ namespace TelveVo.Licensor.Internal
             public string HashCode;
             public DateTime? ExpirationDate;
             public bool IsExclusive;
+
+            /// <summary>
+            /// Orders by expiration date, codes without one last; equal dates fall back to the
+            /// hash, so two different codes never compare equal.
+            /// </summary>
+            public int CompareTo(object obj)
+            {
+                var other = (LicenseEntry)obj;
+                if (ExpirationDate != other.ExpirationDate)
+                {
+                    if (!ExpirationDate.HasValue) return 1;
+                    if (!other.ExpirationDate.HasValue) return -1;
+                    return ExpirationDate.Value.CompareTo(other.ExpirationDate.Value);
+                }
+                return string.CompareOrdinal(HashCode, other.HashCode);
+            }
         }
 
         private INativeFeaturesApi _nativeFeaturesApi;

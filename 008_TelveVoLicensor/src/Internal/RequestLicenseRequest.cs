@@ -23,6 +23,59 @@ namespace TelveVo.Licensor.Internal
         private string _featureVersion;
         private ILicenseImpl _backgroundLicenseInstance;
         private uint _handle;
+
+        public RequestLicenseRequest(IComputerIdFactory computerIdFactory, IHandleStore handleStore, INativeLicenseApi nativeLicenseApi,
+                                     IPendingReacquireQueue pendingReacquireQueue, IProductKeyTracker productKeyTracker,
+                                     IServerConnectionManager serverConnectionManager, IFactory<IGetLicenseInfoRequest> getLicenseInfoRequestFactory)
+        {
+            _computerIdFactory = computerIdFactory;
+            _handleStore = handleStore;
+            _nativeLicenseApi = nativeLicenseApi;
+            _pendingReacquireQueue = pendingReacquireQueue;
+            _productKeyTracker = productKeyTracker;
+            _serverConnectionManager = serverConnectionManager;
+            _getLicenseInfoRequestFactory = getLicenseInfoRequestFactory;
+        }
+
+        /// <summary>
+        /// Asks the network server unless the mode forbids it or the server cannot be used, else the
+        /// internal store. The handle is kept for renewal and the server data may set a product's
+        /// active key. A background license that the server could not serve waits in the reacquire
+        /// queue for the renewal service.
+        /// </summary>
+        protected override void DoRequest()
+        {
+            var source = LicenseLocations.Network;
+            if (_networkServerMode == NetworkServerMode.DoNotUse ||
+                !_serverConnectionManager.TryUseNetworkLicenseStore(_networkServerMode == NetworkServerMode.UseAlways))
+            {
+                source = LicenseLocations.Internal;
+                if (!_serverConnectionManager.TryUseInternalLicenseStore())
+                {
+                    throw new NotSupportedByLicenseException(I18n.GetString(127u));
+                }
+            }
+
+            var challengeResponse = new NativeChallengeResponse();
+            var serverData = new NativeServerData();
+            serverData.Input = "computerId=" + _computerIdFactory.ThisComputer.IdPart;
+            SetChallenge(ref challengeResponse);
+            try
+            {
+                _handle = _nativeLicenseApi.RequestLicense(_featureName, _featureVersion, ref challengeResponse, ref serverData);
+            }
+            catch (LicenseServerException)
+            {
+                if (_backgroundLicenseInstance != null)
+                {
+                    _pendingReacquireQueue.AddPendingReacquireLicense(_backgroundLicenseInstance, _featureName, _featureVersion);
+                }
+                throw;
+            }
+            ReadResponse(ref challengeResponse);
+            _handleStore.AddHandle(_handle, _featureName, _featureVersion, source);
+            _productKeyTracker.ProcessServerData(_featureName, _featureVersion, serverData.Output);
+        }
     }
 
     /// <summary>

@@ -55,31 +55,47 @@ namespace TelveVo.Licensor.Internal
             // When the network store cannot be used, nothing happens and no error is raised.
             if (_serverConnectionManager.TryUseNetworkLicenseStore(true))
             {
-                if (_affectedFeatures == null)
-                {
-                    throw new ArgumentNullException();
-                }
-                if (_storeConfirmationTicket == null)
-                {
-                    throw new ArgumentNullException();
-                }
+                Revoke(_nativeFeaturesApi.DeactivateNetworkLicenseByPermissionTicket);
+            }
+        }
 
-                NativeDeactivateResult result = _nativeFeaturesApi.DeactivateNetworkLicenseByPermissionTicket(
-                    _permissionTicket);
+        /// <summary>
+        /// The same steps as the network path, against the internal store.
+        /// </summary>
+        private void DoStandaloneRevoke()
+        {
+            if (_serverConnectionManager.TryUseInternalLicenseStore())
+            {
+                Revoke(_nativeFeaturesApi.DeactivateStandaloneLicenseByPermissionTicket);
+            }
+        }
 
-                // The confirmation ticket is stored before the native error is checked. A ticket
-                // returned together with an error is therefore still kept.
-                string confirmationTicket = result.ConfirmationTicket;
-                if (!string.IsNullOrEmpty(confirmationTicket))
-                {
-                    _storeConfirmationTicket(confirmationTicket);
-                }
+        private void Revoke(Func<string, NativeDeactivateResult> deactivate)
+        {
+            if (_affectedFeatures == null)
+            {
+                throw new ArgumentNullException();
+            }
+            if (_storeConfirmationTicket == null)
+            {
+                throw new ArgumentNullException();
+            }
 
-                Exception nativeError = result.Error;
-                if (nativeError != null)
-                {
-                    throw nativeError;
-                }
+            NativeDeactivateResult result = deactivate(
+                _permissionTicket);
+
+            // The confirmation ticket is stored before the native error is checked. A ticket
+            // returned together with an error is therefore still kept.
+            string confirmationTicket = result.ConfirmationTicket;
+            if (!string.IsNullOrEmpty(confirmationTicket))
+            {
+                _storeConfirmationTicket(confirmationTicket);
+            }
+
+            Exception nativeError = result.Error;
+            if (nativeError != null)
+            {
+                throw nativeError;
             }
         }
 

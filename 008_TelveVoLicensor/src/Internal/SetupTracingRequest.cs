@@ -28,6 +28,34 @@ namespace TelveVo.Licensor.Internal
 			_isFilePathChanged = false;
 		}
 
+		/// <summary>
+		/// Get reads the current trace settings; Set changes the one setting given and passes it on
+		/// to the native trace output when it differs from the current one. Either way Level and
+		/// FilePath end up holding the settings in force.
+		/// </summary>
+		protected override void DoRequest()
+		{
+			TraceResult result;
+			if (_action == SetupAction.Get)
+			{
+				result = _traceConfiguration.GetTraceSettings();
+			}
+			else if (_isFilePathChanged)
+			{
+				result = _traceConfiguration.SetTraceFilePath(_filePath, false);
+				if (result.Action == TraceAction.Changed)
+					_tracing.SetTraceFilePath(result.FilePath);
+			}
+			else
+			{
+				result = _traceConfiguration.SetTraceLevel(_level, false);
+				if (result.Action == TraceAction.Changed)
+					_tracing.SetTraceLevel(result.Level);
+			}
+			_level = result.Level;
+			_filePath = result.FilePath;
+		}
+
 		public virtual SetupAction Action
 		{
 			get => _action;

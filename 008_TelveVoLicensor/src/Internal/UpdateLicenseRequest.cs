@@ -16,6 +16,13 @@ namespace TelveVo.Licensor.Internal
 		/// </summary>
 		private uint _handle;
 
+		public UpdateLicenseRequest(IComputerIdFactory computerIdFactory, INativeLicenseApi nativeLicenseApi, IRenewalService renewalService)
+		{
+			_computerIdFactory = computerIdFactory;
+			_nativeLicenseApi = nativeLicenseApi;
+			_renewalService = renewalService;
+		}
+
 		public virtual uint Handle
 		{
 			get { return _handle; }

@@ -325,6 +325,11 @@ namespace TelveVo.Licensor.Internal {
         /// <summary>
         /// The level is passed to the native side as its integer value and returned unchanged.
         /// </summary>
+        public virtual string SetTraceFilePath(string traceFilePath) {
+            this._nativeSettingsApi.SetTraceFile(traceFilePath);
+            return traceFilePath;
+        }
+
         public virtual TraceLevels SetTraceLevel(TraceLevels traceLevel) {
             this._nativeSettingsApi.SetTraceLevel((System.Int32)traceLevel);
             return traceLevel;
@@ -488,7 +493,7 @@ namespace TelveVo.Licensor {
         /// Copies the handle under the lock and makes the server call outside it, so a long call
         /// doesn't block IsValid or UpdateHandle.
         /// </summary>
-        public virtual void Test(string challenge, ref string response) {
+        public virtual void Test(string challenge, out string response) {
             if (this._renewalService.HasGracePeriodExpired) {
                 throw new LicenseSystemException(I18n.GetString(152U));
             }
@@ -546,7 +551,7 @@ namespace TelveVo.Licensor {
         /// Allowed only while no valid license is held; the lock is dropped during the request, so
         /// two concurrent calls can both get through the check.
         /// </summary>
-        public virtual void Reacquire(string challenge, ref string response) {
+        public virtual void Reacquire(string challenge, out string response) {
             if (this._renewalService.HasGracePeriodExpired) {
                 throw new LicenseSystemException(I18n.GetString(152U));
             }
@@ -616,24 +621,21 @@ namespace TelveVo.Licensor {
         /// Without a handler, the answer is AllowOperation's default from the event args.
         /// </summary>
         public virtual bool QueryOperation(string featureName, string featureVersion, LicenseOperation operation) {
-            QueryOperationEventArgs args = new QueryOperationEventArgs();
+            QueryOperationEventArgs args = new QueryOperationEventArgs(operation);
 
-            args.Operation = operation;
             this.raise_QueryingOperation(this, args);
             return args.AllowOperation;
         }
 
         public virtual void DoOperation(string featureName, string featureVersion, LicenseOperation operation) {
-            OperationEventArgs args = new OperationEventArgs();
+            OperationEventArgs args = new OperationEventArgs(operation);
 
-            args.Operation = operation;
             this.raise_StartingOperation(this, args);
         }
 
         public virtual void OperationDone(string featureName, string featureVersion, LicenseOperation operation) {
-            OperationEventArgs args = new OperationEventArgs();
+            OperationEventArgs args = new OperationEventArgs(operation);
 
-            args.Operation = operation;
             this.raise_OperationCompleted(this, args);
         }
 

@@ -1,0 +1,6 @@
+namespace TelveVo.Licensor.Internal.API
+{
+	internal interface ITerminateRequest : IRequest
+	{
+	}
+}
