@@ -1,0 +1,12 @@
+namespace VcLicenseServerData
+{
+    public enum LicenseUsageEventType
+    {
+        Acquire,
+        Refresh,
+        Release,
+        Failure,
+        CommuteCheckout,
+        CommuteCheckin
+    }
+}
