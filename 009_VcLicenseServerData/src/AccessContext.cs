@@ -86,7 +86,7 @@ namespace VcLicenseServerData
         /// <summary>Stored as the setting IsComputerIdMismatchDetected.</summary>
         public BootstrapperInfo BootstrapperInfo
         {
-            set => SetSetting(nameof(BootstrapperInfo.IsComputerIdMismatchDetected), value.IsComputerIdMismatchDetected);
+            set => SetSetting(nameof(value.IsComputerIdMismatchDetected), value.IsComputerIdMismatchDetected);
         }
 
         /// <summary>The data, the SHA-256 hash of its file, and an error text that is empty on success.</summary>
