@@ -15,6 +15,29 @@ namespace TelveVo.Licensor
   public interface ILicensor : IDisposable
   {
     /// <summary>
+    /// Starts the licensor session as a client of the local store and, if one is configured,
+    /// of the network server. A network server manager starts with
+    /// <see cref="INetworkServer.Initialize" /> instead.
+    /// </summary>
+    /// <param name="settings">Session settings, e.g. <see cref="LicensorSessionSettings.DefaultSettings" />.</param>
+    void Initialize(ILicensorSessionSettings settings);
+
+    /// <summary>
+    /// Ends the licensor session.
+    /// </summary>
+    void Terminate();
+
+    /// <summary>
+    /// Tells whether the session has been started; licenses and the store need it.
+    /// </summary>
+    bool IsInitialized { get; }
+
+    /// <summary>
+    /// Occurs when the session starts or ends.
+    /// </summary>
+    event EventHandler IsInitializedChanged;
+
+    /// <summary>
     /// Requests license with given criteria. If license is requested,
     /// it may be obtained from network or implicitly created.
     /// Use <see cref="IDisposable.Dispose" /> to release the license.

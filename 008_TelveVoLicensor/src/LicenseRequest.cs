@@ -9,28 +9,10 @@ namespace TelveVo.Licensor
 	/// </summary>
 	internal abstract class LicenseRequest : Request
 	{
-		protected static List<HandleEntry> _localHandles = new List<HandleEntry>();
 		protected static List<BackgroundLicenseEntry> _requestOnUpdateList = new List<BackgroundLicenseEntry>();
 
 		public LicenseRequest()
 		{
-		}
-
-		/// <summary>
-		/// Returns the handle of the first local entry, or null when no handles are held.
-		/// </summary>
-		public static uint? SomeLicenseHandle
-		{
-			get
-			{
-				uint? someLicenseHandle = null;
-				if (_localHandles.Count > 0)
-				{
-					HandleEntry handleEntry = _localHandles[0];
-					someLicenseHandle = handleEntry.Handle;
-				}
-				return someLicenseHandle;
-			}
 		}
 	}
 

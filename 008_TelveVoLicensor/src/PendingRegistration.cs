@@ -2,22 +2,6 @@ using System;
 
 namespace TelveVo.Licensor
 {
-	internal struct PendingRegistration
-	{
-		public RegisterAction Action;
-		public string FeatureName;
-		public string FeatureVersion;
-		public ILicenseClient Client;
-
-		public PendingRegistration(RegisterAction action, string featureName, string featureVersion, ILicenseClient client)
-		{
-			Action = action;
-			FeatureName = featureName;
-			FeatureVersion = featureVersion;
-			Client = client;
-		}
-	}
-
 	/// <summary>
 	/// Holds the license weakly so this entry does not keep a License alive; a caller must expect
 	/// TryGetTarget to fail once the license is collected.

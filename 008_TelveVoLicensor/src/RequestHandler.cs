@@ -13,7 +13,6 @@ using TelveVo.Licensor.Utility;
 
 namespace TelveVo.Licensor
 {
-    using ProductKeyMap = Dictionary<string, string>;
 
     /// <summary>
     /// Symbols used inside the namespace TelveVo::Licensor
@@ -397,53 +396,11 @@ namespace TelveVo.Licensor
 		 *	These variables and methods for registering concerned licensor clients
 		 *	may be considered private to the Licensor class
 		 */
-	    static Object _registrationLock = new object();
-	    static Dictionary<String, List<ILicenseClient>> _registeredClients = new Dictionary<String, List<ILicenseClient>>();
-	    static Dictionary<String, int> _nullRegisteredClients = new Dictionary<string, int>();
-	    static List<PendingRegistration> _pendingRegistrations = new List<PendingRegistration>();
-        static Object _activeProductKeysLock = new object();
-        static ProductKeyMap _activeProductKeys = new ProductKeyMap();
 	    static Dictionary<ILicensorClient, LicensorClientEntry> _licensorClients = new Dictionary<ILicensorClient, LicensorClientEntry>();
 	    static List<LicensorClientEntry> _pendingNotifications = new List<LicensorClientEntry>();
         static IList<DelinquentHandle> _lastDelinquentHandles = Array.Empty<DelinquentHandle>();
-        static bool _notifyingClients = false;
         static bool _useConfigFile = false;
         static int _networkLicenseTimeout = 60;
-        /// <summary>
-        /// Applies registrations deferred during a notification, in the order they were made. It
-        /// returns without doing anything if a notification is still in progress.
-        /// </summary>
-        static void ProcessPendingRegistrations()
-		{
-			// This should only be called by NotifyOperationStart or NotifyOperationComplete that have already
-			// locked the _registrationLock monitor....
-			Monitor.Enter(_registrationLock);
-			try
-			{
-				if (_notifyingClients)
-				{
-					// Nested notifications are not supported...
-					return;
-				}
-				foreach (var pr in _pendingRegistrations)
-				{
-					if (pr.Action == RegisterAction.Register)
-					{
-						RegisterClient(pr.FeatureName, pr.FeatureVersion, pr.Client);
-					}
-					else
-					{
-						UnregisterClient(pr.FeatureName, pr.FeatureVersion, pr.Client);
-					}
-				}
-				// Cleared only after every deferred action has run, so none is lost.
-				_pendingRegistrations.Clear();
-			}
-			finally
-			{
-				Monitor.Exit(_registrationLock);
-			}
-		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		static bool CheckUserAdmin()
@@ -501,73 +458,6 @@ namespace TelveVo.Licensor
 		static public bool IsLocalMode()
 		{
 			return _useConfigFile;
-		}
-        /// <summary>
-        /// Snapshots the server settings and installed licenses under the lock, then writes the XML
-        /// outside the lock. An IOException on write is ignored, so a failed save leaves the
-        /// earlier file in place.
-        /// </summary>
-        static public unsafe void WriteConfiguration()
-		{
-			// Serializer to write configuration.
-			XmlSerializer serializer = new XmlSerializer(typeof(LicensorSettings));
-			LicensorSettings settings = new LicensorSettings();
-
-			Monitor.Enter(_licenseServerInfoLock);
-			try
-			{
-				// Prepare settings
-				settings.UseLicenseServer = _useLicenseServer;
-				settings.LicenseServerName = _licenseServerHost;
-				settings.LicenseServerPort = _licenseServerPort;
-
-				List<string> tempLicenses = new List<string>();
-
-                foreach (var feature in _installedLicenses.Keys)
-                {
-                    foreach (var le in _installedLicenses[feature])
-                    {
-                        var hc = le.HashCode;
-                        if (hc != null)
-                        {
-                            // A license with a hash code is stored as "[hash]:license"; one
-                            // without a hash code is stored as the bare license string.
-                            tempLicenses.Add(String.Format("[{0}]:{1}", hc, le.LicenseString));
-                        }
-                        else
-                        {
-                            tempLicenses.Add(le.LicenseString);
-                        }
-                    }
-				}
-
-                settings.InstalledLicenses = tempLicenses.ToArray();
-			}
-			finally
-			{
-				Monitor.Exit(_licenseServerInfoLock);
-			}
-
-
-			// Store settings in the default persistence location
-			try
-			{
-				Object[] arguments = new Object[2];
-				var headOnly = true;
-
-				arguments[0] = serializer;
-				arguments[1] = settings;
-
-				var path = GetStorageFilePath("LicensorSharedSettings.xml", StorageScope.Shared);
-				WriteFileData(path, FileMode.Create, FileAccess.Write, &SerializeToStream, arguments, headOnly);
-			}
-			catch (IOException)
-			{
-				// Not worried about this exception here...
-			}
-		}
-        public static void WriteDefaultSettings()
-		{
 		}
         /// <summary>
         /// Reports OK only after a connection attempt with no error since. An unused server gives
@@ -632,308 +522,7 @@ namespace TelveVo.Licensor
 				Monitor.Exit(_licenseServerInfoLock);
 			}
 		}
-        /// <summary>
-        /// Registrations are keyed by "name,version", for example "Editor,2.0". A null client is
-        /// counted rather than stored, and each null registration adds one to that key's count.
-        /// </summary>
-        static public void RegisterClient(String featureName, String featureVersion, ILicenseClient client)
-        {
-            Monitor.Enter(_registrationLock);
-            try
-            {
-                // The client lists are being enumerated during a notification, and changing them
-                // would break that foreach. The request is deferred to
-                // ProcessPendingRegistrations.
-                if (_notifyingClients)
-                {
-                    // Cannot register while notifications are being sent
-                    PendingRegistration pr = new PendingRegistration();
-                    pr.Action = RegisterAction.Register;
-                    pr.FeatureName = featureName;
-                    pr.FeatureVersion = featureVersion;
-                    pr.Client = client;
-                    _pendingRegistrations.Add(pr);
-                    return;
-                }
-                // Commas are not escaped, so a name or version that contains a comma can produce
-                // the same key as another pair.
-                String combo = featureName + "," + featureVersion;
 
-
-				if (client == null)
-				{
-					int regCount = _nullRegisteredClients.ContainsKey(combo) ? _nullRegisteredClients[combo] : 0;
-					_nullRegisteredClients[combo] = regCount + 1;
-				}
-				else
-				{
-					List<ILicenseClient> clients = null;
-                    if (_registeredClients.ContainsKey(combo))
-                    {
-						clients = _registeredClients[combo];
-					}
-					else
-					{
-						clients = new List<ILicenseClient>();
-						_registeredClients.Add(combo, clients);
-					}
-					// The same client can be added more than once and will then be notified once
-					// per registration.
-					clients.Add(client);
-				}
-			}
-			finally
-            {
-				Monitor.Exit(_registrationLock);
-			}
-		}
-        static public void UnregisterClient(String featureName, String featureVersion, ILicenseClient client)
-		{
-			Monitor.Enter(_registrationLock);
-			try
-			{
-				if (_notifyingClients)
-				{
-					// Cannot register while notifications are being sent
-					PendingRegistration pr;
-					pr.Action = RegisterAction.Unregister;
-					pr.FeatureName = featureName;
-					pr.FeatureVersion = featureVersion;
-					pr.Client = client;
-					_pendingRegistrations.Add(pr);
-					return;
-				}
-                String combo = featureName + "," + featureVersion;
-
-                // Each null unregistration takes one off the count, and the key is removed when it
-                // reaches zero.
-                if (client == null)
-                {
-                    if (_nullRegisteredClients.ContainsKey(combo))
-                    {
-                        int regCount = _nullRegisteredClients[combo];
-                        if (regCount > 1)
-                        {
-                            _nullRegisteredClients[combo] = regCount - 1;
-                        }
-                        else
-                        {
-                            _nullRegisteredClients.Remove(combo);
-                        }
-                    }
-                }
-				else if (_registeredClients.ContainsKey(combo))
-				{
-					// List.Remove takes out only the first match, so a client registered twice
-					// needs two unregistrations.
-					_registeredClients[combo].Remove(client);
-				}
-			}
-			finally
-			{
-				Monitor.Exit(_registrationLock);
-			}
-		}
-        /// <summary>
-        /// Asks the registered clients whether an operation may go ahead. The first refusal ends
-        /// the query with false. If only null registrations exist for the key, the answer is false.
-        /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
-        static public bool QueryOperation(String featureName, String featureVersion, LicenseOperation operation)
-        {
-            bool result = true;
-            Monitor.Enter(_registrationLock);
-            try
-            {
-                // Set before any client callback so that registrations made from inside a callback
-                // are deferred. It is cleared in finally even if a client throws.
-                _notifyingClients = true;
-                result = true;
-                try
-                {
-                    String combo = featureName + "," + featureVersion;
-
-                    if (_registeredClients.ContainsKey(combo))
-                    {
-                        List<ILicenseClient> clients = _registeredClients[combo];
-                        foreach (var client in clients)
-                        {
-							if (!client.QueryOperation(featureName, featureVersion, operation))
-							{
-								result = false;
-								break;
-							}
-						}
-                    }
-					else if (_nullRegisteredClients.ContainsKey(combo))
-					{
-						result = _nullRegisteredClients[combo]> 0? false : result;
-					}
-				}
-                finally
-                {
-                    _notifyingClients = false;
-                    // Runs after the flag is cleared, otherwise ProcessPendingRegistrations would
-                    // return without doing anything.
-                    ProcessPendingRegistrations();
-                }
-
-            }
-            finally
-            {
-                Monitor.Exit(_registrationLock);
-            }
-
-            return result;
-        }
-        static public void NotifyOperationStart(String featureName, String featureVersion, LicenseOperation operation)
-        {
-            Monitor.Enter(_registrationLock);
-            try
-            {
-                _notifyingClients = true;
-                try
-                {
-                    String combo = featureName + "," + featureVersion;
-
-                    if (_registeredClients.ContainsKey(combo))
-                    {
-                        List<ILicenseClient> clients = _registeredClients[combo];
-                        foreach (var client in clients)
-                        {
-                            client.DoOperation(featureName, featureVersion, operation);
-                        }
-                    }
-                }
-                finally
-                {
-                    _notifyingClients = false;
-                    ProcessPendingRegistrations();
-                }
-
-            }
-            finally
-            {
-                Monitor.Exit(_registrationLock);
-            }
-        }
-        /// <summary>
-        /// This overload raises the static event instead of calling registered clients. The handler
-        /// is copied first so a concurrent unsubscribe cannot null it between the check and the
-        /// call.
-        /// </summary>
-        static public void NotifyOperationStart(LicenseOperation operation)
-        {
-            var handler = OperationStarting;
-            var ev = new OperationEventArgs(operation);
-            handler?.Invoke(null, ev);
-        }
-
-
-        static public void NotifyOperationComplete(String featureName, String featureVersion, LicenseOperation operation)
-        {
-            Monitor.Enter(_registrationLock);
-            try
-            {
-                _notifyingClients = true;
-                try
-                {
-                    String combo = featureName + "," + featureVersion;
-
-                    if (_registeredClients.ContainsKey(combo))
-                    {
-                        List<ILicenseClient> clients = _registeredClients[combo];
-                        foreach (var client in clients)
-                        {
-                            client.OperationDone(featureName, featureVersion, operation);
-                        }
-                    }
-                }
-                finally
-                {
-                    _notifyingClients = false;
-                    ProcessPendingRegistrations();
-                }
-
-            }
-            finally
-            {
-                Monitor.Exit(_registrationLock);
-            }
-        }
-        static public void NotifyOperationComplete(LicenseOperation operation)
-        {
-            var handler = OperationCompleted;
-            var ev = new OperationEventArgs(operation);
-            handler?.Invoke(null, ev);
-        }
-
-        static public void NotifyActiveProductKeySet(string productName, string activeKey)
-        {
-            var handler = ActiveProductKeySet;
-            var ev = new ActiveProductKeySetEventArgs(productName, activeKey);
-
-            // Keys with a null or empty product name are raised as an event but not stored, so
-            // later Licensor instances will not see them.
-            if (!string.IsNullOrEmpty(productName))
-            {
-                // store the key in case there are new instances of Licensor
-                Monitor.Enter(_activeProductKeysLock);
-                try
-                {
-                    _activeProductKeys[productName] = activeKey;
-                }
-                finally
-                {
-                    Monitor.Exit(_activeProductKeysLock);
-                }
-            }
-
-            handler?.Invoke(null, ev);
-        }
-
-        /// <summary>
-        /// Copies into the destination, overwriting existing entries with the same product name,
-        /// and returns the number of entries copied.
-        /// </summary>
-        static public int CopyActiveProductKeysTo(IDictionary<String, String> destination)
-        {
-            int result = 0;
-            Monitor.Enter(_activeProductKeysLock);
-            try
-            {
-                foreach (var item in _activeProductKeys)
-                {
-                    destination[item.Key] = item.Value;
-
-                    ++result;
-                }
-            }
-            finally
-            {
-                Monitor.Exit(_activeProductKeysLock);
-            }
-
-            return result;
-        }
-
-        static public void ProcessServerData(string serverData)
-        {
-            var decoder = new SfntStringFilter();
-
-            var decodedData = decoder.DecodeStringMap(serverData);
-
-            if (decodedData.ContainsKey("activeKey"))
-            {
-                var activeKey = decodedData["activeKey"];
-
-                // A missing product name becomes empty. The key is then announced but not kept.
-                var productName = decodedData.ContainsKey("product") ?
-                    decodedData["product"] : string.Empty;
-
-                NotifyActiveProductKeySet(productName, activeKey);
-            }
-        }
 
         /// <summary>
         /// These methods may be considered share-protected -- they are
@@ -1282,8 +871,6 @@ namespace TelveVo.Licensor
             }
         }
 
-        // The version of this code
-        static public string CodeVersion => "9.8.0";
 
         static public void SetLicenseServer([MarshalAs(UnmanagedType.U1)] bool useLicenseServer, String serverHost, int serverPort)
         {
@@ -1328,9 +915,6 @@ namespace TelveVo.Licensor
             ConfigurationChanged?.Invoke(null, EventArgs.Empty);
         }
         public static unsafe event EventHandler ConfigurationChanged;
-        public static unsafe event EventHandler<OperationEventArgs> OperationStarting;
-        public static unsafe event EventHandler<OperationEventArgs> OperationCompleted;
-        public static unsafe event EventHandler<ActiveProductKeySetEventArgs> ActiveProductKeySet;
 
         /// <summary>
         /// This method may be considered user-protected --

@@ -96,6 +96,10 @@ namespace TelveVo.Licensor.Internal {
 					request.FeatureVersion = pendingReacquireLicense.FeatureVersion;
 					request.BackgroundLicenseInstance = null;
 					request.Execute();
+					// Execute keeps a failure on the request instead of throwing it.
+					if ( request.GetException() != null ) {
+						throw request.GetException();
+					}
 					ILicenseImpl license = pendingReacquireLicense.License;
 					uint handle = request.Handle;
 					// If the license refuses the new handle, release that handle so it is not left

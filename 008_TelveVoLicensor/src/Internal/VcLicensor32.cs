@@ -226,13 +226,19 @@ namespace TelveVo.Licensor.Internal {
                         // created by another.
                         if (useSharedScope && !System.IO.Directory.Exists(storePath)) {
                             directory = System.IO.Directory.CreateDirectory(storePath);
-                            security = directory.GetAccessControl();
-                            everyone = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null);
-                            security.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(everyone, System.Security.AccessControl.FileSystemRights.Modify, System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit, System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
-                            // Keeps inherited rules on the folder alongside the added one instead
-                            // of blocking inheritance.
-                            security.SetAccessRuleProtection(false, true);
-                            directory.SetAccessControl(security);
+                            try {
+                                security = directory.GetAccessControl();
+                                everyone = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null);
+                                security.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(everyone, System.Security.AccessControl.FileSystemRights.Modify, System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit, System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow));
+                                // Keeps inherited rules on the folder alongside the added one instead
+                                // of blocking inheritance.
+                                security.SetAccessRuleProtection(false, true);
+                                directory.SetAccessControl(security);
+                            }
+                            catch (System.PlatformNotSupportedException) {
+                                // Without access control lists (Mono on Unix) the folder keeps the
+                                // file system's default permissions.
+                            }
                         }
                         // Creates any subfolders named in fileName under the store;
                         // CreateDirectory does nothing if they already exist.
@@ -284,7 +290,7 @@ namespace TelveVo.Licensor.Internal {
             System.String versionFolder;
             System.String codeVersion = this._nativeInfoApi.GetCodeVersion();
             versionFolder = assemblyVersion + "-" + codeVersion;
-            return System.IO.Path.Combine(Environment.GetFolderPath(folder), "TelveVo\\Licensor", versionFolder);
+            return System.IO.Path.Combine(Environment.GetFolderPath(folder), "TelveVo", "Licensor", versionFolder);
         }
 
         private string GetFilePath(string fileName, System.Boolean useSharedScope) {
