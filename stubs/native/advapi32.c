@@ -32,8 +32,9 @@ static const char *services_file(void)
     if (set && *set) return set;
     Dl_info info;
     dladdr((void *)services_file, &info);
-    snprintf(path, sizeof path, "%s", info.dli_fname);
-    snprintf(path, sizeof path, "%s/services.txt", dirname(path));
+    char *library = strdup(info.dli_fname);
+    snprintf(path, sizeof path, "%s/services.txt", dirname(library));
+    free(library);
     return path;
 }
 
