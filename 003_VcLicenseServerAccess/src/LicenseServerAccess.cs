@@ -87,7 +87,7 @@ namespace VcLicenseServerAccess {
 
                         var stringFilter = new SfntStringFilter();
                         var dict = stringFilter.DecodeStringMap(clientData);
-                        string machineId = dict["machineId"];
+                        dict.TryGetValue("machineId", out string machineId);
                         VcLicenseServerData.LicenseData.ClientsRow client;
                         if (!String.IsNullOrEmpty(machineId)) {
                             if (isOldMachineId) {
@@ -353,7 +353,7 @@ namespace VcLicenseServerAccess {
                     if (f != null) {
 
                         var expiration = GetClientExpiration(f.Id, machine);
-                        if (expiration?.IsRenewed ?? false) {
+                        if (expiration != null) {
                             var cf = f.GetClientFeaturesRows().FirstOrDefault((r) => r.ClientId == machine);
                             hostName = data.Clients.FindById(machine).HostName;
 
