@@ -81,7 +81,14 @@ namespace VcLicenseServerBootstrapper
                             // The request must cover the sleep plus loading, e.g. 5 codes ask for
                             // 3000 + 2000 × 5 = 13000 ms, or the service manager may time out the
                             // start.
-                            this.RequestAdditionalTime(NetworkConnectionDelayMillis + EstimatedCodeLoadingTimeMillis * codesToAdd.Length);
+                            try
+                            {
+                                this.RequestAdditionalTime(NetworkConnectionDelayMillis + EstimatedCodeLoadingTimeMillis * codesToAdd.Length);
+                            }
+                            catch (NotImplementedException)
+                            {
+                                // Mono's service host has no start timeout to extend.
+                            }
                             Thread.Sleep(NetworkConnectionDelayMillis); // Gives time to establish network connection (for some reason the routing table might take seconds to get up to date)
 
                             using (var licensor = container.GetExportedValue<ILicensor>("TelveVoNetworkLicenseServer"))
