@@ -2,7 +2,7 @@ namespace VcLicenseServerModule.LicenseService1 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [global::System.SerializableAttribute()]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
-    [global::System.Runtime.Serialization.DataContractAttribute(Name="FeatureLicenseInfo", Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Name="FeatureLicenseInfo", Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class FeatureLicenseInfo : object, global::System.Runtime.Serialization.IExtensibleDataObject, global::System.ComponentModel.INotifyPropertyChanged {
         /// <summary>
         /// Only formatters honouring [Serializable] skip this field; the data contract serializer
@@ -111,10 +111,164 @@ namespace VcLicenseServerModule.LicenseService1 {
         }
     }
     
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="RequestResult", Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class RequestResult : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        private VcLicenseServerModule.LicenseService1.ResultType TypeField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string ResultField;
+        
+        [System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true)]
+        public VcLicenseServerModule.LicenseService1.ResultType Type {
+            get {
+                return this.TypeField;
+            }
+            set {
+                if ((this.TypeField.Equals(value) != true)) {
+                    this.TypeField = value;
+                    this.RaisePropertyChanged("Type");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string Result {
+            get {
+                return this.ResultField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.ResultField, value) != true)) {
+                    this.ResultField = value;
+                    this.RaisePropertyChanged("Result");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="ResultType", Namespace="http://telvevo.com/licensor/networkclient/")]
+    public enum ResultType {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Yes,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        What,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        DontKnow,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        NoWay,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        NotNow,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        NotAnymore,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Argh,
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/", ConfigurationName="LicenseService1.NetworkClientServiceSoap")]
+    public interface NetworkClientServiceSoap {
+        
+        // CODEGEN: Generating message contract since the operation ActivateProductKey is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/ActivateProductKey", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse ActivateProductKey(VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/ActivateProductKey", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse> ActivateProductKeyAsync(VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest request);
+        
+        // CODEGEN: Generating message contract since the operation ActivateProductKey2 is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/ActivateProductKey2", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.ActivateProductKey2Response ActivateProductKey2(VcLicenseServerModule.LicenseService1.ActivateProductKey2Request request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/ActivateProductKey2", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKey2Response> ActivateProductKey2Async(VcLicenseServerModule.LicenseService1.ActivateProductKey2Request request);
+        
+        // CODEGEN: Generating message contract since the operation QueryProductKeyInformation is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/QueryProductKeyInformation", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse QueryProductKeyInformation(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/QueryProductKeyInformation", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse> QueryProductKeyInformationAsync(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request);
+        
+        // CODEGEN: Generating message contract since the operation QueryProductKeyInformation2 is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/QueryProductKeyInformation2", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response QueryProductKeyInformation2(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/QueryProductKeyInformation2", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response> QueryProductKeyInformation2Async(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request request);
+        
+        // CODEGEN: Generating message contract since the operation RevokeProductKeyLicenses is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/RevokeProductKeyLicenses", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse RevokeProductKeyLicenses(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/RevokeProductKeyLicenses", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse> RevokeProductKeyLicensesAsync(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest request);
+        
+        // CODEGEN: Generating message contract since the operation DeactivateExpiredActivation is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/DeactivateExpiredActivation", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse DeactivateExpiredActivation(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/DeactivateExpiredActivation", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse> DeactivateExpiredActivationAsync(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest request);
+        
+        // CODEGEN: Generating message contract since the operation UpgradeServer is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/UpgradeServer", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.UpgradeServerResponse UpgradeServer(VcLicenseServerModule.LicenseService1.UpgradeServerRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/UpgradeServer", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.UpgradeServerResponse> UpgradeServerAsync(VcLicenseServerModule.LicenseService1.UpgradeServerRequest request);
+        
+        // CODEGEN: Generating message contract since the operation SplitProductKey is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/SplitProductKey", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.SplitProductKeyResponse SplitProductKey(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/SplitProductKey", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.SplitProductKeyResponse> SplitProductKeyAsync(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request);
+        
+        // CODEGEN: Generating message contract since the operation GetMachineActivationStatus is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/GetMachineActivationStatus", ReplyAction="*")]
+        VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse GetMachineActivationStatus(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://telvevo.com/licensor/networkclient/GetMachineActivationStatus", ReplyAction="*")]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse> GetMachineActivationStatusAsync(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest request);
+    }
+    
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class ActivateProductKeyRequestBody {
         
         /// <summary>
@@ -140,7 +294,7 @@ namespace VcLicenseServerModule.LicenseService1 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class ActivateProductKey2RequestBody {
         
         [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
@@ -167,7 +321,7 @@ namespace VcLicenseServerModule.LicenseService1 {
 
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class QueryProductKeyInformationResponseBody {
         
         /// <summary>
@@ -203,7 +357,7 @@ namespace VcLicenseServerModule.LicenseService1 {
 
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class QueryProductKeyInformation2ResponseBody {
         
         [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
@@ -240,7 +394,7 @@ namespace VcLicenseServerModule.LicenseService1 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class RevokeProductKeyLicensesRequestBody {
         
         [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
@@ -268,7 +422,7 @@ namespace VcLicenseServerModule.LicenseService1 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
     [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://licensor.example/licensor/networkclient/")]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
     public partial class DeactivateExpiredActivationRequestBody {
         
         [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
@@ -283,6 +437,810 @@ namespace VcLicenseServerModule.LicenseService1 {
         public DeactivateExpiredActivationRequestBody(string machineId, string productKey) {
             this.machineId = machineId;
             this.productKey = productKey;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class ActivateProductKeyResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKeyResult;
+        
+        public ActivateProductKeyResponseBody() {
+        }
+        
+        public ActivateProductKeyResponseBody(VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKeyResult) {
+            this.ActivateProductKeyResult = ActivateProductKeyResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class ActivateProductKey2ResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKey2Result;
+        
+        public ActivateProductKey2ResponseBody() {
+        }
+        
+        public ActivateProductKey2ResponseBody(VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKey2Result) {
+            this.ActivateProductKey2Result = ActivateProductKey2Result;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class QueryProductKeyInformationRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string machineId;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string productKey;
+        
+        public QueryProductKeyInformationRequestBody() {
+        }
+        
+        public QueryProductKeyInformationRequestBody(string machineId, string productKey) {
+            this.machineId = machineId;
+            this.productKey = productKey;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class QueryProductKeyInformation2RequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string machineId;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string productKey;
+        
+        public QueryProductKeyInformation2RequestBody() {
+        }
+        
+        public QueryProductKeyInformation2RequestBody(string machineId, string productKey) {
+            this.machineId = machineId;
+            this.productKey = productKey;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class RevokeProductKeyLicensesResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult RevokeProductKeyLicensesResult;
+        
+        public RevokeProductKeyLicensesResponseBody() {
+        }
+        
+        public RevokeProductKeyLicensesResponseBody(VcLicenseServerModule.LicenseService1.RequestResult RevokeProductKeyLicensesResult) {
+            this.RevokeProductKeyLicensesResult = RevokeProductKeyLicensesResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class DeactivateExpiredActivationResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult DeactivateExpiredActivationResult;
+        
+        public DeactivateExpiredActivationResponseBody() {
+        }
+        
+        public DeactivateExpiredActivationResponseBody(VcLicenseServerModule.LicenseService1.RequestResult DeactivateExpiredActivationResult) {
+            this.DeactivateExpiredActivationResult = DeactivateExpiredActivationResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class UpgradeServerRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string machineId;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string oldMachineId;
+        
+        public UpgradeServerRequestBody() {
+        }
+        
+        public UpgradeServerRequestBody(string machineId, string oldMachineId) {
+            this.machineId = machineId;
+            this.oldMachineId = oldMachineId;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class UpgradeServerResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult UpgradeServerResult;
+        
+        public UpgradeServerResponseBody() {
+        }
+        
+        public UpgradeServerResponseBody(VcLicenseServerModule.LicenseService1.RequestResult UpgradeServerResult) {
+            this.UpgradeServerResult = UpgradeServerResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class SplitProductKeyRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string machineId;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string productKey;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public int splitCount;
+        
+        public SplitProductKeyRequestBody() {
+        }
+        
+        public SplitProductKeyRequestBody(string machineId, string productKey, int splitCount) {
+            this.machineId = machineId;
+            this.productKey = productKey;
+            this.splitCount = splitCount;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class SplitProductKeyResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult SplitProductKeyResult;
+        
+        public SplitProductKeyResponseBody() {
+        }
+        
+        public SplitProductKeyResponseBody(VcLicenseServerModule.LicenseService1.RequestResult SplitProductKeyResult) {
+            this.SplitProductKeyResult = SplitProductKeyResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class GetMachineActivationStatusRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string machineId;
+        
+        public GetMachineActivationStatusRequestBody() {
+        }
+        
+        public GetMachineActivationStatusRequestBody(string machineId) {
+            this.machineId = machineId;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://telvevo.com/licensor/networkclient/")]
+    public partial class GetMachineActivationStatusResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public VcLicenseServerModule.LicenseService1.RequestResult GetMachineActivationStatusResult;
+        
+        public GetMachineActivationStatusResponseBody() {
+        }
+        
+        public GetMachineActivationStatusResponseBody(VcLicenseServerModule.LicenseService1.RequestResult GetMachineActivationStatusResult) {
+            this.GetMachineActivationStatusResult = GetMachineActivationStatusResult;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class ActivateProductKeyRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ActivateProductKey", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.ActivateProductKeyRequestBody Body;
+        
+        public ActivateProductKeyRequest() {
+        }
+        
+        public ActivateProductKeyRequest(VcLicenseServerModule.LicenseService1.ActivateProductKeyRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class ActivateProductKeyResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ActivateProductKeyResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.ActivateProductKeyResponseBody Body;
+        
+        public ActivateProductKeyResponse() {
+        }
+        
+        public ActivateProductKeyResponse(VcLicenseServerModule.LicenseService1.ActivateProductKeyResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class ActivateProductKey2Request {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ActivateProductKey2", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody Body;
+        
+        public ActivateProductKey2Request() {
+        }
+        
+        public ActivateProductKey2Request(VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class ActivateProductKey2Response {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ActivateProductKey2Response", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.ActivateProductKey2ResponseBody Body;
+        
+        public ActivateProductKey2Response() {
+        }
+        
+        public ActivateProductKey2Response(VcLicenseServerModule.LicenseService1.ActivateProductKey2ResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class QueryProductKeyInformationRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="QueryProductKeyInformation", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody Body;
+        
+        public QueryProductKeyInformationRequest() {
+        }
+        
+        public QueryProductKeyInformationRequest(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class QueryProductKeyInformationResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="QueryProductKeyInformationResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponseBody Body;
+        
+        public QueryProductKeyInformationResponse() {
+        }
+        
+        public QueryProductKeyInformationResponse(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class QueryProductKeyInformation2Request {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="QueryProductKeyInformation2", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2RequestBody Body;
+        
+        public QueryProductKeyInformation2Request() {
+        }
+        
+        public QueryProductKeyInformation2Request(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2RequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class QueryProductKeyInformation2Response {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="QueryProductKeyInformation2Response", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2ResponseBody Body;
+        
+        public QueryProductKeyInformation2Response() {
+        }
+        
+        public QueryProductKeyInformation2Response(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2ResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class RevokeProductKeyLicensesRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RevokeProductKeyLicenses", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequestBody Body;
+        
+        public RevokeProductKeyLicensesRequest() {
+        }
+        
+        public RevokeProductKeyLicensesRequest(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class RevokeProductKeyLicensesResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="RevokeProductKeyLicensesResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponseBody Body;
+        
+        public RevokeProductKeyLicensesResponse() {
+        }
+        
+        public RevokeProductKeyLicensesResponse(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class DeactivateExpiredActivationRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeactivateExpiredActivation", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody Body;
+        
+        public DeactivateExpiredActivationRequest() {
+        }
+        
+        public DeactivateExpiredActivationRequest(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class DeactivateExpiredActivationResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeactivateExpiredActivationResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponseBody Body;
+        
+        public DeactivateExpiredActivationResponse() {
+        }
+        
+        public DeactivateExpiredActivationResponse(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class UpgradeServerRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="UpgradeServer", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody Body;
+        
+        public UpgradeServerRequest() {
+        }
+        
+        public UpgradeServerRequest(VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class UpgradeServerResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="UpgradeServerResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.UpgradeServerResponseBody Body;
+        
+        public UpgradeServerResponse() {
+        }
+        
+        public UpgradeServerResponse(VcLicenseServerModule.LicenseService1.UpgradeServerResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SplitProductKeyRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SplitProductKey", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody Body;
+        
+        public SplitProductKeyRequest() {
+        }
+        
+        public SplitProductKeyRequest(VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class SplitProductKeyResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="SplitProductKeyResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.SplitProductKeyResponseBody Body;
+        
+        public SplitProductKeyResponse() {
+        }
+        
+        public SplitProductKeyResponse(VcLicenseServerModule.LicenseService1.SplitProductKeyResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetMachineActivationStatusRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetMachineActivationStatus", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequestBody Body;
+        
+        public GetMachineActivationStatusRequest() {
+        }
+        
+        public GetMachineActivationStatusRequest(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetMachineActivationStatusResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetMachineActivationStatusResponse", Namespace="http://telvevo.com/licensor/networkclient/", Order=0)]
+        public VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponseBody Body;
+        
+        public GetMachineActivationStatusResponse() {
+        }
+        
+        public GetMachineActivationStatusResponse(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public interface NetworkClientServiceSoapChannel : VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap, System.ServiceModel.IClientChannel {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public partial class NetworkClientServiceSoapClient : System.ServiceModel.ClientBase<VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap>, VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap {
+        
+        public NetworkClientServiceSoapClient() {
+        }
+        
+        public NetworkClientServiceSoapClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public NetworkClientServiceSoapClient(string endpointConfigurationName, string remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public NetworkClientServiceSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public NetworkClientServiceSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.ActivateProductKey(VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest request) {
+            return base.Channel.ActivateProductKey(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKey(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKey(inValue);
+            return retVal.Body.ActivateProductKeyResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.ActivateProductKeyAsync(VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest request) {
+            return base.Channel.ActivateProductKeyAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse> ActivateProductKeyAsync(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKeyAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.ActivateProductKey2Response VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.ActivateProductKey2(VcLicenseServerModule.LicenseService1.ActivateProductKey2Request request) {
+            return base.Channel.ActivateProductKey2(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKey2(string machineId, string productKey, int codeLevel) {
+            VcLicenseServerModule.LicenseService1.ActivateProductKey2Request inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKey2Request();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.codeLevel = codeLevel;
+            VcLicenseServerModule.LicenseService1.ActivateProductKey2Response retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKey2(inValue);
+            return retVal.Body.ActivateProductKey2Result;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKey2Response> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.ActivateProductKey2Async(VcLicenseServerModule.LicenseService1.ActivateProductKey2Request request) {
+            return base.Channel.ActivateProductKey2Async(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKey2Response> ActivateProductKey2Async(string machineId, string productKey, int codeLevel) {
+            VcLicenseServerModule.LicenseService1.ActivateProductKey2Request inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKey2Request();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.codeLevel = codeLevel;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKey2Async(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformation(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request) {
+            return base.Channel.QueryProductKeyInformation(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult QueryProductKeyInformation(string machineId, string productKey, out int maxSplitCount, out VcLicenseServerModule.LicenseService1.FeatureLicenseInfo[] featureLicenseInfo) {
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformation(inValue);
+            maxSplitCount = retVal.Body.maxSplitCount;
+            featureLicenseInfo = retVal.Body.featureLicenseInfo;
+            return retVal.Body.QueryProductKeyInformationResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformationAsync(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request) {
+            return base.Channel.QueryProductKeyInformationAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse> QueryProductKeyInformationAsync(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformationAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformation2(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request request) {
+            return base.Channel.QueryProductKeyInformation2(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult QueryProductKeyInformation2(string machineId, string productKey, out int maxSplitCount, out VcLicenseServerModule.LicenseService1.FeatureLicenseInfo[] featureLicenseInfo, out System.Nullable<System.DateTime> expirationDate, out System.Nullable<int> activationPeriod) {
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2RequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformation2(inValue);
+            maxSplitCount = retVal.Body.maxSplitCount;
+            featureLicenseInfo = retVal.Body.featureLicenseInfo;
+            expirationDate = retVal.Body.expirationDate;
+            activationPeriod = retVal.Body.activationPeriod;
+            return retVal.Body.QueryProductKeyInformation2Result;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformation2Async(VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request request) {
+            return base.Channel.QueryProductKeyInformation2Async(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response> QueryProductKeyInformation2Async(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2RequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformation2Async(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.RevokeProductKeyLicenses(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest request) {
+            return base.Channel.RevokeProductKeyLicenses(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult RevokeProductKeyLicenses(string machineId, string productKey, string revocationTicket) {
+            VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest inValue = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.revocationTicket = revocationTicket;
+            VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).RevokeProductKeyLicenses(inValue);
+            return retVal.Body.RevokeProductKeyLicensesResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.RevokeProductKeyLicensesAsync(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest request) {
+            return base.Channel.RevokeProductKeyLicensesAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse> RevokeProductKeyLicensesAsync(string machineId, string productKey, string revocationTicket) {
+            VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest inValue = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.revocationTicket = revocationTicket;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).RevokeProductKeyLicensesAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.DeactivateExpiredActivation(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest request) {
+            return base.Channel.DeactivateExpiredActivation(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult DeactivateExpiredActivation(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest inValue = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).DeactivateExpiredActivation(inValue);
+            return retVal.Body.DeactivateExpiredActivationResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.DeactivateExpiredActivationAsync(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest request) {
+            return base.Channel.DeactivateExpiredActivationAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse> DeactivateExpiredActivationAsync(string machineId, string productKey) {
+            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest inValue = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).DeactivateExpiredActivationAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.UpgradeServerResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.UpgradeServer(VcLicenseServerModule.LicenseService1.UpgradeServerRequest request) {
+            return base.Channel.UpgradeServer(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult UpgradeServer(string machineId, string oldMachineId) {
+            VcLicenseServerModule.LicenseService1.UpgradeServerRequest inValue = new VcLicenseServerModule.LicenseService1.UpgradeServerRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.oldMachineId = oldMachineId;
+            VcLicenseServerModule.LicenseService1.UpgradeServerResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).UpgradeServer(inValue);
+            return retVal.Body.UpgradeServerResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.UpgradeServerResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.UpgradeServerAsync(VcLicenseServerModule.LicenseService1.UpgradeServerRequest request) {
+            return base.Channel.UpgradeServerAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.UpgradeServerResponse> UpgradeServerAsync(string machineId, string oldMachineId) {
+            VcLicenseServerModule.LicenseService1.UpgradeServerRequest inValue = new VcLicenseServerModule.LicenseService1.UpgradeServerRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.oldMachineId = oldMachineId;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).UpgradeServerAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.SplitProductKeyResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.SplitProductKey(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request) {
+            return base.Channel.SplitProductKey(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult SplitProductKey(string machineId, string productKey, int splitCount) {
+            VcLicenseServerModule.LicenseService1.SplitProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.splitCount = splitCount;
+            VcLicenseServerModule.LicenseService1.SplitProductKeyResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).SplitProductKey(inValue);
+            return retVal.Body.SplitProductKeyResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.SplitProductKeyResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.SplitProductKeyAsync(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request) {
+            return base.Channel.SplitProductKeyAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.SplitProductKeyResponse> SplitProductKeyAsync(string machineId, string productKey, int splitCount) {
+            VcLicenseServerModule.LicenseService1.SplitProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody();
+            inValue.Body.machineId = machineId;
+            inValue.Body.productKey = productKey;
+            inValue.Body.splitCount = splitCount;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).SplitProductKeyAsync(inValue);
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.GetMachineActivationStatus(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest request) {
+            return base.Channel.GetMachineActivationStatus(request);
+        }
+        
+        public VcLicenseServerModule.LicenseService1.RequestResult GetMachineActivationStatus(string machineId) {
+            VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest inValue = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequestBody();
+            inValue.Body.machineId = machineId;
+            VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).GetMachineActivationStatus(inValue);
+            return retVal.Body.GetMachineActivationStatusResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.GetMachineActivationStatusAsync(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest request) {
+            return base.Channel.GetMachineActivationStatusAsync(request);
+        }
+        
+        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse> GetMachineActivationStatusAsync(string machineId) {
+            VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest inValue = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest();
+            inValue.Body = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequestBody();
+            inValue.Body.machineId = machineId;
+            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).GetMachineActivationStatusAsync(inValue);
         }
     }
 }
