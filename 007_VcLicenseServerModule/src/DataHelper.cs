@@ -378,7 +378,7 @@ namespace VcLicenseServerModule
 							pkinfo.NetworkLicenseCount.Value,
 							pkinfo.ProductKeyExpiration ?? DateTime.UtcNow,
 							pkinfo.ProductKeyExpiration == null,
-							pkinfo.TrialPeriodDays != null,
+							pkinfo.TrialPeriodDays != null && pkinfo.TrialPeriodDays > 0,
 							licenseServer,
 							timestamp,
 							timestamp,
@@ -577,9 +577,9 @@ namespace VcLicenseServerModule
 			}
 			else if (pfs.Count() > 1)
 			{
-				// Skip(1) keeps the first link. This loop has no snapshot, so the lazy query runs
-				// again as rows are deleted.
-				foreach (var e in pfs.Skip(1))
+				// Skip(1) keeps the first link. ToArray takes a snapshot, because deleting a row
+				// added in this pass removes it from the table the lazy query runs over.
+				foreach (var e in pfs.Skip(1).ToArray())
 				{
 					if (e.RowState != System.Data.DataRowState.Deleted)
 						e.Delete();

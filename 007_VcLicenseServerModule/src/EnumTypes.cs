@@ -6,7 +6,11 @@ namespace VcLicenseServerModule
     {
         Activate,
         Deactivate,
-        Renew
+        Renew,
+        /// <summary>
+        /// The renewal program's name for Renew.
+        /// </summary>
+        RenewOnline = Renew
     }
 
     internal enum CodeType
@@ -18,14 +22,20 @@ namespace VcLicenseServerModule
     public enum DeactivationConfirmationMode
     {
         Deactivation,
-        Renewal
+        Renewal,
+        // The callers' names: deactivating on its own, and deactivating old activations on the
+        // way to an activation or renewal (online with a check, or offline only).
+        Unchecked = Deactivation,
+        Checked = Renewal,
+        OfflineOnly = Renewal
     }
 
     public enum ErrorLevel
     {
         Information,
         Warning,
-        Error
+        Error,
+        Info = Information
     }
 
     [Flags]
@@ -56,14 +66,17 @@ namespace VcLicenseServerModule
     {
         NotUsed = 0,
         UsedOverNetwork = 1,
-        Commuted = 2
+        Commuted = 2,
+        Unused = NotUsed,
+        UsedOnNetwork = UsedOverNetwork
     }
 
     public enum RescanLevel
     {
         Quiet,
         Refresh,
-        CycleConnection
+        CycleConnection,
+        All = CycleConnection
     }
 
     public enum ServerState
@@ -73,12 +86,31 @@ namespace VcLicenseServerModule
         Available,
         NotAvailable,
         SetupError,
-        ComputerIdMismatchError
+        ComputerIdMismatchError,
+        HostFailed,
+        // The names the renewal program and the manager use for the states above: a server that
+        // is being checked or updated, running, not running (so only local, offline work is
+        // possible), disabled or with failed modules (a setup error), or without its licence.
+        Updating = Connecting,
+        Running = Available,
+        NotRunning = NotAvailable,
+        Local = NotAvailable,
+        Disabled = SetupError,
+        ModulesFailed = SetupError,
+        LicenseMissing = ComputerIdMismatchError
     }
 
     public enum SynchronizationMode
     {
         BasicSyncOnly,
-        SyncAndDeleteCodes
+        SyncAndDeleteCodes,
+        /// <summary>
+        /// After a batch of several keys.
+        /// </summary>
+        Auto = BasicSyncOnly,
+        /// <summary>
+        /// After a failed deactivation, when codes may have to go; the user is asked first.
+        /// </summary>
+        Ask = SyncAndDeleteCodes
     }
 }

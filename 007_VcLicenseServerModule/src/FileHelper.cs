@@ -61,16 +61,16 @@ namespace VcLicenseServerModule
 
 		private static string ServerToPath( string licenseServer )
 		{
-			return Path.Combine( LICENSE_FILES_FOLDER, licenseServer.Replace( '.', '_' ) + ".dat" );
+			return Path.Combine( LICENSE_FILES_FOLDER, licenseServer.Replace( "_", "%5F" ).Replace( '.', '_' ) + ".dat" );
 		}
 
 		/// <summary>
-		/// Reverses ServerToPath by turning every underscore into a dot, so it only recovers names
-		/// that had no underscores of their own.
+		/// Reverses ServerToPath: underscores stand for dots, and %5F for the name's own
+		/// underscores.
 		/// </summary>
 		private static string PathToServer( string path )
 		{
-			return Path.GetFileNameWithoutExtension( path ).Replace( '_', '.' );
+			return Path.GetFileNameWithoutExtension( path ).Replace( '_', '.' ).Replace( "%5F", "_" );
 		}
 
 		private static readonly string LICENSE_FILES_FOLDER = "LicenseFiles";
