@@ -11,6 +11,7 @@ namespace Security.Tests.ServerData
     /// <summary>
     /// Each test points the store at a folder of its own through the data-folder variable.
     /// </summary>
+    [Collection("Server data folder")]
     public class StoreTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ServerData" + Guid.NewGuid().ToString("N"));
