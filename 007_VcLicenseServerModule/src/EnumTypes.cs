@@ -87,10 +87,15 @@ namespace VcLicenseServerModule
         NotAvailable,
         SetupError,
         ComputerIdMismatchError,
+        /// <summary>
+        /// The license server's host process failed; the manager shows it as an error, unlike a
+        /// server that is not running.
+        /// </summary>
         HostFailed,
         // The names the renewal program and the manager use for the states above: a server that
         // is being checked or updated, running, not running (so only local, offline work is
-        // possible), disabled or with failed modules (a setup error), or without its licence.
+        // possible), disabled or with failed modules (a setup error), or whose licence codes are
+        // for another computer (missing here).
         Updating = Connecting,
         Running = Available,
         NotRunning = NotAvailable,
