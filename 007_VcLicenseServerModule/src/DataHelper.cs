@@ -593,7 +593,7 @@ namespace VcLicenseServerModule
 		/// <summary>
 		/// A key counts as valid when decoding gives a non-null result.
 		/// </summary>
-		static bool IsProductKeyChecksumValid(string productKey)
+		internal static bool IsProductKeyChecksumValid(string productKey)
 		{
 			return new K30().Decode(productKey) != null;
 		}

@@ -13,8 +13,13 @@ namespace Security.Tests.Licensor
     {
         public static CompositionContainer Compose()
         {
+            return new CompositionContainer(Catalog());
+        }
+
+        public static AssemblyCatalog Catalog()
+        {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, IntPtr.Size == 4 ? "VcLicensor32.dll" : "VcLicensor64.dll");
-            return new CompositionContainer(new AssemblyCatalog(Assembly.LoadFile(file)));
+            return new AssemblyCatalog(Assembly.LoadFile(file));
         }
     }
 }

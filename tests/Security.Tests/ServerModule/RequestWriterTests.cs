@@ -15,7 +15,7 @@ namespace Security.Tests.ServerModule
         /// Moves the configured endpoints (the renewal program's app.config, which point at
         /// 127.0.0.1) to the port of this test's stand-in. Mono leaves the loaded section writable.
         /// </summary>
-        private static void UsePort(int port)
+        internal static void UsePort(int port)
         {
             var section = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
             foreach (ChannelEndpointElement endpoint in section.Endpoints)
@@ -25,7 +25,7 @@ namespace Security.Tests.ServerModule
             }
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
