@@ -263,7 +263,7 @@ namespace VcLicenseRenewalService
                         LicenseData d = _manager.LicenseData.ReadDataOrThrow();
                         string[] keysToValidate = _manager.GetKeysToValidate(d,
                             keysNeedingRenewal.Select(k => k.Item1));
-                        _manager.ValidateBatch(keysToValidate, null,
+                        await _manager.ValidateBatch(keysToValidate, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("validate", key, err))
@@ -274,7 +274,7 @@ namespace VcLicenseRenewalService
                         LicenseData d2 = _manager.LicenseData.ReadDataOrThrow();
                         var r = _manager.GetKeyBatch(d2, BatchOperation.RenewOnline,
                             keysNeedingRenewal.Select(k => k.Item1), today);
-                        _manager.RenewBatch(r.KeysToRenew, null,
+                        await _manager.RenewBatch(r.KeysToRenew, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("renew", key, err))
@@ -286,7 +286,7 @@ namespace VcLicenseRenewalService
                         // Deactivation permission is requested before DeactivateBatch, which
                         // confirms offline only.
                         string[] keysToGetPermission = _manager.GetKeysToGetPermission(d3, r.KeysToDeactivate, today);
-                        _manager.GetPermissionBatch(keysToGetPermission, null,
+                        await _manager.GetPermissionBatch(keysToGetPermission, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("obtain", key, err, "deactivation permission"))
@@ -294,7 +294,7 @@ namespace VcLicenseRenewalService
                                 else
                                     failedCount++;
                             }, (key, ix, tot, err) => true);
-                        _manager.DeactivateBatch(r.KeysToDeactivate, DeactivationConfirmationMode.OfflineOnly, null,
+                        await _manager.DeactivateBatch(r.KeysToDeactivate, DeactivationConfirmationMode.OfflineOnly, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("deactivate", key, err))
@@ -303,7 +303,7 @@ namespace VcLicenseRenewalService
                                     failedCount++;
                             }, (key, ix, tot, err) => true);
                         // Activation runs last, after the old activations have been deactivated.
-                        _manager.ActivateBatch(r.KeysToActivate, null,
+                        await _manager.ActivateBatch(r.KeysToActivate, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("activate", key, err))
