@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using VcLicenseServerData.LicenseData;
+using static VcLicenseServerData.LicenseData;
 using VcLicenseServerModule;
 
 namespace VcLicenseManager

@@ -17,8 +17,8 @@ namespace VcLicenseManager.View
             // Unboxing cast: a value that is not a ServerState throws here, so the binding source
             // must always be a ServerState.
             ServerState state = (ServerState)value;
-            // Assigned but never read below.
-            string uriName = Assembly.GetExecutingAssembly().FullName;
+            // The images are resources of this assembly.
+            string uriName = Assembly.GetExecutingAssembly().GetName().Name;
             string resourceName, image;
 
             switch (state)
@@ -48,9 +48,9 @@ namespace VcLicenseManager.View
             // here.
             if (parameter.ToString() == "image")
             {
-                // Relative path resolved by the Image binding, e.g. Running gives
-                // "../Resources/Server_running_48.png".
-                return "../Resources/" + image;
+                // A pack URI into this assembly, e.g. Running gives
+                // "pack://application:,,,/VcLicenseManager;component/src/Resources/Server_running_48.png".
+                return $"pack://application:,,,/{uriName};component/src/Resources/{image}";
             }
 
             return resourceName;

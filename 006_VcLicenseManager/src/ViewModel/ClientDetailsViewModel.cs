@@ -342,7 +342,7 @@ namespace VcLicenseManager.ViewModel
                 // one use, with a commuted count of 0 when the product can commute and null
                 // otherwise. Entries are merged per product name.
                 var uu = c.GetCommuterClientsRows().Select((cp) => new Usage(0, 1, cp.ProductsRow.Name, cp.EndDate))
-                    .Concat(usage.Select(up => new Usage(1, (up.CanCommute ? 0 : (int?)null), up.Name, null)))
+                    .Concat(usage.Select(up => new Usage(1, (!up.NewLicense ? 0 : (int?)null), up.Name, null)))
                     .GroupBy(cp => cp.Product)
                     .Select(g =>
                     {

@@ -86,7 +86,7 @@ namespace VcLicenseManager.ViewModel
 											{
 												// Permission rows are deleted before the client row
 												// they belong to.
-												foreach (var gcRow in client.GetClientPermissionsRows())
+												foreach (var gcRow in client.GetGroupClientsRows())
 												{
 													gcRow.Delete();
 												}

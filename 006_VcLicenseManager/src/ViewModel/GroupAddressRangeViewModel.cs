@@ -44,7 +44,7 @@ namespace VcLicenseManager.ViewModel
 				{
 					_lowAddress = value;
 					ClearValidationError();
-					ValidateLowAddress();
+					Validate();
 					OnPropertyChanged(nameof(LowAddress));
 				}
 			}
@@ -59,7 +59,7 @@ namespace VcLicenseManager.ViewModel
 				{
 					_highAddress = value;
 					ClearValidationError();
-					ValidateHighAddress();
+					Validate();
 					OnPropertyChanged(nameof(HighAddress));
 				}
 			}

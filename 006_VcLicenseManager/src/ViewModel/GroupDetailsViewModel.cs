@@ -361,6 +361,8 @@ namespace VcLicenseManager.ViewModel
                 result = "5429: Product seat count invalid: \n" + ProductError;
                 return false;
             }
+            foreach (var range in _addressRanges)
+                range.Validate();
             if (!string.IsNullOrEmpty(AddressError))
             {
                 result = "5430: Address range invalid: \n" + AddressError;
@@ -450,7 +452,7 @@ namespace VcLicenseManager.ViewModel
                             }
                             // Once Id is set, later saves of this model update the group instead
                             // of adding a second one.
-                            if (isNew)
+                            if (isNew && ndata != null)
                                 Id = newId;
                         }
                     });
@@ -650,12 +652,12 @@ namespace VcLicenseManager.ViewModel
                 _features = data.Features.Where(f => f.RowState != DataRowState.Deleted).Select(f =>
                 {
                     return new GroupFeatureViewModel(
-                        id: f.Id,
-                        available: featuresAvailable[f.Id],
-                        group: f.GetProductFeaturesRows().Select(pf => pf.ProductId).ToArray(),
-                        included: false,
-                        reservedcount: 0,
-                        maxlimitcount: null);
+                        featureId: f.Id,
+                        availableCount: featuresAvailable[f.Id],
+                        productIds: f.GetProductFeaturesRows().Select(pf => pf.ProductId).ToArray(),
+                        isIncluded: false,
+                        reservedCount: 0,
+                        maxLimitCount: null);
                 }).ToArray();
                 Clients = data.Clients.Where(c => c.RowState != DataRowState.Deleted).Select(c =>
                 {

@@ -7,10 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using LicenseUtility;
 using VcLicenseServerData;
 using VcLicenseServerModule;
-using VcLicensor.Shared;
 
 namespace VcLicenseManager.ViewModel
 {
@@ -541,6 +539,7 @@ namespace VcLicenseManager.ViewModel
 	                LicenseData ndata = null;
 	                result = await Parent.Manager.WriteLicenseData(delegate (LicenseData data)
 	                {
+	                    ndata = data;
 	                    string message = "";
 	                    var group = data.Groups.FirstOrDefault(g => g.RowState != DataRowState.Deleted && g.Id == groupId);
 	                    if(group!=null)

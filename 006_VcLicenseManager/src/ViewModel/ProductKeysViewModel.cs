@@ -453,7 +453,7 @@ namespace VcLicenseManager.ViewModel
                 }
                 data = await Parent.TryGetDataOrFail(Fail);
                 if (data == null) return;
-                string[] keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate);
+                string[] keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate, today);
                 if (!await Parent.Manager.GetPermissionBatch(keysToGetPermission,
                     OnBeforeGetPermission, OnAfterGetPermission, FailGetPermission)) return;
 
@@ -553,7 +553,7 @@ namespace VcLicenseManager.ViewModel
 
                 data = await Parent.TryGetDataOrFail(Fail);
                 if (data == null) return;
-                string[] keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate);
+                string[] keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate, today);
                 if (!await Parent.Manager.GetPermissionBatch(keysToGetPermission,
                     OnBeforeGetPermission, OnAfterGetPermission, FailGetPermission)) return;
                 // In renewal, the renew step runs before the deactivations it depends on.
@@ -690,7 +690,7 @@ namespace VcLicenseManager.ViewModel
                 {
                     batch = Parent.Manager.GetKeyBatch(data, BatchOperation.Deactivate,
                         (from sk in SelectedKeys select sk.KeyString), today);
-                    keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate);
+                    keysToGetPermission = Parent.Manager.GetKeysToGetPermission(data, batch.KeysToDeactivate, today);
                 }
                 if (go)
                 {

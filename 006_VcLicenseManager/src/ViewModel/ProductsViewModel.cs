@@ -43,7 +43,7 @@ namespace VcLicenseManager.ViewModel
 				// never marks another as a subset.
 				var np = data.Products
 								.Where(p => p.RowState != DataRowState.Deleted)
-								.Select(p => new { Id = p.Id, ViewModel = MakeProductViewModel(p), Features = new HashSet<int>(p.GetProductFeaturesRows().Select(f => f.Id)) })
+								.Select(p => new { Id = p.Id, ViewModel = MakeProductViewModel(p), Features = new HashSet<int>(p.GetProductFeaturesRows().Select(f => f.FeatureId)) })
 								.Where(p => p.ViewModel != null)
 								.ToArray();
 

@@ -8,6 +8,7 @@ namespace VcLicenseManager.ViewModel
 	using System.Security;
 	using System.Threading.Tasks;
 	using System.Windows;
+	using TelveVo.Licensor;
 	using VcLicenseServerData;
 
 	/// <summary>
@@ -63,7 +64,7 @@ namespace VcLicenseManager.ViewModel
 			// CommuterLimitPercent setter.
 			this.CommuterLimitPercent = Math.Max(server.Manager.LicenseData.MaximumCommuterLicensePercentage, 0);
 			this.AreLicensesAutomaticallyRenewedOnline = server.Manager.LicenseData.AutoRenewLicensesOnline;
-			this.IsTracingEnabled = (server.Manager.LicenseData.Tracing != VcLicenseServerData.TraceLevels.None);
+			this.IsTracingEnabled = (server.Manager.LicenseData.Tracing != TraceLevels.None);
 			this.TraceFilePath = server.Manager.LicenseData.TraceFilePath;
 			this.UsageLogFilePath = server.Manager.LicenseData.UsageLogPath;
 			// IsUsageLogged is assigned after UsageLogFilePath so a stored path is in place and
@@ -640,8 +641,9 @@ namespace VcLicenseManager.ViewModel
 			//	Save email/ notification settings
 			try
 			{
-				// The notification settings are saved even when this throws, and the server
-				// settings below are saved whether it succeeds or fails.
+				// The notification settings are saved only once the helper has loaded them; the
+				// server settings below are saved whether this succeeds or fails.
+				await _loadHelperTask;
 				_scheduleHelper.Save();
 				if (!isServerRestartNeeded)
 				{

@@ -1,0 +1,50 @@
+using System.Windows;
+using System.Windows.Controls;
+using VcLicenseManager.ViewModel;
+
+namespace VcLicenseManager.View
+{
+    /// <summary>
+    /// Adds or edits a group through the GroupDetailsViewModel it is given; it closes once the
+    /// save succeeds.
+    /// </summary>
+    public partial class GroupDetailsDialog : Window
+    {
+        public GroupDetailsDialog()
+        {
+            InitializeComponent();
+        }
+
+        private GroupDetailsViewModel ViewModel => (GroupDetailsViewModel)DataContext;
+
+        /// <summary>
+        /// Seat counts the view model refused stay in its product errors until they are mended.
+        /// </summary>
+        private void Products_ValidationError(object sender, ValidationErrorEventArgs e)
+        {
+            if (e.Action == ValidationErrorEventAction.Added)
+                ViewModel.AddProductError(e.Error);
+            else
+                ViewModel.RemoveProductError(e.Error);
+        }
+
+        private void AddRange_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.AddAddressRange();
+        }
+
+        private void RemoveRange_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.RemoveAddressRange();
+        }
+
+        private async void Ok_Click(object sender, RoutedEventArgs e)
+        {
+            string error = await ViewModel.SaveChanges();
+            if (error == "")
+                DialogResult = true;
+            else
+                MessageBox.Show(this, error, "Group settings", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+        }
+    }
+}
