@@ -13,7 +13,6 @@ namespace Security.Tests.Bootstrapper
     /// <summary>
     /// The store and Mono's local event log go to a folder of the test's own.
     /// </summary>
-    [Collection(nameof(StoragePaths.DataFolderVariable))]
     public class BootstrapperServiceTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "Bootstrapper" + Guid.NewGuid().ToString("N"));
