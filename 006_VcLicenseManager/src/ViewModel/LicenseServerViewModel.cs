@@ -148,6 +148,8 @@ namespace VcLicenseManager.ViewModel
                     var manager = _container.GetExportedValue<LicenseManager>();
                     manager.LogName = "manager";
                     manager.LicensorSource = () => _container.GetExportedValue<ILicensor>("TelveVoNetworkLicenseServer");
+                    manager.LocalServerStateChanged += (sender, e) => State = e.ServerState;
+                    manager.UpdateErrorOccurred += (sender, e) => IdleStatus = e.ErrorMessage;
                     manager.InitLicenseData();
                     return manager;
                 });
@@ -161,8 +163,6 @@ namespace VcLicenseManager.ViewModel
             {
                 OperationStatus = "";
             }
-            Manager.LocalServerStateChanged += (sender, e) => State = e.ServerState;
-            Manager.UpdateErrorOccurred += (sender, e) => IdleStatus = e.ErrorMessage;
             State = Manager.LocalServerState;
             Manager.StartConnectionCheck(ConnectionCheckInterval);
             Views[0].IsSelected = true;
@@ -191,7 +191,9 @@ namespace VcLicenseManager.ViewModel
                         control(service);
                 });
                 PendingIdleStatus = done;
+                // Reconnects to the server, and tests it now rather than at the next check.
                 Manager.BeginRescanLicenseData(RescanLevel.All);
+                Manager.StartConnectionCheck(ConnectionCheckInterval);
             });
         }
 
@@ -278,15 +280,16 @@ namespace VcLicenseManager.ViewModel
         }
 
         /// <summary>
-        /// Brings the license data in line with the license server online, then rescans it.
+        /// Brings the license data in line with the license service online, then rescans it.
         /// </summary>
         public async void Synchronize()
         {
             await TryAsync(async () =>
             {
                 OperationStatus = "Synchronizing...";
-                await Manager.Synchronize(SynchronizationMode.Ask);
+                // Set first: an error the manager reports while synchronizing replaces it.
                 PendingIdleStatus = "License data synchronized.";
+                await Manager.Synchronize(SynchronizationMode.Ask);
                 CheckForDeactivatedKeys();
                 Manager.BeginRescanLicenseData(RescanLevel.All);
             });
