@@ -49,8 +49,8 @@ namespace VcLicenseManager.View
             if (parameter.ToString() == "image")
             {
                 // A pack URI into this assembly, e.g. Running gives
-                // "pack://application:,,,/VcLicenseManager;component/src/Resources/Server_running_48.png".
-                return $"pack://application:,,,/{uriName};component/src/Resources/{image}";
+                // "pack://application:,,,/VcLicenseManager;component/Resources/Server_running_48.png".
+                return $"pack://application:,,,/{uriName};component/Resources/{image}";
             }
 
             return resourceName;
