@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Serialization;
 using TelveVo.Licensor.Internal.API;
 

@@ -328,14 +328,14 @@ namespace TelveVo.Licensor.Internal {
             this._nativeSettingsApi = nativeSettingsApi;
         }
 
-        /// <summary>
-        /// The level is passed to the native side as its integer value and returned unchanged.
-        /// </summary>
         public virtual string SetTraceFilePath(string traceFilePath) {
             this._nativeSettingsApi.SetTraceFile(traceFilePath);
             return traceFilePath;
         }
 
+        /// <summary>
+        /// The level is passed to the native side as its integer value and returned unchanged.
+        /// </summary>
         public virtual TraceLevels SetTraceLevel(TraceLevels traceLevel) {
             this._nativeSettingsApi.SetTraceLevel((System.Int32)traceLevel);
             return traceLevel;
