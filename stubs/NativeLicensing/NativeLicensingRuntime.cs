@@ -27,7 +27,7 @@ namespace TelveVo.Licensor.Internal
         // Native error codes, named by the exception Request.MakeError makes of them.
         private const uint NotSupportedByLicense = 125;
         private const uint CodeError = 197;
-        private const uint BorrowedLicensesNotAvailable = 77;
+        private const uint CommuterLicensesNotAvailable = 77;
 
         private const string ServerProduct = "NativeLicensingStandIn";
 
@@ -140,13 +140,13 @@ namespace TelveVo.Licensor.Internal
         public string GetCloudId() => null;
 
         public void BorrowFeatureLicenseOnline(string featureName, string featureVersion, int durationDays)
-            => throw Request.MakeError(BorrowedLicensesNotAvailable);
+            => throw Request.MakeError(CommuterLicensesNotAvailable);
 
         public void ReturnFeatureLicenseOnline(string featureName, string featureVersion)
             => throw Request.MakeError(NotSupportedByLicense);
 
         public string CreateBorrowedFeatureLicenseOfflineCode(string featureName, string featureVersion, string targetComputerId, int durationDays)
-            => throw Request.MakeError(BorrowedLicensesNotAvailable);
+            => throw Request.MakeError(CommuterLicensesNotAvailable);
 
         public bool InstallBorrowedFeatureLicenseOfflineCode(string offlineCode) => throw Request.MakeError(CodeError);
 
