@@ -8,7 +8,7 @@ namespace VcLicenseServerData
 {
     /// <summary>
     /// An exclusive lock on a lock file, held until disposed. Other processes are kept out by a
-    /// byte-range lock on the file (fcntl under Mono, LockFileEx under Windows); other holders in
+    /// byte-range lock on the file (fcntl under Mono, LockFile under Windows); other holders in
     /// this process by a list of held paths, since under Mono a second handle on the file, once
     /// closed, would drop the process's byte-range lock.
     /// </summary>

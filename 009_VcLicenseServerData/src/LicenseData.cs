@@ -291,7 +291,7 @@ namespace VcLicenseServerData
             public bool IsServerInfoRenewalInvalidatedNull() => IsNull("ServerInfoRenewalInvalidated");
             public void SetServerInfoRenewalInvalidatedNull() => this["ServerInfoRenewalInvalidated"] = DBNull.Value;
 
-            public ProductsRow ProductsRow { get => (ProductsRow)GetParentRow("Products_ProductKeys"); set => SetParent(value, "Products_ProductKeys"); }
+            public ProductsRow ProductsRow => (ProductsRow)GetParentRow("Products_ProductKeys");
 
             public LicenseCodesRow[] GetLicenseCodesRows() => Children<LicenseCodesRow>("ProductKeys_LicenseCodes");
             public ClientAssignedProductKeysRow[] GetClientAssignedProductKeysRows() => Children<ClientAssignedProductKeysRow>("ProductKeys_ClientAssignedProductKeys");
