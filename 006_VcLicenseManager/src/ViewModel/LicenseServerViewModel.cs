@@ -30,7 +30,6 @@ namespace VcLicenseManager.ViewModel
         private static readonly TimeSpan ServiceTimeout = TimeSpan.FromSeconds(30);
         private static readonly TimeSpan ConnectionCheckInterval = TimeSpan.FromMinutes(1);
 
-        private readonly DetailsViewModel[] _details;
         private CompositionContainer _container;
         private ServerState _state;
         private string _idleStatus = "";
@@ -40,11 +39,11 @@ namespace VcLicenseManager.ViewModel
 
         public LicenseServerViewModel()
         {
-            _details = new DetailsViewModel[] { new ProductKeysViewModel(this), new ProductsViewModel(this), new ClientsViewModel(this), new GroupsViewModel(this) };
+            var detailsViews = new DetailsViewModel[] { new ProductKeysViewModel(this), new ProductsViewModel(this), new ClientsViewModel(this), new GroupsViewModel(this) };
             Views = new[] { "Product keys", "Products", "Clients", "Groups" }.Select(name => new ViewViewModel(this, name)).ToArray();
             for (int i = 0; i < Views.Length; i++)
             {
-                var details = _details[i];
+                var details = detailsViews[i];
                 Views[i].PropertyChanged += async (sender, e) =>
                 {
                     if (((ViewViewModel)sender).IsSelected)
@@ -297,9 +296,9 @@ namespace VcLicenseManager.ViewModel
 
         /// <summary>
         /// Tells the user of keys that were deactivated here while the license server still counts
-        /// them as activated, as the key list marks them (activation not invalidated, no license
-        /// codes left, deactivated since the activation began): their deactivation files must be
-        /// uploaded by hand. Offers to open the folder.
+        /// them as activated (activation not invalidated, no license codes left, deactivated since
+        /// the activation began): their deactivation files must be uploaded by hand. Offers to open
+        /// the folder.
         /// </summary>
         public async void CheckForDeactivatedKeys()
         {

@@ -13,9 +13,7 @@ namespace VcLicenseManager.ViewModel
     {
         public ProductDetailsViewModel(LicenseServerViewModel owner, LicenseData data, int productId)
         {
-            Owner = owner;
             var product = data.Products.FindById(productId);
-            Name = product.Name;
             // A client's held features are shared out over the products as the clients view does,
             // so a feature held for a larger product does not count as this product's use.
             var products = data.Products.Where(p => p.RowState != DataRowState.Deleted)
@@ -36,10 +34,6 @@ namespace VcLicenseManager.ViewModel
                 };
             }).Where(u => u.Used != "" || u.CommutedUntil != "").ToArray();
         }
-
-        public LicenseServerViewModel Owner { get; private set; }
-
-        public string Name { get; private set; }
 
         public ClientUsage[] Clients { get; private set; }
 
