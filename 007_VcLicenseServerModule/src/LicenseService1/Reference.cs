@@ -963,31 +963,11 @@ namespace VcLicenseServerModule.LicenseService1 {
         }
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface NetworkClientServiceSoapChannel : VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class NetworkClientServiceSoapClient : System.ServiceModel.ClientBase<VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap>, VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap {
         
         public NetworkClientServiceSoapClient() {
-        }
-        
-        public NetworkClientServiceSoapClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public NetworkClientServiceSoapClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public NetworkClientServiceSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public NetworkClientServiceSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(binding, remoteAddress) {
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1009,27 +989,9 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.ActivateProductKeyAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKeyResponse> ActivateProductKeyAsync(string machineId, string productKey) {
-            VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKeyRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKeyAsync(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.ActivateProductKey2Response VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.ActivateProductKey2(VcLicenseServerModule.LicenseService1.ActivateProductKey2Request request) {
             return base.Channel.ActivateProductKey2(request);
-        }
-        
-        public VcLicenseServerModule.LicenseService1.RequestResult ActivateProductKey2(string machineId, string productKey, int codeLevel) {
-            VcLicenseServerModule.LicenseService1.ActivateProductKey2Request inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKey2Request();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            inValue.Body.codeLevel = codeLevel;
-            VcLicenseServerModule.LicenseService1.ActivateProductKey2Response retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKey2(inValue);
-            return retVal.Body.ActivateProductKey2Result;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1037,42 +999,14 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.ActivateProductKey2Async(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.ActivateProductKey2Response> ActivateProductKey2Async(string machineId, string productKey, int codeLevel) {
-            VcLicenseServerModule.LicenseService1.ActivateProductKey2Request inValue = new VcLicenseServerModule.LicenseService1.ActivateProductKey2Request();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.ActivateProductKey2RequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            inValue.Body.codeLevel = codeLevel;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).ActivateProductKey2Async(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformation(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request) {
             return base.Channel.QueryProductKeyInformation(request);
         }
         
-        public VcLicenseServerModule.LicenseService1.RequestResult QueryProductKeyInformation(string machineId, string productKey, out int maxSplitCount, out VcLicenseServerModule.LicenseService1.FeatureLicenseInfo[] featureLicenseInfo) {
-            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformation(inValue);
-            maxSplitCount = retVal.Body.maxSplitCount;
-            featureLicenseInfo = retVal.Body.featureLicenseInfo;
-            return retVal.Body.QueryProductKeyInformationResult;
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.QueryProductKeyInformationAsync(VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest request) {
             return base.Channel.QueryProductKeyInformationAsync(request);
-        }
-        
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformationResponse> QueryProductKeyInformationAsync(string machineId, string productKey) {
-            VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformationRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformationAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1098,14 +1032,6 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.QueryProductKeyInformation2Async(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Response> QueryProductKeyInformation2Async(string machineId, string productKey) {
-            VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request inValue = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2Request();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.QueryProductKeyInformation2RequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).QueryProductKeyInformation2Async(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.RevokeProductKeyLicenses(VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest request) {
             return base.Channel.RevokeProductKeyLicenses(request);
@@ -1126,27 +1052,9 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.RevokeProductKeyLicensesAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesResponse> RevokeProductKeyLicensesAsync(string machineId, string productKey, string revocationTicket) {
-            VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest inValue = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.RevokeProductKeyLicensesRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            inValue.Body.revocationTicket = revocationTicket;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).RevokeProductKeyLicensesAsync(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.DeactivateExpiredActivation(VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest request) {
             return base.Channel.DeactivateExpiredActivation(request);
-        }
-        
-        public VcLicenseServerModule.LicenseService1.RequestResult DeactivateExpiredActivation(string machineId, string productKey) {
-            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest inValue = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).DeactivateExpiredActivation(inValue);
-            return retVal.Body.DeactivateExpiredActivationResult;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1154,26 +1062,9 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.DeactivateExpiredActivationAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationResponse> DeactivateExpiredActivationAsync(string machineId, string productKey) {
-            VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest inValue = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.DeactivateExpiredActivationRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).DeactivateExpiredActivationAsync(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.UpgradeServerResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.UpgradeServer(VcLicenseServerModule.LicenseService1.UpgradeServerRequest request) {
             return base.Channel.UpgradeServer(request);
-        }
-        
-        public VcLicenseServerModule.LicenseService1.RequestResult UpgradeServer(string machineId, string oldMachineId) {
-            VcLicenseServerModule.LicenseService1.UpgradeServerRequest inValue = new VcLicenseServerModule.LicenseService1.UpgradeServerRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.oldMachineId = oldMachineId;
-            VcLicenseServerModule.LicenseService1.UpgradeServerResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).UpgradeServer(inValue);
-            return retVal.Body.UpgradeServerResult;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1181,41 +1072,14 @@ namespace VcLicenseServerModule.LicenseService1 {
             return base.Channel.UpgradeServerAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.UpgradeServerResponse> UpgradeServerAsync(string machineId, string oldMachineId) {
-            VcLicenseServerModule.LicenseService1.UpgradeServerRequest inValue = new VcLicenseServerModule.LicenseService1.UpgradeServerRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.UpgradeServerRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.oldMachineId = oldMachineId;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).UpgradeServerAsync(inValue);
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         VcLicenseServerModule.LicenseService1.SplitProductKeyResponse VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.SplitProductKey(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request) {
             return base.Channel.SplitProductKey(request);
         }
         
-        public VcLicenseServerModule.LicenseService1.RequestResult SplitProductKey(string machineId, string productKey, int splitCount) {
-            VcLicenseServerModule.LicenseService1.SplitProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            inValue.Body.splitCount = splitCount;
-            VcLicenseServerModule.LicenseService1.SplitProductKeyResponse retVal = ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).SplitProductKey(inValue);
-            return retVal.Body.SplitProductKeyResult;
-        }
-        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.SplitProductKeyResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.SplitProductKeyAsync(VcLicenseServerModule.LicenseService1.SplitProductKeyRequest request) {
             return base.Channel.SplitProductKeyAsync(request);
-        }
-        
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.SplitProductKeyResponse> SplitProductKeyAsync(string machineId, string productKey, int splitCount) {
-            VcLicenseServerModule.LicenseService1.SplitProductKeyRequest inValue = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.SplitProductKeyRequestBody();
-            inValue.Body.machineId = machineId;
-            inValue.Body.productKey = productKey;
-            inValue.Body.splitCount = splitCount;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).SplitProductKeyAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -1234,13 +1098,6 @@ namespace VcLicenseServerModule.LicenseService1 {
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse> VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap.GetMachineActivationStatusAsync(VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest request) {
             return base.Channel.GetMachineActivationStatusAsync(request);
-        }
-        
-        public System.Threading.Tasks.Task<VcLicenseServerModule.LicenseService1.GetMachineActivationStatusResponse> GetMachineActivationStatusAsync(string machineId) {
-            VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest inValue = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequest();
-            inValue.Body = new VcLicenseServerModule.LicenseService1.GetMachineActivationStatusRequestBody();
-            inValue.Body.machineId = machineId;
-            return ((VcLicenseServerModule.LicenseService1.NetworkClientServiceSoap)(this)).GetMachineActivationStatusAsync(inValue);
         }
     }
 }

@@ -865,10 +865,6 @@ namespace VcLicenseServerModule.LicenseService2 {
         }
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface IClientServiceChannel : IClientService, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class ClientServiceClient : System.ServiceModel.ClientBase<IClientService>, IClientService {
