@@ -257,7 +257,7 @@ namespace VcLicenseServerModule
                 return error;
             });
             if (result != "")
-                Report(ErrorLevel.Error, result);
+                ReportError(result);
             Rescan(RescanLevel.Refresh);
         });
 
@@ -349,7 +349,7 @@ namespace VcLicenseServerModule
                         return "";
                     });
                     if (error != "")
-                        _manager.Report(ErrorLevel.Error, error);
+                        _manager.ReportError(error);
                 }
                 _manager = null;
             }
@@ -687,7 +687,7 @@ namespace VcLicenseServerModule
                 }
             });
             if (error != "" && level != RescanLevel.Quiet)
-                Report(ErrorLevel.Error, error);
+                ReportError(error);
         }
 
         /// <summary>
@@ -764,31 +764,17 @@ namespace VcLicenseServerModule
             }
             catch (Exception ex)
             {
-                Report(ErrorLevel.Error, ex.Message);
+                ReportError(ex.Message);
                 return ServerState.SetupError;
             }
         }
 
         /// <summary>
-        /// Available when the licence service answers at all.
+        /// Available when the licence service answers at all, a refusal included.
         /// </summary>
-        private ServerState CheckRemoteServer()
-        {
-            NetworkClientServiceSoapClient client = null;
-            try
-            {
-                string computerId = ServerComputerId() ?? "";
-                client = new NetworkClientServiceSoapClient();
-                client.GetMachineActivationStatus(computerId);
-                client.Close();
-                return ServerState.Available;
-            }
-            catch (Exception)
-            {
-                client?.Abort();
-                return ServerState.NotAvailable;
-            }
-        }
+        private ServerState CheckRemoteServer() =>
+            CallLicenseService(client => client.GetMachineActivationStatus(ServerComputerId() ?? ""), out _).StartsWith(NetworkError)
+                ? ServerState.NotAvailable : ServerState.Available;
 
         private void SetLocalState(ServerState state)
         {
@@ -806,13 +792,10 @@ namespace VcLicenseServerModule
             RemoteServerStateChanged?.Invoke(this, new ServerStateChangedArgs(state));
         }
 
-        private void Report(ErrorLevel level, string message)
+        private void ReportError(string message)
         {
-            if (level == ErrorLevel.Error)
-                LogHelper.LogError(5350, message);
-            else if (level == ErrorLevel.Warning)
-                LogHelper.LogWarning(5350, message);
-            UpdateErrorOccurred?.Invoke(this, new ErrorEventArgs(level, message));
+            LogHelper.LogError(5350, message);
+            UpdateErrorOccurred?.Invoke(this, new ErrorEventArgs(ErrorLevel.Error, message));
         }
     }
 }
