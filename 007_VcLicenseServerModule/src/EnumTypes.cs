@@ -23,8 +23,9 @@ namespace VcLicenseServerModule
     {
         Deactivation,
         Renewal,
-        // The callers' names: deactivating on its own, and deactivating old activations on the
-        // way to an activation or renewal (online with a check, or offline only).
+        // The callers' names: deactivating on its own (the confirmation goes to the licence
+        // service), and deactivating old activations on the way to an activation or renewal (the
+        // confirmation stays in the deactivation folder).
         Unchecked = Deactivation,
         Checked = Renewal,
         OfflineOnly = Renewal
@@ -114,7 +115,7 @@ namespace VcLicenseServerModule
         /// </summary>
         Auto = BasicSyncOnly,
         /// <summary>
-        /// After a failed deactivation, when codes may have to go; the user is asked first.
+        /// After a failed deactivation and on the user's command, when codes may have to go.
         /// </summary>
         Ask = SyncAndDeleteCodes
     }
