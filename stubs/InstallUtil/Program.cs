@@ -15,14 +15,18 @@ static class Program
 {
     static int Main(string[] args)
     {
-        // An argument naming a file is an assembly (a path here may begin with '/'); the others are options.
-        var options = args.Where(a => !File.Exists(a)).Select(a => a.TrimStart('/', '-')).ToArray();
+        // The last argument is the assembly (a path here may begin with '/'); the others are options.
+        var options = args.Take(args.Length - 1).Select(a => a.TrimStart('/', '-')).ToArray();
         bool uninstall = options.Any(o => o.Equals("u", StringComparison.OrdinalIgnoreCase) || o.Equals("uninstall", StringComparison.OrdinalIgnoreCase));
-        var installerTypes = args.Where(File.Exists)
-            .SelectMany(path => Assembly.LoadFrom(path).GetTypes())
-            .Where(t => typeof(Installer).IsAssignableFrom(t) && (t.GetCustomAttribute<RunInstallerAttribute>()?.RunInstaller ?? false));
         try
         {
+            var path = args.LastOrDefault();
+            if (path == null || !File.Exists(path))
+            {
+                throw new FileNotFoundException("No assembly to install was found.", path);
+            }
+            var installerTypes = Assembly.LoadFrom(path).GetTypes()
+                .Where(t => typeof(Installer).IsAssignableFrom(t) && (t.GetCustomAttribute<RunInstallerAttribute>()?.RunInstaller ?? false));
             foreach (var type in installerTypes)
             {
                 var installer = (Installer)Activator.CreateInstance(type);
