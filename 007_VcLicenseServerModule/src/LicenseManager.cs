@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 using TelveVo.Licensor;
@@ -262,10 +263,23 @@ namespace VcLicenseServerModule
         });
 
         /// <summary>
-        /// The settings are already in the data: the licensor connects again with them.
+        /// The settings are already in the data: a running licence server service is restarted, as
+        /// the manager's Stop and Start control it, so that it reads them, and the licensor
+        /// connects again. The service control is Windows only.
         /// </summary>
         public Task SaveServerSettings() => Task.Run(() =>
         {
+            using (var service = new ServiceController("VcLicenseServer"))
+            {
+                // A stopped service reads the settings when it is started.
+                if (service.Status == ServiceControllerStatus.Running)
+                {
+                    service.Stop();
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                    service.Start();
+                    service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                }
+            }
             Rescan(RescanLevel.CycleConnection);
             SetLocalState(CheckLocalServer());
         });

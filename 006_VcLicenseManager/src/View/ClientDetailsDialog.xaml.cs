@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using VcLicenseManager.ViewModel;
 
 namespace VcLicenseManager.View
@@ -16,6 +17,9 @@ namespace VcLicenseManager.View
 
         private async void Ok_Click(object sender, RoutedEventArgs e)
         {
+            // The text boxes update on lost focus: focusing OK first saves what was typed when
+            // Enter presses the default button.
+            ((Button)sender).Focus();
             string error = await ((ClientDetailsViewModel)DataContext).SaveChanges();
             if (error == "")
                 DialogResult = true;

@@ -40,6 +40,9 @@ namespace VcLicenseManager.View
 
         private async void Ok_Click(object sender, RoutedEventArgs e)
         {
+            // The text boxes update on lost focus: focusing OK first saves what was typed when
+            // Enter presses the default button.
+            ((Button)sender).Focus();
             string error = await ViewModel.SaveChanges();
             if (error == "")
                 DialogResult = true;

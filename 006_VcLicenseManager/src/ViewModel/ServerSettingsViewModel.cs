@@ -628,7 +628,8 @@ namespace VcLicenseManager.ViewModel
 
 				_server.OperationStatus = "Saving settings...";
 
-				await FinishSave(isServerRestartNeeded);
+				// As an operation, which clears the progress when it ends and reports a failed restart.
+				await _server.TryAsync(() => FinishSave(isServerRestartNeeded));
 			}
 		}
 
@@ -663,6 +664,7 @@ namespace VcLicenseManager.ViewModel
 				_server.OperationStatus = "Restarting license server...";
 
 				await _server.Manager.SaveServerSettings();
+				_server.IdleStatus = "Settings saved.";
 			}
 		}
 
