@@ -91,12 +91,7 @@ namespace TelveVo.Licensor.Internal
                 if (_notifyingClients)
                 {
                     // Cannot register while notifications are being sent
-                    PendingRegistration pr = new PendingRegistration();
-                    pr.Action = RegisterAction.Register;
-                    pr.FeatureName = featureName;
-                    pr.FeatureVersion = featureVersion;
-                    pr.Client = client;
-                    _pendingRegistrations.Add(pr);
+                    _pendingRegistrations.Add(new PendingRegistration(RegisterAction.Register, featureName, featureVersion, client));
                     return;
                 }
                 // Commas are not escaped, so a name or version that contains a comma can produce
@@ -139,12 +134,7 @@ namespace TelveVo.Licensor.Internal
 				if (_notifyingClients)
 				{
 					// Cannot register while notifications are being sent
-					PendingRegistration pr;
-					pr.Action = RegisterAction.Unregister;
-					pr.FeatureName = featureName;
-					pr.FeatureVersion = featureVersion;
-					pr.Client = client;
-					_pendingRegistrations.Add(pr);
+					_pendingRegistrations.Add(new PendingRegistration(RegisterAction.Unregister, featureName, featureVersion, client));
 					return;
 				}
                 String combo = featureName + "," + featureVersion;
@@ -232,6 +222,15 @@ namespace TelveVo.Licensor.Internal
         }
         public virtual void NotifyOperationStart(String featureName, String featureVersion, LicenseOperation operation)
         {
+            NotifyClients(featureName, featureVersion, client => client.DoOperation(featureName, featureVersion, operation));
+        }
+
+        /// <summary>
+        /// Calls each client registered for the feature; registrations made meanwhile are applied
+        /// afterwards.
+        /// </summary>
+        private void NotifyClients(String featureName, String featureVersion, Action<ILicenseClient> notify)
+        {
             Monitor.Enter(_registrationLock);
             try
             {
@@ -245,7 +244,7 @@ namespace TelveVo.Licensor.Internal
                         List<ILicenseClient> clients = _registeredClients[combo];
                         foreach (var client in clients)
                         {
-                            client.DoOperation(featureName, featureVersion, operation);
+                            notify(client);
                         }
                     }
                 }
@@ -276,34 +275,7 @@ namespace TelveVo.Licensor.Internal
 
         public virtual void NotifyOperationComplete(String featureName, String featureVersion, LicenseOperation operation)
         {
-            Monitor.Enter(_registrationLock);
-            try
-            {
-                _notifyingClients = true;
-                try
-                {
-                    String combo = featureName + "," + featureVersion;
-
-                    if (_registeredClients.ContainsKey(combo))
-                    {
-                        List<ILicenseClient> clients = _registeredClients[combo];
-                        foreach (var client in clients)
-                        {
-                            client.OperationDone(featureName, featureVersion, operation);
-                        }
-                    }
-                }
-                finally
-                {
-                    _notifyingClients = false;
-                    ProcessPendingRegistrations();
-                }
-
-            }
-            finally
-            {
-                Monitor.Exit(_registrationLock);
-            }
+            NotifyClients(featureName, featureVersion, client => client.OperationDone(featureName, featureVersion, operation));
         }
         public virtual void NotifyOperationComplete(LicenseOperation operation)
         {
