@@ -87,7 +87,7 @@ namespace VcLicenseServerAccess {
 
                         var stringFilter = new SfntStringFilter();
                         var dict = stringFilter.DecodeStringMap(clientData);
-                        dict.TryGetValue("machineId", out string machineId);
+                        string machineId = dict["machineId"];
                         VcLicenseServerData.LicenseData.ClientsRow client;
                         if (!String.IsNullOrEmpty(machineId)) {
                             if (isOldMachineId) {

@@ -59,7 +59,7 @@ namespace TelveVo.Licensor.Internal {
 			Dictionary<string, string> a_Map = new Dictionary<string, string>();
 			string text = _computerIdFactory.ThisComputer.IdPart;
 
-			a_Map[ "computerId" ] = text;
+			a_Map[ "machineId" ] = text;
 			// The same server data is passed by ref to every RenewLicense call, so any change one
 			// call makes carries into the next.
 			string input = new SfntStringFilter().EncodeStringMap(a_Map);

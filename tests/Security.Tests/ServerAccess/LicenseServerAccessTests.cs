@@ -69,9 +69,9 @@ namespace Security.Tests.ServerAccess
             Assert.Equal(id, Map("pc1", "M1"));
             Assert.Equal(id, Map("renamed", "M1"));
 
-            // Client data without a machine id (the licensor sends "computerId") maps by host name.
-            int byHost = _access.GetMachineMapping(false, "pc2", "10.0.0.6", Encode("computerId", "C2"));
-            Assert.Equal(byHost, _access.GetMachineMapping(false, "PC2", "10.0.0.6", Encode("computerId", "C2")));
+            // Client data with an empty machine id maps by host name.
+            int byHost = _access.GetMachineMapping(false, "pc2", "10.0.0.6", Encode("machineId", ""));
+            Assert.Equal(byHost, _access.GetMachineMapping(false, "PC2", "10.0.0.6", Encode("machineId", "")));
 
             var clients = _manager.ReadDataOrThrow().Clients.ToArray();
             Assert.Equal(new[] { ("RENAMED", "M1"), ("PC2", (string)null) },
