@@ -93,20 +93,15 @@ namespace VcLicenseRenewalService
                 }
                 // wait for manager to indicate process has been completed or timed out
                 Task allChecks = Task.WhenAll(_localCheckCompletionSource.Task, _remoteCheckCompletionSource.Task);
-                // Renewal is attempted only when both checks finish; if only the local check
-                // succeeded before the timeout, keys are still reported but not renewed.
+                // Renewal is attempted only when both checks succeed; if only the local check
+                // succeeded, keys are still reported but not renewed.
                 Task waitCompleted = await Task.WhenAny(allChecks, timeoutTask);
-                // Both checks completing with a false result still leads to CheckRenew(true); the
-                // AutoRenewLicensesOnline setting and the key list decide what happens next.
-                if (waitCompleted == allChecks)
+                if (waitCompleted == allChecks && _localCheckCompletionSource.Task.Result && _remoteCheckCompletionSource.Task.Result)
                     await CheckRenew(true);
                 else if (_localCheckCompletionSource.Task.IsCompleted && _localCheckCompletionSource.Task.Result)
                     await CheckRenew(false);
-                else
+                else if (waitCompleted != allChecks)
                     EventLog.WriteEntry("VcLicenseRenewalService", "Renewal failed, operation timed out.", EventLogEntryType.Warning, 25550);
-                // Skipped when an exception is thrown, in which case the handlers stay attached to
-                // the manager.
-                DisposeManager();
             }
             catch (Exception ex)
             {
@@ -114,6 +109,11 @@ namespace VcLicenseRenewalService
                 // exits normally either way.
                 string msg = string.Format("Unexpected error occurred during renewal check: {0} \n\n{1}", ex.Message, ex.StackTrace);
                 EventLog.WriteEntry("VcLicenseRenewalService", msg, EventLogEntryType.Error, 35558);
+            }
+            finally
+            {
+                if (_manager != null)
+                    DisposeManager();
             }
         }
 

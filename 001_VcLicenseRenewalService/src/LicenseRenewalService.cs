@@ -110,6 +110,16 @@ namespace VcLicenseRenewalService
                     return;
                 }
 
+                if (_manager != null)
+                {
+                    // A run that a state event ended is released here.
+                    _manager.LocalServerStateChanged -= this._manager_LocalServerStateChanged;
+                    _manager.RemoteServerStateChanged -= this._manager_RemoteServerStateChanged;
+                    _manager.UpdateErrorOccurred -= this._manager_UpdateErrorOccurred;
+                    _manager.Dispose();
+                    _manager = null;
+                }
+
                 // _nextRenewalTime starts at DateTime.MinValue, so the first tick after start runs
                 // a check at once.
                 if (_nextRenewalTime > utcNow)
@@ -229,8 +239,8 @@ namespace VcLicenseRenewalService
                     e.ServerState == ServerState.Connecting)
                 {
                     EventLog.WriteEntry("VcLicenseRenewalService", "Cannot renew because online connection to VC server is not available.", EventLogEntryType.Warning, 25552);
-                    // Marking the run done stops CheckRenew from proceeding, but the manager stays
-                    // alive until the tick timeout disposes it.
+                    // Marking the run done stops CheckRenew from proceeding; the next tick disposes
+                    // the manager.
                     _renewDone = true;
                 }
             }
@@ -512,6 +522,12 @@ namespace VcLicenseRenewalService
             _timer.Enabled = false;
             _timer.Elapsed -= this._timer_Elapsed;
             _timer.Dispose();
+            lock (_taskLock)
+            {
+                _manager?.Dispose();
+                _manager = null;
+            }
+            _compositionContainer.Dispose();
         }
 
         #endregion

@@ -33,8 +33,7 @@ namespace Security.Tests.Renewal
             Directory.Delete(_folder, true);
         }
 
-        [Fact]
-        public void PassOverOneKeyDueAndOneNotCountsOneRefusedRenewal()
+        private static void AddKeysDueTodayAndIn100Days()
         {
             DateTime today = DateTime.Today;
             using (var writer = new AccessContext(AccessType.WriteAccess))
@@ -50,6 +49,12 @@ namespace Security.Tests.Renewal
                             today.AddDays(end), 365, today, today);
                 });
             }
+        }
+
+        [Fact]
+        public void PassOverOneKeyDueAndOneNotCountsOneRefusedRenewal()
+        {
+            AddKeysDueTodayAndIn100Days();
             int port = RequestWriterTests.FreePort();
             RequestWriterTests.UsePort(port);
 
@@ -59,6 +64,18 @@ namespace Security.Tests.Renewal
             var entries = new EventLog("Application").Entries.Cast<EventLogEntry>().ToArray();
             Assert.Equal("No keys renewed; 1 errors", entries.Last().Message.TrimEnd());
             Assert.Equal(25501, entries.Last().InstanceId);
+        }
+
+        [Fact]
+        public void PassWithoutTheActivationServiceOnlyWarnsOfTheKeyDue()
+        {
+            AddKeysDueTodayAndIn100Days();
+            RequestWriterTests.UsePort(RequestWriterTests.FreePort());
+
+            Assembly.Load("VcLicenseRenewalService").EntryPoint.Invoke(null, null);
+
+            var ids = new EventLog("Application").Entries.Cast<EventLogEntry>().Select(e => e.InstanceId).ToArray();
+            Assert.Equal(new long[] { 15500, 25552, 25559 }, ids);
         }
     }
 }
