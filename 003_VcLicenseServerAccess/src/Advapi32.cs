@@ -4,33 +4,33 @@ using System.Runtime.InteropServices;
 namespace VcLicenseServerAccess
 {
     /// <summary>
-    /// Service handles are declared as int and a zero value means failure; every call returns its
+    /// Service handles are pointer-sized and IntPtr.Zero means failure; every other call returns its
     /// Win32 result as int.
     /// </summary>
     internal static class Advapi32
     {
         [DllImport("Advapi32.dll", CharSet=CharSet.Unicode)]
-        public static extern int OpenSCManagerW(string lpMachineName, string lpDatabaseName, int dwDesiredAccess);
+        public static extern IntPtr OpenSCManagerW(string lpMachineName, string lpDatabaseName, int dwDesiredAccess);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int CreateServiceW(int hSCManager, string lpServiceName, string lpDisplayName, int dwDesiredAccess,
+        public static extern IntPtr CreateServiceW(IntPtr hSCManager, string lpServiceName, string lpDisplayName, int dwDesiredAccess,
             int dwServiceType, int dwStartType, int dwErrorControl, string lpBinaryPathName, string lpLoadOrderGroup,
             IntPtr lpdwTagId, string lpDependencies, string lpServiceStartName, string lpPassword);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int OpenServiceW(int hSCManager, string lpServiceName, int dwDesiredAccess);
+        public static extern IntPtr OpenServiceW(IntPtr hSCManager, string lpServiceName, int dwDesiredAccess);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int StartServiceW(int hService, int dwNumServiceArgs, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] lpServiceArgVectors);
+        public static extern int StartServiceW(IntPtr hService, int dwNumServiceArgs, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] lpServiceArgVectors);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int ControlService(int hService, int dwControl, ref ServiceStatus lpServiceStatus);
+        public static extern int ControlService(IntPtr hService, int dwControl, ref ServiceStatus lpServiceStatus);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int DeleteService(int hService);
+        public static extern int DeleteService(IntPtr hService);
 
         [DllImport("Advapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int CloseServiceHandle(int hSCObject);
+        public static extern int CloseServiceHandle(IntPtr hSCObject);
 
         /// <summary>
         /// Field order and types must match the native SERVICE_STATUS layout, since ControlService

@@ -36,8 +36,8 @@ namespace VcLicenseServerAccess
 
             // A zero handle means the caller lacks rights to the service control manager, which
             // usually means setup is not running elevated.
-            int scmHandle = Advapi32.OpenSCManagerW(null, null, 983103 /* SC_MANAGER_ALL_ACCESS */);
-            if (scmHandle==0)
+            IntPtr scmHandle = Advapi32.OpenSCManagerW(null, null, 983103 /* SC_MANAGER_ALL_ACCESS */);
+            if (scmHandle == IntPtr.Zero)
             {
                 throw new UnauthorizedAccessException("Access denied to Windows service manager.");
             }
@@ -45,12 +45,12 @@ namespace VcLicenseServerAccess
             try
             {
                 // install the license server service
-                int svcHandle = Advapi32.CreateServiceW(scmHandle, "VcLicenseServer", "Fabrikam License Server",
+                IntPtr svcHandle = Advapi32.CreateServiceW(scmHandle, "VcLicenseServer", "Fabrikam License Server",
                     983551 /* SERVICE_ALL_ACCESS */, 16 /* SERVICE_WIN32_OWN_PROCESS */, 2 /* SERVICE_AUTO_START */, 1 /* SERVICE_ERROR_NORMAL */,
                     @"""" + appPath + @"""", null, IntPtr.Zero,
                     null, null, null);
 
-                if (svcHandle == 0)
+                if (svcHandle == IntPtr.Zero)
                 {
                     throw new Exception("Cannot create license server service.");
                 }
@@ -67,7 +67,7 @@ namespace VcLicenseServerAccess
                     @"""" + bootstrapPath + @"""", null, IntPtr.Zero,
                     "VcLicenseServer\0\0", null, null);
 
-                if (svcHandle == 0)
+                if (svcHandle == IntPtr.Zero)
                 {
                     throw new Exception("Cannot create license server bootstrapper service.");
                 }
@@ -93,8 +93,8 @@ namespace VcLicenseServerAccess
                 tService.RootFolder.DeleteTask(RenewalTaskPath, false);
             }
 
-            int scmHandle = Advapi32.OpenSCManagerW(null, null, 983103 /* SC_MANAGER_ALL_ACCESS */);
-            if (scmHandle==0)
+            IntPtr scmHandle = Advapi32.OpenSCManagerW(null, null, 983103 /* SC_MANAGER_ALL_ACCESS */);
+            if (scmHandle == IntPtr.Zero)
             {
                 throw new UnauthorizedAccessException("Access denied to Windows service manager.");
             }
@@ -104,11 +104,11 @@ namespace VcLicenseServerAccess
                 // The bootstrapper is stopped and deleted first because it depends on
                 // VcLicenseServer; stopping the server first would be refused while a dependent is
                 // running.
-                int svcHandle = Advapi32.OpenServiceW(scmHandle, "VcLicenseServerBootstrapper", 983551 /* SERVICE_ALL_ACCESS */);
+                IntPtr svcHandle = Advapi32.OpenServiceW(scmHandle, "VcLicenseServerBootstrapper", 983551 /* SERVICE_ALL_ACCESS */);
 
                 // A zero handle means the service is absent, which is skipped so uninstall can run
                 // after a partial install.
-                if (svcHandle != 0)
+                if (svcHandle != IntPtr.Zero)
                 {
                     Advapi32.ServiceStatus status = new Advapi32.ServiceStatus();
                     Advapi32.ControlService(svcHandle, 1 /* SERVICE_CONTROL_STOP */, ref status);
@@ -118,7 +118,7 @@ namespace VcLicenseServerAccess
 
                 svcHandle = Advapi32.OpenServiceW(scmHandle, "VcLicenseServer", 983551 /* SERVICE_ALL_ACCESS */);
 
-                if (svcHandle != 0)
+                if (svcHandle != IntPtr.Zero)
                 {
                     Advapi32.ServiceStatus status = new Advapi32.ServiceStatus();
                     Advapi32.ControlService(svcHandle, 1 /* SERVICE_CONTROL_STOP */, ref status);

@@ -73,7 +73,7 @@ static Service *find(const char *name)
     return NULL;
 }
 
-static int open_handle(const char *name)
+static intptr_t open_handle(const char *name)
 {
     for (int i = 0; i < MaxHandles; i++)
         if (!handles[i]) { handles[i] = strdup(name); return i + 1; }
@@ -81,19 +81,19 @@ static int open_handle(const char *name)
 }
 
 /* The service a handle was opened on, read afresh from the file. */
-static Service *service_of(int handle)
+static Service *service_of(intptr_t handle)
 {
     if (handle < 1 || handle > MaxHandles || !handles[handle - 1] || !*handles[handle - 1]) return NULL;
     load();
     return find(handles[handle - 1]);
 }
 
-int OpenSCManagerW(const uint16_t *machineName, const uint16_t *databaseName, int desiredAccess)
+intptr_t OpenSCManagerW(const uint16_t *machineName, const uint16_t *databaseName, int desiredAccess)
 {
     return machineName ? 0 : open_handle("");
 }
 
-int CreateServiceW(int manager, const uint16_t *serviceName, const uint16_t *displayName, int desiredAccess,
+intptr_t CreateServiceW(intptr_t manager, const uint16_t *serviceName, const uint16_t *displayName, int desiredAccess,
     int serviceType, int startType, int errorControl, const uint16_t *binaryPathName, const uint16_t *loadOrderGroup,
     void *tagId, const uint16_t *dependencies, const uint16_t *serviceStartName, const uint16_t *password)
 {
@@ -120,17 +120,17 @@ int CreateServiceW(int manager, const uint16_t *serviceName, const uint16_t *dis
     return open_handle(name);
 }
 
-int OpenServiceW(int manager, const uint16_t *serviceName, int desiredAccess)
+intptr_t OpenServiceW(intptr_t manager, const uint16_t *serviceName, int desiredAccess)
 {
     char *name = utf8_from_utf16(serviceName);
     load();
-    int handle = manager >= 1 && manager <= MaxHandles && handles[manager - 1] && name && find(name) ? open_handle(name) : 0;
+    intptr_t handle = manager >= 1 && manager <= MaxHandles && handles[manager - 1] && name && find(name) ? open_handle(name) : 0;
     free(name);
     return handle;
 }
 
 /* Starts the service after the services it depends on, as the manager does; fails if one is missing. */
-int StartServiceW(int service, int argCount, const uint16_t **args)
+int StartServiceW(intptr_t service, int argCount, const uint16_t **args)
 {
     Service *s = service_of(service);
     if (!s || atoi(s->state) == Running) return 0;
@@ -147,7 +147,7 @@ int StartServiceW(int service, int argCount, const uint16_t **args)
 }
 
 /* Only the stop control is known; it is refused while a service that depends on this one runs. */
-int ControlService(int service, int control, ServiceStatus *status)
+int ControlService(intptr_t service, int control, ServiceStatus *status)
 {
     Service *s = service_of(service);
     if (!s || control != ControlStop || atoi(s->state) != Running) return 0;
@@ -163,7 +163,7 @@ int ControlService(int service, int control, ServiceStatus *status)
     return 1;
 }
 
-int DeleteService(int service)
+int DeleteService(intptr_t service)
 {
     Service *s = service_of(service);
     if (!s) return 0;
@@ -172,7 +172,7 @@ int DeleteService(int service)
     return 1;
 }
 
-int CloseServiceHandle(int handle)
+int CloseServiceHandle(intptr_t handle)
 {
     if (handle < 1 || handle > MaxHandles || !handles[handle - 1]) return 0;
     free(handles[handle - 1]);
