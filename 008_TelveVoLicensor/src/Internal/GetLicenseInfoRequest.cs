@@ -166,6 +166,9 @@ namespace TelveVo.Licensor.Internal
         DoRequest()
 		#region (DoRequest body)
         {
+            // A second run collects the licenses afresh.
+            _infoObjects.Clear();
+
             //
             // First check the internal license store...
             //
@@ -261,13 +264,16 @@ namespace TelveVo.Licensor.Internal
                 //
                 if (fetchFeature)
                 {
-                    // Its return value is ignored; if the call fails, featureInfo keeps whatever
-                    // it held before.
-                    _nativeInfoApi.GetFeatureSummaryInfo(
+                    // If the call fails, featureInfo is left empty, not with an earlier
+                    // feature's summary.
+                    if (false == _nativeInfoApi.GetFeatureSummaryInfo(
                         info.Feature.Name,
                         info.Feature.Version,
                         0,
-                        ref featureInfo);
+                        ref featureInfo))
+                    {
+                        featureInfo = new NativeFeatureSummaryInfo();
+                    }
                     fetchFeature = false;
                 }
 
