@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
 using System.Text;
 using System.Threading.Tasks;
 using VcLicenseServerData;
@@ -151,7 +152,11 @@ namespace VcLicenseServerModule
 
             if (_client != null)
             {
-                _client.Close();
+                // A channel that a failed send faulted can only be aborted.
+                if (_client.State == CommunicationState.Faulted)
+                    _client.Abort();
+                else
+                    _client.Close();
                 _client = null;
             }
         }
