@@ -8,8 +8,8 @@ namespace VcLicenseManager
     internal static class PowerShellMinifier
     {
         /// <summary>
-        /// Wraps the script as a single forward cursor plus an output buffer. HasEnded must be
-        /// checked before Current is read.
+        /// Wraps the script as a single forward cursor plus an output buffer. Once HasEnded is
+        /// set, Current reads '\0', which no reader matches.
         /// </summary>
         private class MinifyHost : IParseHost, IDisposable
         {
@@ -46,7 +46,7 @@ namespace VcLicenseManager
             {
                 get
                 {
-                    return _input.Current;
+                    return _hasEnded ? '\0' : _input.Current;
                 }
             }
 
@@ -270,7 +270,8 @@ namespace VcLicenseManager
                     lastOutput = ']';
                     break;
                 }
-                else if (char.IsWhiteSpace(current))
+                else if (char.IsWhiteSpace(current) || current == '"' || current == '\''
+                     || current == ')' || current == '}' || current == ']')
                 {
                     break;
                 }
@@ -363,10 +364,6 @@ namespace VcLicenseManager
                     {
                         host.Output(current);
                         host.MoveNext();
-                        break;
-                    }
-                    else if (current == '\n' || current == '\r')
-                    {
                         break;
                     }
                     else if (ReadSubstitution(host) != ' ')
@@ -518,6 +515,12 @@ namespace VcLicenseManager
                 }
                 else if (!CheckExpressionSpace(host, previous))
                 {
+                    // A comment is skipped up to its line break, which then ends the statement.
+                    if (CheckComment(host))
+                    {
+                        continue;
+                    }
+
                     if (CheckSingleQuote(host))
                     {
                         previous = '\'';
@@ -620,7 +623,8 @@ namespace VcLicenseManager
             }
 
             bool onlyNewlines = true;
-            bool needsTerminator = previous != ' ' && previous != ';';
+            // A line that ends in a comma or a pipe goes on to the next one.
+            bool needsTerminator = previous != ' ' && previous != ';' && previous != ',' && previous != '|';
             while (!host.HasEnded)
             {
                 char current = host.Current;
@@ -656,7 +660,8 @@ namespace VcLicenseManager
 
                 if (char.IsLetterOrDigit(previous) || previous == '_' || previous == '\'' || previous == '"')
                 {
-                    if (!char.IsLetterOrDigit(current) && current != '_' && current != '$' && current != '@' && current != '-' && current != '+' && current != '\'' && current != '"' && current != '/')
+                    if (!char.IsLetterOrDigit(current) && current != '_' && current != '$' && current != '@' && current != '-' && current != '+' && current != '\'' && current != '"' && current != '/'
+                        && current != '*' && current != '?' && current != '.' && current != '\\' && current != '~')
                     {
                         break;
                     }
@@ -704,8 +709,9 @@ namespace VcLicenseManager
             return true;
         }
         /// <summary>
-        /// Skips from '#' to the end of the line, including a CRLF pair. Nothing is written. A '#'
-        /// as the last character is left to other readers.
+        /// Skips from '#' to the end of the line, leaving the line break to the caller, so the
+        /// statements before and after stay apart. Nothing is written. A '#' as the last character
+        /// is left to other readers.
         /// </summary>
         private static bool CheckComment(IParseHost host)
         {
@@ -724,14 +730,6 @@ namespace VcLicenseManager
                 char current = host.Current;
                 if (current == '\r' || current == '\n')
                 {
-                    // After a lone '\r' the next character is not consumed, so the following line
-                    // is kept whole.
-                    if (!host.MoveNext() || host.Current != '\n')
-                    {
-                        break;
-                    }
-
-                    host.MoveNext();
                     break;
                 }
 

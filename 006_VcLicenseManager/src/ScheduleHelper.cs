@@ -469,10 +469,11 @@ namespace VcLicenseManager
 
             string output = "", error = "";
             int exitValue = 0;
+            Process proc = null;
 
             try
             {
-                var proc = Process.Start(psStartInfo);
+                proc = Process.Start(psStartInfo);
                 // Standard output and standard error are read at the same time as the wait.
                 // Reading one to the end before the other could deadlock once the child fills the
                 // other pipe's buffer.
@@ -498,6 +499,10 @@ namespace VcLicenseManager
                 // Any failure to start PowerShell or collect its output is wrapped with code 5471.
                 // A non-zero exit is reported separately as 5473, together with the stderr text.
                 throw new InvalidOperationException("5471: Exception occurred while running PowerShell command.", ex);
+            }
+            finally
+            {
+                proc?.Dispose();
             }
 
             if (exitValue != 0)

@@ -21,6 +21,9 @@ namespace VcLicenseManager.View
             // Enter presses the default button.
             ((Button)sender).Focus();
             string error = await ((ClientDetailsViewModel)DataContext).SaveChanges();
+            // A dialog closed meanwhile, by the user or by a second click's save, takes no result.
+            if (!IsVisible)
+                return;
             if (error == "")
                 DialogResult = true;
             else

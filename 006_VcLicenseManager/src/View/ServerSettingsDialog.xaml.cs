@@ -52,8 +52,9 @@ namespace VcLicenseManager.View
             ((Button)sender).Focus();
             await ViewModel.SaveSettings();
             // Setting DialogResult closes the dialog; it runs only after the save finishes, and an
-            // exception from SaveSettings or a validation error leaves the dialog open.
-            if (string.IsNullOrEmpty(ViewModel.ValidationError))
+            // exception from SaveSettings or a validation error leaves the dialog open. A dialog
+            // closed meanwhile, by the user or by a second click's save, takes no result.
+            if (IsVisible && string.IsNullOrEmpty(ViewModel.ValidationError))
                 DialogResult = true;
         }
 

@@ -98,7 +98,7 @@ namespace VcLicenseManager.ViewModel
                                 }
                                 else
                                 {
-                                    var client = data.Clients.FirstOrDefault(c => c.RowState != System.Data.DataRowState.Deleted && c.HostName == hostName);
+                                    var client = data.Clients.FirstOrDefault(c => c.RowState != System.Data.DataRowState.Deleted && string.Equals(c.HostName, hostName, StringComparison.OrdinalIgnoreCase));
                                     if (client != null)
                                     {
                                         return "5410: A client with that name already exists.";

@@ -499,9 +499,13 @@ namespace VcLicenseManager.ViewModel
 				for (var index = 0; index < productUsage.Count; index++)
 				{
 					var entry = productUsage[index];
-					// Only products whose features are all in the group count towards it.
+					// Only products whose features are all in the group count towards it; one left
+					// out holds no seats of this group for the products after it.
 					if (!entry.Features.IsSubsetOf(features))
+					{
+						entry.DistinctReservedSeats = 0;
 						continue;
+					}
 					// The reservation a product can honour is the smallest reserved count among
 					// its features in this group, less what earlier, more specific products
 					// already claimed. Only earlier entries (Take(index)) have this group's value

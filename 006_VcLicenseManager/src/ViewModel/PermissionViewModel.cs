@@ -32,15 +32,11 @@ namespace VcLicenseManager.ViewModel
                 int allowedCount = _features.Count(f => f.Allowed ?? false);
                 int dividedCount = _features.Count(f => f.Allowed == null);
 
-                bool changed = false;
-                // The cached counts are replaced only when "all allowed" or "any mixed" flips, so
-                // a notification is raised only when the displayed state can change.
-                if (allowedCount < _features.Length != _allowedCount < _features.Length || dividedCount > 0 != _dividedCount > 0)
-                {
-                    _allowedCount = allowedCount;
-                    _dividedCount = dividedCount;
-                    changed = true;
-                }
+                // The cached counts are always replaced, but a notification is raised only when
+                // "all allowed" or "any mixed" flips, when the displayed state can change.
+                bool changed = allowedCount < _features.Length != _allowedCount < _features.Length || dividedCount > 0 != _dividedCount > 0;
+                _allowedCount = allowedCount;
+                _dividedCount = dividedCount;
 
                 // While the setter is writing to every feature, per-feature notifications are
                 // suppressed; the setter raises a single one itself.
@@ -60,7 +56,7 @@ namespace VcLicenseManager.ViewModel
                 // Fully allowed is checked first, so an empty feature array reports true.
                 if (_allowedCount == _features.Length)
                     return true;
-                else if (_dividedCount == _features.Length)
+                else if (_dividedCount > 0)
                     return null;
                 else return false;
             }
@@ -83,7 +79,7 @@ namespace VcLicenseManager.ViewModel
                     // Only the features shared by the fewest permissions are denied, so features
                     // shared more widely stay allowed. With counts 1, 1, 3, just the two with
                     // count 1 are cleared.
-                    int refCount = _features.Min(f => f.ReferenceCount);
+                    int refCount = _features.Select(f => f.ReferenceCount).DefaultIfEmpty().Min();
 
                     _settingFeature = true;
                     foreach (var f in _features.Where(f => f.ReferenceCount == refCount))

@@ -138,5 +138,38 @@ namespace Security.Tests.Manager
             b.MaxLimitCount = 8;
             Assert.Equal(8, shared.MaxLimitCount);
         }
+
+        [Fact]
+        public void DenyingAProductDeniesItsLeastSharedFeatures()
+        {
+            // One client: a denied, b allowed; c is allowed for one of two clients.
+            var a = new FeatureViewModel(new[] { 1 }, 1, new[] { false });
+            var b = new FeatureViewModel(new[] { 1 }, 2, new[] { true });
+            var c = new FeatureViewModel(new[] { 1, 2 }, 3, new[] { true, false });
+            var product = new PermissionViewModel(1, "P", new[] { a, b, c });
+            // Allowed through another product: no feature is denied outright any more.
+            a.Allowed = true;
+
+            product.Allowed = false;
+            Assert.Equal(new bool?[] { false, false, false }, new[] { a.Allowed, b.Allowed, c.Allowed });
+
+            var empty = new PermissionViewModel(2, "Empty", new FeatureViewModel[0]);
+            empty.Allowed = false;
+            Assert.True(empty.Allowed);
+        }
+
+        [Fact]
+        public void MinifiedScriptsKeepTheirStatements()
+        {
+            Assert.Equal("function f {$a=1;$b=2;}\r\na \r\nb",
+                PowerShellMinifier.MinifyScript("function f {\r\n    $a = 1 # one\r\n    $b = 2\r\n}\r\na # c\r\nb\r\n"));
+            Assert.Equal("if ($a) {\"x$b\"}", PowerShellMinifier.MinifyScript("if ($a) { \"x$b\" }"));
+            Assert.Equal("\"one\n  two\"\r\n$x", PowerShellMinifier.MinifyScript("\"one\n  two\"\n$x"));
+            Assert.Equal("$a = @(1,2;)", PowerShellMinifier.MinifyScript("$a = @(\n  1,\n  2\n)"));
+            Assert.Equal("{Get-Item x|Remove-Item *.txt;Set-Location ..\\x;}",
+                PowerShellMinifier.MinifyScript("{\n  Get-Item x |\n  Remove-Item *.txt; Set-Location ..\\x\n}"));
+            Assert.Equal("x ", PowerShellMinifier.MinifyScript("x #"));
+            Assert.Equal("x @", PowerShellMinifier.MinifyScript("x @"));
+        }
     }
 }
