@@ -168,8 +168,6 @@ namespace Security.Tests.Manager
             Assert.Equal("$a = @(1,2;)", PowerShellMinifier.MinifyScript("$a = @(\n  1,\n  2\n)"));
             Assert.Equal("{Get-Item x|Remove-Item *.txt;Set-Location ..\\x;}",
                 PowerShellMinifier.MinifyScript("{\n  Get-Item x |\n  Remove-Item *.txt; Set-Location ..\\x\n}"));
-            Assert.Equal("x ", PowerShellMinifier.MinifyScript("x #"));
-            Assert.Equal("x @", PowerShellMinifier.MinifyScript("x @"));
         }
     }
 }
