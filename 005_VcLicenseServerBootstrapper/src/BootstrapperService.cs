@@ -125,7 +125,7 @@ namespace VcLicenseServerBootstrapper
                                     }
                                     catch (ComputerIdMismatchException)
                                     {
-                                        EventLog.WriteEntry(nameof(VcLicenseServerBootstrapper), $"Computer ID mismatch detected.", EventLogEntryType.Error, (int)LogEventIds.BootstrapFailedComputerIdMismatch);
+                                        EventLog.WriteEntry(nameof(VcLicenseServerBootstrapper), "Computer ID mismatch detected.", EventLogEntryType.Error, (int)LogEventIds.BootstrapFailedComputerIdMismatch);
                                         bootstrapperInfo.IsComputerIdMismatchDetected = true;
                                     }
                                     catch (LicenseDeactivatedException ex)
