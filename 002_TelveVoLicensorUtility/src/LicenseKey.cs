@@ -145,14 +145,14 @@ namespace TelveVo.Licensor.Utility
             else
             {
                 int session;
-                session = (int)tokenData[8];
-                session |= ((int)tokenData[9]) << 8;
-                session |= ((int)tokenData[10]) << 16;
-                session |= ((int)tokenData[11]) << 24;
+                session = tokenData[8];
+                session |= tokenData[9] << 8;
+                session |= tokenData[10] << 16;
+                session |= tokenData[11] << 24;
                 nonce = new byte[8];
                 for (int i = 0; i < 8; ++i)
                 {
-                    nonce[i] = (byte)tokenData[i];
+                    nonce[i] = tokenData[i];
                 }
                 return session;
             }
@@ -299,7 +299,7 @@ namespace TelveVo.Licensor.Utility
                         {
                             counterDigits++;
                             counter *= 30;
-                            counter += (long)c;
+                            counter += c;
                         }
                     }
                     else
@@ -320,7 +320,7 @@ namespace TelveVo.Licensor.Utility
                         {
                             counterDigits++;
                             counter *= 30;
-                            counter += (long)c;
+                            counter += c;
                         }
                     }
                     else
