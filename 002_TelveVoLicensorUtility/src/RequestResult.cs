@@ -40,13 +40,13 @@ namespace TelveVo.Licensor.Utility
             Argh,
         }
 
-        private RequestResult.ResultType type;
+        private ResultType type;
         private string result;
 
         /// <summary>
         /// Reads the result type code, or sets it.
         /// </summary>
-        public RequestResult.ResultType Type
+        public ResultType Type
         {
             get { return this.type; }
             set { this.type = value; }
