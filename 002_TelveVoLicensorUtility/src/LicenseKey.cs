@@ -442,7 +442,7 @@ namespace TelveVo.Licensor.Utility
         public static string MakeProductTag(string productName, int length)
         {
             Regex wordfinder = new Regex("[0-9A-Z]+[a-z]*", RegexOptions.CultureInvariant);
-            Regex obfuscator = new Regex("^20[0-9][0-9]$", RegexOptions.CultureInvariant);
+            Regex yearfinder = new Regex("^20[0-9][0-9]$", RegexOptions.CultureInvariant);
             MatchCollection words = wordfinder.Matches(productName);
             List<CharEntry> entries = new List<CharEntry>();
             int windex = 0;
@@ -454,7 +454,7 @@ namespace TelveVo.Licensor.Utility
             {
                 int wordsize = w.Value.Length;
                 idx = 0;
-                bool isnum = obfuscator.IsMatch(w.Value);
+                bool isYear = yearfinder.IsMatch(w.Value);
                 // Build a collection of all characters with index info.
                 foreach (char x in w.Value)
                 {
@@ -463,7 +463,7 @@ namespace TelveVo.Licensor.Utility
                     e.SourceIndex = windex;
                     e.SourceSize = wordsize;
                     e.Index = idx;
-                    e.IsYear = isnum;
+                    e.IsYear = isYear;
                     entries.Add(e);
                     idx++;
                 }
