@@ -50,7 +50,6 @@ namespace TelveVo.Licensor.Utility
             int sum = 0;
             int p = 0;
 
-            int w = (data[p] << 8);
             int z;
             if (p >= (data.Length - 1))
             {
@@ -60,7 +59,7 @@ namespace TelveVo.Licensor.Utility
             {
                 z = data[p + 1];
             }
-            uint nibble = (uint)(w | z);
+            uint nibble = (uint)((data[p] << 8) | z);
 
             for (i = k = 0; i < sourceLength; i += 5, k = (k + 1) & 7)
             {
@@ -89,7 +88,6 @@ namespace TelveVo.Licensor.Utility
                     {
                         v = data[p];
                     }
-                    int x = v << 8;
                     int y;
                     if (p >= (data.Length - 1))
                     {
@@ -99,7 +97,7 @@ namespace TelveVo.Licensor.Utility
                     {
                         y = data[p + 1];
                     }
-                    nibble = (uint)(x | y);
+                    nibble = (uint)((v << 8) | y);
                 }
             }
             output.Append(Map.Encode(sum % 32));
