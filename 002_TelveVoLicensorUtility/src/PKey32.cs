@@ -59,7 +59,7 @@ namespace TelveVo.Licensor.Utility
             {
                 z = data[p + 1];
             }
-            uint nibble = (uint)((data[p] << 8) | z);
+            uint window = (uint)((data[p] << 8) | z);
 
             for (i = k = 0; i < sourceLength; i += 5, k = (k + 1) & 7)
             {
@@ -69,7 +69,7 @@ namespace TelveVo.Licensor.Utility
                 {
                     output.Append('-');
                 }
-                c = ((int)(nibble >> j)) & 31;
+                c = ((int)(window >> j)) & 31;
                 output.Append(Map.Encode(c));
                 sum += c * CheckMask[k];
                 if ((k & 5) == 1 || k == 4 || k == 7)
@@ -97,7 +97,7 @@ namespace TelveVo.Licensor.Utility
                     {
                         y = data[p + 1];
                     }
-                    nibble = (uint)((v << 8) | y);
+                    window = (uint)((v << 8) | y);
                 }
             }
             output.Append(Map.Encode(sum % 32));
