@@ -145,14 +145,14 @@ namespace TelveVo.Licensor.Utility
             else
             {
                 int session;
-                session = (int)tokenData[8];
-                session |= ((int)tokenData[9]) << 8;
-                session |= ((int)tokenData[10]) << 16;
-                session |= ((int)tokenData[11]) << 24;
+                session = tokenData[8];
+                session |= tokenData[9] << 8;
+                session |= tokenData[10] << 16;
+                session |= tokenData[11] << 24;
                 nonce = new byte[8];
                 for (int i = 0; i < 8; ++i)
                 {
-                    nonce[i] = (byte)tokenData[i];
+                    nonce[i] = tokenData[i];
                 }
                 return session;
             }
@@ -299,7 +299,7 @@ namespace TelveVo.Licensor.Utility
                         {
                             counterDigits++;
                             counter *= 30;
-                            counter += (long)c;
+                            counter += c;
                         }
                     }
                     else
@@ -320,7 +320,7 @@ namespace TelveVo.Licensor.Utility
                         {
                             counterDigits++;
                             counter *= 30;
-                            counter += (long)c;
+                            counter += c;
                         }
                     }
                     else
@@ -442,7 +442,7 @@ namespace TelveVo.Licensor.Utility
         public static string MakeProductTag(string productName, int length)
         {
             Regex wordfinder = new Regex("[0-9A-Z]+[a-z]*", RegexOptions.CultureInvariant);
-            Regex obfuscator = new Regex("^20[0-9][0-9]$", RegexOptions.CultureInvariant);
+            Regex yearfinder = new Regex("^20[0-9][0-9]$", RegexOptions.CultureInvariant);
             MatchCollection words = wordfinder.Matches(productName);
             List<CharEntry> entries = new List<CharEntry>();
             int windex = 0;
@@ -454,7 +454,7 @@ namespace TelveVo.Licensor.Utility
             {
                 int wordsize = w.Value.Length;
                 idx = 0;
-                bool isnum = obfuscator.IsMatch(w.Value);
+                bool isYear = yearfinder.IsMatch(w.Value);
                 // Build a collection of all characters with index info.
                 foreach (char x in w.Value)
                 {
@@ -463,7 +463,7 @@ namespace TelveVo.Licensor.Utility
                     e.SourceIndex = windex;
                     e.SourceSize = wordsize;
                     e.Index = idx;
-                    e.IsYear = isnum;
+                    e.IsYear = isYear;
                     entries.Add(e);
                     idx++;
                 }
