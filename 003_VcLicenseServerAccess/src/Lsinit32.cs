@@ -36,8 +36,8 @@ namespace VcLicenseServerAccess
 
                 // A missing export gives a zero pointer, which GetDelegateForFunctionPointer
                 // rejects with an exception; the return code of the call is ignored.
-                var mydel = Marshal.GetDelegateForFunctionPointer(GetProcAddress(systemLibAddr,"sntlInitNetworkSystem"), typeof(InitNetworkDelegate));
-                ((InitNetworkDelegate)mydel)();
+                var initNetworkSystem = Marshal.GetDelegateForFunctionPointer(GetProcAddress(systemLibAddr,"sntlInitNetworkSystem"), typeof(InitNetworkDelegate));
+                ((InitNetworkDelegate)initNetworkSystem)();
             }
             finally
             {
