@@ -1,7 +1,7 @@
 namespace TelveVo.Licensor
 {
   /// <summary>
-  /// Format of a code passed to INetworkServer.CalculateCodeHash.
+  /// Format of an activation code that is hashed.
   /// </summary>
   public enum InputFormat
   {

@@ -11,7 +11,7 @@ namespace TelveVo.Licensor
   {
     public LicenseCheckFailedEventArgs(int graceTimeSecondsLeft, IList<DelinquentHandle> delinquentHandles)
     {
-      // Seconds left in the grace countdown; the shown code does not bound the value.
+      // Seconds left in the grace countdown; any value is taken as given.
       GraceTimeSecondsLeft = graceTimeSecondsLeft;
       DelinquentHandles = delinquentHandles;
       IsCountdownAbortRequested = false;
