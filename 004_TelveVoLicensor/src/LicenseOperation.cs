@@ -18,7 +18,6 @@ namespace TelveVo.Licensor
     // The licensor's names for the operations above.
     Free = DeactivateLicense,
     Reserve = CommuteNetworkLicense,
-    Commute = ReturnCommuterCode,
     Disconnect = DisconnectNetworkLicense
   }
 }

@@ -672,7 +672,7 @@ namespace TelveVo.Licensor
                 // sent.
                 for (version = 0; version < licensesToReturn.Count; version++)
                 {
-                    if (!QueryOperation(licensesToReturn[version].FeatureName, licensesToReturn[version].FeatureVersion, LicenseOperation.Commute))
+                    if (!QueryOperation(licensesToReturn[version].FeatureName, licensesToReturn[version].FeatureVersion, LicenseOperation.ReturnCommuterCode))
                     {
                         operationAllowed = false;
                         break;
@@ -687,7 +687,7 @@ namespace TelveVo.Licensor
                 {
                     try
                     {
-                        NotifyOperationStart(LicenseOperation.Commute);
+                        NotifyOperationStart(LicenseOperation.ReturnCommuterCode);
                     }
                     catch (Exception) { }
 
@@ -700,7 +700,7 @@ namespace TelveVo.Licensor
                         {
                             for (version = 0; version < licensesToReturn.Count; version++)
                             {
-                                NotifyOperationStart(licensesToReturn[version].FeatureName, licensesToReturn[version].FeatureVersion, LicenseOperation.Commute);
+                                NotifyOperationStart(licensesToReturn[version].FeatureName, licensesToReturn[version].FeatureVersion, LicenseOperation.ReturnCommuterCode);
                             }
                             Thread.Sleep(500);
 
@@ -725,13 +725,13 @@ namespace TelveVo.Licensor
                         {
                             try
                             {
-                                NotifyOperationComplete(licensesToReturn[i].FeatureName, licensesToReturn[i].FeatureVersion, LicenseOperation.Commute);
+                                NotifyOperationComplete(licensesToReturn[i].FeatureName, licensesToReturn[i].FeatureVersion, LicenseOperation.ReturnCommuterCode);
                             }
                             catch (Exception) { }
                         }
                         try
                         {
-                            NotifyOperationComplete(LicenseOperation.Commute);
+                            NotifyOperationComplete(LicenseOperation.ReturnCommuterCode);
                         }
                         catch (Exception) { }
                     }
