@@ -382,7 +382,6 @@ namespace VcLicenseManager.View
             if (data != null)
             {
                 // create new group
-                LicenseServerViewModel svm = groups.Parent;
                 string message = await Dispatcher.InvokeAsync(() =>
                 {
                     GroupDetailsDialog dlg = new GroupDetailsDialog
@@ -396,7 +395,7 @@ namespace VcLicenseManager.View
                     return dlg.ShowDialog() == true ? "Group added." : "";
                 });
 
-                svm.IdleStatus = message;
+                groups.Parent.IdleStatus = message;
             }
         }
 

@@ -85,7 +85,7 @@ namespace VcLicenseManager.ViewModel
 			var productFeatures =
 				(from p in data.Products
 				 where p.RowState != System.Data.DataRowState.Deleted
-				 select new { Name = p.Name, Features = p.GetProductFeaturesRows().Select(pf => (int)pf.FeatureId).ToArray() }).ToArray();
+				 select new { Name = p.Name, Features = p.GetProductFeaturesRows().Select(pf => pf.FeatureId).ToArray() }).ToArray();
 
 			// Products without features are dropped so they never appear in the usage result.
 			productFeatures = productFeatures.Where(p => p.Features.Length > 0).ToArray();

@@ -596,8 +596,7 @@ namespace VcLicenseManager.ViewModel
                             if ((int)r1 >= (int)AddressHelper.ParseResult.Valid &&
                                 (int)r2 >= (int)AddressHelper.ParseResult.Valid)
                             {
-                                var r = Tuple.Create(a1, a2);
-                                return r;
+                                return Tuple.Create(a1, a2);
                             }
                             else
                             {

@@ -139,12 +139,12 @@ namespace VcLicenseManager.ViewModel
 			string available = availability.AvailableLicenses.ToString();
 			// Used excludes commuted licenses and is clamped at zero. For example, 10 total, 4
 			// available and 3 commuted gives 3 used.
-			string used = (Math.Max(0, availability.TotalActiveLicenses - availability.AvailableLicenses - availability.CommutedLicenses)).ToString();
+			string used = Math.Max(0, availability.TotalActiveLicenses - availability.AvailableLicenses - availability.CommutedLicenses).ToString();
 			// Commutable is the remaining commuter allowance, capped by what is available and
 			// floored at zero. For example, 5 commuter licenses, 2 commuted and 1 available gives
 			// min(3, 1) = 1.
 			string commutable = Math.Max(0, Math.Min(availability.TotalCommuterLicenses - availability.CommutedLicenses, availability.AvailableLicenses)).ToString();
-			string commuted = (availability.CommutedLicenses).ToString();
+			string commuted = availability.CommutedLicenses.ToString();
 			string remarks;
 
 			if (availability.ActivationTypes == FeatureActivationTypes.Both)
@@ -181,9 +181,7 @@ namespace VcLicenseManager.ViewModel
 			}
 
 			// Only products with ShowProduct set get a view model; the rest yield null.
-			ProductViewModel vm = availability.ShowProduct ? new ProductViewModel(product.Id, product.Name, total, available, used, commutable, commuted, remarks) : null;
-
-			return vm;
+			return availability.ShowProduct ? new ProductViewModel(product.Id, product.Name, total, available, used, commutable, commuted, remarks) : null;
 		}
 	}
 }
