@@ -341,7 +341,7 @@ namespace VcLicenseManager.ViewModel
                 // Borrowed products contribute one commuted and no use; active features contribute
                 // one use, with a commuted count of 0 when the product can commute and null
                 // otherwise. Entries are merged per product name.
-                var uu = c.GetCommuterClientsRows().Select((cp) => new Usage(0, 1, cp.ProductsRow.Name, cp.EndDate))
+                var clientUsage = c.GetCommuterClientsRows().Select((cp) => new Usage(0, 1, cp.ProductsRow.Name, cp.EndDate))
                     .Concat(usage.Select(up => new Usage(1, (!up.NewLicense ? 0 : (int?)null), up.Name, null)))
                     .GroupBy(cp => cp.Product)
                     .Select(g =>
@@ -354,12 +354,12 @@ namespace VcLicenseManager.ViewModel
                 // totals across the selection.
                 if (this.UsedProducts == null)
                 {
-                    this.UsedProducts = uu;
+                    this.UsedProducts = clientUsage;
                 }
                 else
                 {
                     this.UsedProducts = this.UsedProducts
-                        .Concat(uu)
+                        .Concat(clientUsage)
                         .GroupBy(cp => cp.Product)
                         .Select(g =>
                         {

@@ -241,8 +241,8 @@ namespace VcLicenseManager.ViewModel
 						decimals = 1;
 				}
 
-				var numText = estimate / Math.Pow(10, sizeClass * 3);
-				var newEstimate = numText.ToString($"F{decimals}");
+				var scaledEstimate = estimate / Math.Pow(10, sizeClass * 3);
+				var newEstimate = scaledEstimate.ToString($"F{decimals}");
 				AddressCountEstimate = newEstimate + GetSizeClassLabel(sizeClass);
 				return true;
 			}

@@ -51,10 +51,10 @@ namespace VcLicenseManager.ViewModel
 			set
 			{
 				// A null from the UI is stored as false, so IsMember never returns null.
-				var vot = value ?? false;
-				if (vot != _isMember)
+				var isMember = value ?? false;
+				if (isMember != _isMember)
 				{
-					_isMember = vot;
+					_isMember = isMember;
 					OnPropertyChanged(nameof(IsMember));
 				}
 			}

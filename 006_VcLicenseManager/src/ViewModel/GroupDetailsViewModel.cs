@@ -612,9 +612,9 @@ namespace VcLicenseManager.ViewModel
                         var avail = featuresAvailable[f.Id];
                         var productIds = f.GetProductFeaturesRows().Select(pf => pf.ProductId).ToArray();
                         var included = includedFeatures.TryGetValue(f.Id, out var gfr);
-                        var reservedcount = gfr?.ReservedSeatCount ?? 0;
-                        var maxlimitcount = (gfr == null || gfr.IsMaxSeatCountNull()) ?  (int?)null : gfr.MaxSeatCount;
-                        return new GroupFeatureViewModel(id, avail, productIds, included, reservedcount, maxlimitcount);
+                        var reservedCount = gfr?.ReservedSeatCount ?? 0;
+                        var maxLimitCount = (gfr == null || gfr.IsMaxSeatCountNull()) ?  (int?)null : gfr.MaxSeatCount;
+                        return new GroupFeatureViewModel(id, avail, productIds, included, reservedCount, maxLimitCount);
                     }).ToArray();
                     Clients = data.Clients.Where(c => c.RowState != DataRowState.Deleted).Select(c =>
                     {

@@ -489,8 +489,8 @@ namespace VcLicenseManager.ViewModel
 				var groupFeatureRows = g.GetGroupFeaturesRows();
 				var features = new HashSet<int>((from gf in groupFeatureRows select gf.FeatureId));
 				var usedCount = 0;
-				var reservedCountValue = 0;
-				var reservedCountSetValue = false;
+				var reservedCount = 0;
+				var isReservationShort = false;
 				var addressRanges = g.GetGroupAddressRangesRows();
 				// A client belongs to the group when its address lies in one of the group's ranges
 				// or when it is listed explicitly. The HashSet counts a client in both only once.
@@ -515,16 +515,16 @@ namespace VcLicenseManager.ViewModel
 						select gf.ReservedSeatCount)
 							.DefaultIfEmpty(0).Min()
 						- productUsage.Take(index).Where(u => u.Features.IsSupersetOf(entry.Features)).Sum(u => u.DistinctReservedSeats);
-					reservedCountValue += entry.DistinctReservedSeats;
+					reservedCount += entry.DistinctReservedSeats;
 					usedCount += entry.DistinctUsedSeats;
 					// One product short of seats marks the whole group total with "*".
 					if (entry.DistinctAvailableSeats < entry.DistinctReservedSeats)
-						reservedCountSetValue = true;
+						isReservationShort = true;
 				}
 				var clientCountStr = matchingClientIds.Count.ToString();
 				var usedCountStr = usedCount.ToString();
-				var reservedCountStr = reservedCountSetValue ? (reservedCountValue.ToString() + "*") : reservedCountValue.ToString();
-				var remarks = reservedCountSetValue ? "* Not enough licenses to fill reservation." : "";
+				var reservedCountStr = isReservationShort ? (reservedCount.ToString() + "*") : reservedCount.ToString();
+				var remarks = isReservationShort ? "* Not enough licenses to fill reservation." : "";
 				return new GroupViewModel { Id = g.Id, Name = g.Name, ClientCount = clientCountStr, UsedCount = usedCountStr, ReservedCount = reservedCountStr, Remarks = remarks };
 			}));
 		}
