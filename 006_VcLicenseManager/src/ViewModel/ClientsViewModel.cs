@@ -84,7 +84,7 @@ namespace VcLicenseManager.ViewModel
 											}
 											else
 											{
-												// Permission rows are deleted before the client row
+												// Group membership rows are deleted before the client row
 												// they belong to.
 												foreach (var gcRow in client.GetGroupClientsRows())
 												{

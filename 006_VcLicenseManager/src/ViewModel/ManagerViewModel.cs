@@ -252,7 +252,7 @@ namespace VcLicenseManager.ViewModel
 						// Raising a reservation raises every feature. Lowering it lowers only the
 						// least shared features, so other products keep their reservations.
 						foreach (var f in _features)
-							// increasing the overall reserved license count may require other product too reserve licenses
+							// increasing the overall reserved license count may require other products to reserve licenses
 							f.ReservedCount = Math.Max(value, f.ReservedCount);
 						foreach (var f in SmallestShareGroup)
 							f.ReservedCount = value;

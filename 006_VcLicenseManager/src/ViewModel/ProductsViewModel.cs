@@ -21,9 +21,9 @@ namespace VcLicenseManager.ViewModel
 		private ProductViewModel _selectedProduct;
 
 		/// <summary>
-		/// Make a new view model for three top-level views.
+		/// Make a new view model for the products view.
 		/// </summary>
-		/// <param name="parent"> The page object which contains each of the three view models. </param>
+		/// <param name="parent"> The license server view model, which holds every details view. </param>
 		public ProductsViewModel(LicenseServerViewModel parent)
 			: base(parent)
 		{
@@ -47,7 +47,7 @@ namespace VcLicenseManager.ViewModel
 								.Where(p => p.ViewModel != null)
 								.ToArray();
 
-				//	Fine the supersets and modify view model
+				//	Find the supersets and modify view model
 				foreach (var p in np)
 				{
 					//	Find any product which is a superset of this product
@@ -94,7 +94,7 @@ namespace VcLicenseManager.ViewModel
 		}
 
 		/// <summary>
-		/// Treu if there is a product selected.
+		/// True if there is a product selected.
 		/// </summary>
 		public bool IsProductSelected
 		{
@@ -130,7 +130,7 @@ namespace VcLicenseManager.ViewModel
 		/// Create a view model from a product row.
 		/// </summary>
 		/// <param name="product"> The data source. </param>
-		/// <returns> The equivocal view model. </returns>
+		/// <returns> The matching view model. </returns>
 		private ProductViewModel MakeProductViewModel(LicenseData.ProductsRow product)
 		{
 			// Returns null when the product should not be shown; the caller filters those out.

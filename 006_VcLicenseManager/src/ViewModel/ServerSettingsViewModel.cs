@@ -26,7 +26,7 @@ namespace VcLicenseManager.ViewModel
 		private ScheduleHelper _scheduleHelper = new ScheduleHelper();
 
 		/// <summary>
-		/// Task object used to load the emaila notification helper asynchronously.
+		/// Task object used to load the e-mail notification helper asynchronously.
 		/// </summary>
 		private Task _loadHelperTask = default(Task);
 
@@ -554,7 +554,7 @@ namespace VcLicenseManager.ViewModel
 		}
 
 		/// <summary>
-		/// Save the current setttings to the license server.
+		/// Save the current settings to the license server.
 		/// </summary>
 		public async Task SaveSettings()
 		{
@@ -766,7 +766,7 @@ namespace VcLicenseManager.ViewModel
 		}
 
 		/// <summary>
-		/// Property changed events for the help properly loaded.
+		/// Raises the property changed events of the notification settings once the helper has loaded.
 		/// </summary>
 		private void OnHelperLoaded()
 		{

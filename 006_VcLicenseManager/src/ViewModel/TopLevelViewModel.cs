@@ -4,7 +4,8 @@ namespace VcLicenseManager.ViewModel
 	using System.Windows;
 
 	/// <summary>
-	/// Base class for one of the three "views".
+	/// Base class for a window's view model: its message boxes go to the window through
+	/// MessageBoxRequested.
 	/// </summary>
 	internal class TopLevelViewModel
 		: InteractiveViewModel
@@ -21,7 +22,7 @@ namespace VcLicenseManager.ViewModel
 		/// <summary>
 		/// Ask the listener to show a message box.
 		/// </summary>
-		/// <param name="message"> Test to display. </param>
+		/// <param name="message"> Text to display. </param>
 		/// <param name="title"> Title of message box. </param>
 		/// <param name="button"> Button combination to display. </param>
 		/// <param name="image"> Message box icon. </param>

@@ -9,14 +9,14 @@ namespace VcLicenseManager.ViewModel
 	internal class ViewModelBase : INotifyPropertyChanged
 	{
 		/// <summary>
-		/// 跟相关property挂钩的事件，OnPropertyChanged被调时出发
+		/// Raised by OnPropertyChanged when a property changes.
 		/// </summary>
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		/// <summary>
-		/// 触发某属性已改变事件
+		/// Raises PropertyChanged for a property.
 		/// </summary>
-		/// <param name="propertyName">属性名称</param>
+		/// <param name="propertyName">The name of the property.</param>
 		protected void OnPropertyChanged([CallerMemberName]string propertyName = null)
 		{
 			if (_suspendCount > 0)
