@@ -57,12 +57,12 @@ namespace VcLicenseServerModule
                     OperationResult result;
                     try
                     {
-                        var requestWriterResult = await _client.PutRequest3Async(new PutRequest3Request(_computerId, RequestId, _sentCount, buf));
-                        result = requestWriterResult.PutRequest3Result;
+                        var response = await _client.PutRequest3Async(new PutRequest3Request(_computerId, RequestId, _sentCount, buf));
+                        result = response.PutRequest3Result;
                         if (result != null && result.Type == Enum.OperationResultType.Success) {
                             // Each successful chunk may hand back a new request id, which must be
                             // sent with the next chunk.
-                            this.RequestId = requestWriterResult.newRequestId;
+                            this.RequestId = response.newRequestId;
                         } else {
                             this.Failed = true;
                             this.Error = result == null ? "5752: Server error occurred." : result.Message;
