@@ -1,66 +1,58 @@
 namespace TelveVo.Licensor.Internal
 {
+    using System;
     using TelveVo.Licensor.Internal.API;
 
     /// <summary>
-    /// Builds the request from explicitly supplied dependencies, with no composition imports.
+    /// Request that writes the configuration and then records how many licenses the container
+    /// holds.
     /// </summary>
-    internal class PersistLicensesRequestFactoryBase
-    {
-        protected PersistLicensesRequest CreatePersistLicensesRequest(ILicenseContainer licenseContainer, ILicensorConfiguration licensorConfiguration)
-        {
-            return new PersistLicensesRequest(licenseContainer, licensorConfiguration);
-        }
-    }
-
-    /// <summary>
-    /// Supplies only the configuration from an import; the caller or a subclass must provide the
-    /// container.
-    /// </summary>
-    internal class PersistLicensesRequestConfigFactory : PersistLicensesRequestFactoryBase
+    internal class PersistLicensesRequest : Request, IPersistLicensesRequest
     {
         /// <summary>
-        /// The import for the parameter: licensorConfiguration 
+        /// Stays 0 until the request has run, so reading it beforehand gives 0 rather than a count.
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(ILicensorConfiguration))]
-        private ILicensorConfiguration _licensorConfiguration = default(ILicensorConfiguration);
+        private int _licensesPersisted;
+        private readonly ILicenseContainer _licenseContainer;
+        private readonly ILicensorConfiguration _licensorConfiguration;
 
-        protected PersistLicensesRequest CreateConfiguredPersistLicensesRequest(ILicenseContainer licenseContainer)
+        public PersistLicensesRequest(
+            ILicenseContainer licenseContainer,
+            ILicensorConfiguration licensorConfiguration)
         {
-            var result = this._licensorConfiguration;
-            return new PersistLicensesRequest(licenseContainer, result);
+            try
+            {
+                this._licenseContainer = licenseContainer;
+                this._licensorConfiguration = licensorConfiguration;
+            }
+            catch (Exception)
+            {
+                this.Dispose(true);
+                throw;
+            }
         }
-    }
 
-    /// <summary>
-    /// Adds the license container import, so the most derived factory needs no arguments and both
-    /// imports come from composition.
-    /// </summary>
-    internal class PersistLicensesRequestLicenseContainerFactory : PersistLicensesRequestConfigFactory
-    {
         /// <summary>
-        /// The import for the parameter: licenseContainer 
+        /// Get the count of persisted licenses
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(ILicenseContainer))]
-        private ILicenseContainer _licenseContainer = default(ILicenseContainer);
-
-        protected PersistLicensesRequest CreateLicenseContainerPersistLicensesRequest()
+        public virtual int LicensesPersisted
         {
-            return this.CreateConfiguredPersistLicensesRequest(
-                _licenseContainer);
+            get
+            {
+                return this._licensesPersisted;
+            }
         }
-    }
 
-    /// <summary>
-    /// Exported factory whose instances have all dependencies supplied by composition imports in
-    /// its base classes.
-    /// </summary>
-    [System.ComponentModel.Composition.Export(typeof(IFactory<IPersistLicensesRequest>))]
-    internal class PersistLicensesRequestFactory : PersistLicensesRequestLicenseContainerFactory, IFactory<IPersistLicensesRequest>
-    {
-        public virtual IPersistLicensesRequest CreateInstance()
+        /// <summary>
+        /// Method provides a hook for handling the request
+        /// </summary>
+        protected override void DoRequest()
         {
-            return this.CreateLicenseContainerPersistLicensesRequest();
+            // Write first; if writing throws, the count is not updated and keeps its previous
+            // value.
+            this._licensorConfiguration.WriteConfiguration();
+            // The count is the container total after writing, not how many changed in this call.
+            this._licensesPersisted = this._licenseContainer.GetLicenseCount();
         }
     }
 }
