@@ -1,46 +1,37 @@
 namespace TelveVo.Licensor.Internal
 {
+    using System;
     using TelveVo.Licensor.Internal.API;
 
     /// <summary>
-    /// Builds the request from an explicitly supplied configuration.
+    /// Request that reloads configuration, passing the time the request ran.
     /// </summary>
-    internal class ReadConfigurationSettingsRequestFactoryBase
+    internal class ReadConfigurationSettingsRequest : Request, IReadConfigurationSettingsRequest
     {
-        protected ReadConfigurationSettingsRequest CreateReadConfigurationSettingsRequest(ILicensorConfiguration licensorConfiguration)
-        {
-            return new ReadConfigurationSettingsRequest(licensorConfiguration);
-        }
-    }
+        private readonly ILicensorConfiguration _licensorConfiguration;
 
-    /// <summary>
-    /// Supplies the configuration from a composition import, so it stays null until the container
-    /// satisfies this part's imports.
-    /// </summary>
-    internal class ReadConfigurationSettingsRequestConfigFactory : ReadConfigurationSettingsRequestFactoryBase
-    {
+        public ReadConfigurationSettingsRequest(
+            ILicensorConfiguration licensorConfiguration)
+        {
+            try
+            {
+                this._licensorConfiguration = licensorConfiguration;
+            }
+            catch (Exception)
+            {
+                this.Dispose(true);
+                throw;
+            }
+        }
+
         /// <summary>
-        /// The import for the parameter: licensorConfiguration 
+        /// Method provides a hook for handling the request
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(ILicensorConfiguration))]
-        private ILicensorConfiguration _licensorConfiguration = default(ILicensorConfiguration);
-
-        protected ReadConfigurationSettingsRequest CreateConfiguredReadConfigurationSettingsRequest()
+        protected override void DoRequest()
         {
-            return new ReadConfigurationSettingsRequest(
-                _licensorConfiguration);
-        }
-    }
-
-    /// <summary>
-    /// Exported factory that returns a new read request on every call.
-    /// </summary>
-    [System.ComponentModel.Composition.Export(typeof(IFactory<IReadConfigurationSettingsRequest>))]
-    internal class ReadConfigurationSettingsRequestFactory : ReadConfigurationSettingsRequestConfigFactory, IFactory<IReadConfigurationSettingsRequest>
-    {
-        public virtual IReadConfigurationSettingsRequest CreateInstance()
-        {
-            return this.CreateConfiguredReadConfigurationSettingsRequest();
+            // Local time, not UTC, is what the configuration receives as the read time.
+            var now = DateTime.Now;
+            this._licensorConfiguration.ReadConfiguration(now);
         }
     }
 }
