@@ -1,85 +1,78 @@
 namespace TelveVo.Licensor.Internal
 {
+    using System;
     using TelveVo.Licensor.Internal.API;
 
     /// <summary>
-    /// Builds the request from all three dependencies supplied explicitly.
+    /// Request that releases one license handle natively and drops it from the handle store.
     /// </summary>
-    internal class ReleaseLicenseRequestFactoryBase
+    internal class ReleaseLicenseRequest : Request, IReleaseLicenseRequest
     {
-        protected ReleaseLicenseRequest CreateReleaseLicenseRequest(IComputerIdFactory computerIdFactory, IHandleStore handleStore, INativeLicenseApi nativeLicenseApi)
-        {
-            return new ReleaseLicenseRequest(computerIdFactory, handleStore, nativeLicenseApi);
-        }
-    }
-
-    /// <summary>
-    /// Supplies the native license API from an import; each subclass adds one more import until no
-    /// arguments remain.
-    /// </summary>
-    internal class ReleaseLicenseRequestNativeApiFactory : ReleaseLicenseRequestFactoryBase
-    {
+        private readonly IComputerIdFactory _computerIdFactory;
+        private readonly IHandleStore _handleStore;
+        private readonly INativeLicenseApi _nativeLicenseApi;
         /// <summary>
-        /// The import for the parameter: nativeLicenseApi 
+        /// Zero means no handle has been set; the caller sets it through LicenseHandle before
+        /// running.
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(INativeLicenseApi))]
-        private INativeLicenseApi _nativeLicenseApi = default(INativeLicenseApi);
+        private uint _handle;
 
-        protected ReleaseLicenseRequest CreateNativeApiReleaseLicenseRequest(IComputerIdFactory computerIdFactory, IHandleStore handleStore)
+        public ReleaseLicenseRequest(
+            IComputerIdFactory computerIdFactory,
+            IHandleStore handleStore,
+            INativeLicenseApi nativeLicenseApi)
         {
-            var result = this._nativeLicenseApi;
-            return new ReleaseLicenseRequest(computerIdFactory, handleStore, result);
+            try
+            {
+                this._computerIdFactory = computerIdFactory;
+                this._handleStore = handleStore;
+                this._nativeLicenseApi = nativeLicenseApi;
+                this._handle = default(uint);
+            }
+            catch (Exception)
+            {
+                this.Dispose(true);
+                throw;
+            }
         }
-    }
 
-    /// <summary>
-    /// Supplies the handle store from an import and passes it down with the native API.
-    /// </summary>
-    internal class ReleaseLicenseRequestHandleStoreFactory : ReleaseLicenseRequestNativeApiFactory
-    {
         /// <summary>
-        /// The import for the parameter: handleStore 
+        /// Handle of the license to release
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(IHandleStore))]
-        private IHandleStore _handleStore = default(IHandleStore);
-
-        protected ReleaseLicenseRequest CreateHandleStoreReleaseLicenseRequest(IComputerIdFactory computerIdFactory)
+        public virtual uint LicenseHandle
         {
-            var result = this._handleStore;
-            return this.CreateNativeApiReleaseLicenseRequest(
-                computerIdFactory, result);
-        }
-    }
+            get
+            {
+                return this._handle;
+            }
 
-    /// <summary>
-    /// Supplies the computer id factory, the last dependency, so the creation method here takes no
-    /// arguments.
-    /// </summary>
-    internal class ReleaseLicenseRequestComputerIdFactory : ReleaseLicenseRequestHandleStoreFactory
-    {
+            set
+            {
+                this._handle = value;
+            }
+        }
+
         /// <summary>
-        /// The import for the parameter: computerIdFactory 
+        /// Method provides a hook for handling the request
         /// </summary>
-        [System.ComponentModel.Composition.Import(typeof(IComputerIdFactory))]
-        private IComputerIdFactory _computerIdFactory = default(IComputerIdFactory);
-
-        protected ReleaseLicenseRequest CreateComputerIdReleaseLicenseRequest()
+        protected override void DoRequest()
         {
-            return this.CreateHandleStoreReleaseLicenseRequest(
-                _computerIdFactory);
-        }
-    }
+            var handle = this._handle;
+            // The computer id is sent to the native release call as "computerId=" followed by this
+            // part.
+            var computerIdPart = this._computerIdFactory.ThisComputer.IdPart;
+            var serverData = default(NativeServerData);
+            serverData.Input = "computerId=" + computerIdPart;
+            // A zero handle is never in the store, so removal is skipped, but the native release
+            // is still called.
+            if (handle != 0)
+            {
+                // The handle is removed from the store before the native call, so it is gone even
+                // if the release throws.
+                this._handleStore.RemoveHandle(handle);
+            }
 
-    /// <summary>
-    /// Exported factory whose requests get every dependency from composition imports in its base
-    /// classes.
-    /// </summary>
-    [System.ComponentModel.Composition.Export(typeof(IFactory<IReleaseLicenseRequest>))]
-    internal class ReleaseLicenseRequestFactory : ReleaseLicenseRequestComputerIdFactory, IFactory<IReleaseLicenseRequest>
-    {
-        public virtual IReleaseLicenseRequest CreateInstance()
-        {
-            return this.CreateComputerIdReleaseLicenseRequest();
+            this._nativeLicenseApi.ReleaseLicense(this._handle, ref serverData);
         }
     }
 }
