@@ -10,9 +10,9 @@ namespace TelveVo.Licensor.Internal
     /// </summary>
     internal class LicenseInfoCreatorBase
     {
-        protected LicenseInfo CreateLicenseInfo(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c, IFactory<IReturnLicenseRequest> _d, IFactory<ICleanExpiredBorrowedLicenseRequest> _e, IFactory<IGetClientsRequest> _f, IFactory<IGetBorrowedLicenseInfoRequest> _g, IFactory<IIssueRemoteBorrowedLicenseRequest> _h)
+        protected LicenseInfo CreateLicenseInfo(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory, IFactory<ICleanExpiredBorrowedLicenseRequest> cleanExpiredBorrowedLicenseRequestFactory, IFactory<IGetClientsRequest> getClientsRequestFactory, IFactory<IGetBorrowedLicenseInfoRequest> getBorrowedLicenseInfoRequestFactory, IFactory<IIssueRemoteBorrowedLicenseRequest> issueRemoteBorrowedLicenseRequestFactory)
         {
-            return new LicenseInfo(_a, _b, _c, _d, _e, _f, _g, _h);
+            return new LicenseInfo(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, getClientsRequestFactory, getBorrowedLicenseInfoRequestFactory, issueRemoteBorrowedLicenseRequestFactory);
         }
     }
 
@@ -23,88 +23,84 @@ namespace TelveVo.Licensor.Internal
         /// first.
         /// </summary>
         [Import(typeof(IFactory<IIssueRemoteBorrowedLicenseRequest>))]
-        private IFactory<IIssueRemoteBorrowedLicenseRequest> _arg;
-        /// <summary>
-        /// Each private _arg belongs to its own level, so the same field name in subclasses does
-        /// not clash.
-        /// </summary>
-        protected LicenseInfo CreateWithIssueRemoteBorrow(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c, IFactory<IReturnLicenseRequest> _d, IFactory<ICleanExpiredBorrowedLicenseRequest> _e, IFactory<IGetClientsRequest> _f, IFactory<IGetBorrowedLicenseInfoRequest> _g)
+        private IFactory<IIssueRemoteBorrowedLicenseRequest> _issueRemoteBorrowedLicenseRequestFactory;
+        protected LicenseInfo CreateWithIssueRemoteBorrow(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory, IFactory<ICleanExpiredBorrowedLicenseRequest> cleanExpiredBorrowedLicenseRequestFactory, IFactory<IGetClientsRequest> getClientsRequestFactory, IFactory<IGetBorrowedLicenseInfoRequest> getBorrowedLicenseInfoRequestFactory)
         {
-            IFactory<IIssueRemoteBorrowedLicenseRequest> _h = _arg;
-            return new LicenseInfo(_a, _b, _c, _d, _e, _f, _g, _h);
+            IFactory<IIssueRemoteBorrowedLicenseRequest> issueRemoteBorrowedLicenseRequestFactory = _issueRemoteBorrowedLicenseRequestFactory;
+            return new LicenseInfo(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, getClientsRequestFactory, getBorrowedLicenseInfoRequestFactory, issueRemoteBorrowedLicenseRequestFactory);
         }
     }
 
     class BorrowedLicenseInfoCreator : IssueRemoteBorrowedLicenseCreator
     {
         [Import(typeof(IFactory<IGetBorrowedLicenseInfoRequest>))]
-        private IFactory<IGetBorrowedLicenseInfoRequest> _arg;
-        protected LicenseInfo CreateWithBorrowedLicenseInfo(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c, IFactory<IReturnLicenseRequest> _d, IFactory<ICleanExpiredBorrowedLicenseRequest> _e, IFactory<IGetClientsRequest> _f)
+        private IFactory<IGetBorrowedLicenseInfoRequest> _getBorrowedLicenseInfoRequestFactory;
+        protected LicenseInfo CreateWithBorrowedLicenseInfo(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory, IFactory<ICleanExpiredBorrowedLicenseRequest> cleanExpiredBorrowedLicenseRequestFactory, IFactory<IGetClientsRequest> getClientsRequestFactory)
         {
             // Supplies this level's factory as the last constructor argument. Outer levels supply
             // the arguments before it.
-            return CreateWithIssueRemoteBorrow(_a, _b, _c, _d, _e, _f, _arg);
+            return CreateWithIssueRemoteBorrow(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, getClientsRequestFactory, _getBorrowedLicenseInfoRequestFactory);
         }
     }
 
     class GetClientsCreator : BorrowedLicenseInfoCreator
     {
         [Import(typeof(IFactory<IGetClientsRequest>))]
-        private IFactory<IGetClientsRequest> _arg;
-        protected LicenseInfo CreateWithGetClients(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c, IFactory<IReturnLicenseRequest> _d, IFactory<ICleanExpiredBorrowedLicenseRequest> _e)
+        private IFactory<IGetClientsRequest> _getClientsRequestFactory;
+        protected LicenseInfo CreateWithGetClients(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory, IFactory<ICleanExpiredBorrowedLicenseRequest> cleanExpiredBorrowedLicenseRequestFactory)
         {
-            return CreateWithBorrowedLicenseInfo(_a, _b, _c, _d, _e, _arg);
+            return CreateWithBorrowedLicenseInfo(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, _getClientsRequestFactory);
         }
     }
 
     class CleanExpiredBorrowedLicenseCreator : GetClientsCreator
     {
         [Import(typeof(IFactory<ICleanExpiredBorrowedLicenseRequest>))]
-        private IFactory<ICleanExpiredBorrowedLicenseRequest> _arg;
-        protected LicenseInfo CreateWithCleanExpired(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c, IFactory<IReturnLicenseRequest> _d)
+        private IFactory<ICleanExpiredBorrowedLicenseRequest> _cleanExpiredBorrowedLicenseRequestFactory;
+        protected LicenseInfo CreateWithCleanExpired(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory)
         {
-            return CreateWithGetClients(_a, _b, _c, _d, _arg);
+            return CreateWithGetClients(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, _cleanExpiredBorrowedLicenseRequestFactory);
         }
     }
 
     class ReturnLicenseCreator : CleanExpiredBorrowedLicenseCreator
     {
         [Import(typeof(IFactory<IReturnLicenseRequest>))]
-        private IFactory<IReturnLicenseRequest> _arg;
-        protected LicenseInfo CreateWithReturn(ILicenseContainer _a, IRequestHandler _b, IFactory<IBorrowLicenseRequest> _c)
+        private IFactory<IReturnLicenseRequest> _returnLicenseRequestFactory;
+        protected LicenseInfo CreateWithReturn(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory)
         {
-            return CreateWithCleanExpired(_a, _b, _c, _arg);
+            return CreateWithCleanExpired(licenseContainer, requestHandler, borrowLicenseRequestFactory, _returnLicenseRequestFactory);
         }
     }
 
     class BorrowLicenseCreator : ReturnLicenseCreator
     {
         [Import(typeof(IFactory<IBorrowLicenseRequest>))]
-        private IFactory<IBorrowLicenseRequest> _arg;
-        protected LicenseInfo CreateWithBorrow(ILicenseContainer _a, IRequestHandler _b)
+        private IFactory<IBorrowLicenseRequest> _borrowLicenseRequestFactory;
+        protected LicenseInfo CreateWithBorrow(ILicenseContainer licenseContainer, IRequestHandler requestHandler)
         {
-            return CreateWithReturn(_a, _b, _arg);
+            return CreateWithReturn(licenseContainer, requestHandler, _borrowLicenseRequestFactory);
         }
     }
 
     class RequestHandlerCreator : BorrowLicenseCreator
     {
         [Import(typeof(IRequestHandler))]
-        private IRequestHandler _arg;
-        protected LicenseInfo CreateWithRequestHandler(ILicenseContainer _a)
+        private IRequestHandler _requestHandler;
+        protected LicenseInfo CreateWithRequestHandler(ILicenseContainer licenseContainer)
         {
-            return CreateWithBorrow(_a, _arg);
+            return CreateWithBorrow(licenseContainer, _requestHandler);
         }
     }
 
     class LicenseContainerCreator : RequestHandlerCreator
     {
         [Import(typeof(ILicenseContainer))]
-        private ILicenseContainer _arg;
+        private ILicenseContainer _licenseContainer;
         protected LicenseInfo CreateWithLicenseContainer()
         {
             // The outermost level supplies the first constructor argument, the license container.
-            return CreateWithRequestHandler(_arg);
+            return CreateWithRequestHandler(_licenseContainer);
         }
     }
 

@@ -43,7 +43,7 @@ namespace TelveVo.Licensor.Internal
         /// imports use implicitly.
         /// </summary>
         [Import(typeof(IFactory<IRequestLicenseRequest>))]
-		private IFactory<IRequestLicenseRequest> _RequestLicenseRequestFactory;
+		private IFactory<IRequestLicenseRequest> _requestLicenseRequestFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithRequestLicenseFactory(
 			IComputerIdFactory computerIdFactory,
@@ -54,7 +54,7 @@ namespace TelveVo.Licensor.Internal
 			IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory
 		)
 		{
-			IFactory<IRequestLicenseRequest> requestLicenseRequestFactory = this._RequestLicenseRequestFactory;
+			IFactory<IRequestLicenseRequest> requestLicenseRequestFactory = this._requestLicenseRequestFactory;
 			return new UpdateLicensesRequest(
 				computerIdFactory,
 				handleStore,
@@ -70,7 +70,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithReleaseLicenseFactory : UpdateLicensesRequestWithRequestLicenseFactory
     {
         [Import]
-        private IFactory<IReleaseLicenseRequest> _ReleaseLicenseRequestFactory;
+        private IFactory<IReleaseLicenseRequest> _releaseLicenseRequestFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithReleaseFactory(
 			IComputerIdFactory computerIdFactory,
@@ -86,7 +86,7 @@ namespace TelveVo.Licensor.Internal
 				nativeLicenseApi,
 				pendingReacquireQueue,
 				serverConnectionManager,
-				this._ReleaseLicenseRequestFactory
+				this._releaseLicenseRequestFactory
 			);
 		}
     }
@@ -94,7 +94,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithServerConnectionFactory : UpdateLicensesRequestWithReleaseLicenseFactory
     {
         [Import]
-        private IServerConnectionManager _ServerConnectionManager;
+        private IServerConnectionManager _serverConnectionManager;
 
 		protected UpdateLicensesRequest CreateRequestWithServerConnection(
 			IComputerIdFactory computerIdFactory,
@@ -108,7 +108,7 @@ namespace TelveVo.Licensor.Internal
 				handleStore,
 				nativeLicenseApi,
 				pendingReacquireQueue,
-				this._ServerConnectionManager
+				this._serverConnectionManager
 			);
 		}
     }
@@ -116,7 +116,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithPendingReacquireFactory : UpdateLicensesRequestWithServerConnectionFactory
     {
         [Import]
-        private IPendingReacquireQueue _PendingReacquireQueue;
+        private IPendingReacquireQueue _pendingReacquireQueue;
 
 		protected UpdateLicensesRequest CreateRequestWithPendingQueue(
 			IComputerIdFactory computerIdFactory,
@@ -128,7 +128,7 @@ namespace TelveVo.Licensor.Internal
 				computerIdFactory,
 				handleStore,
 				nativeLicenseApi,
-				this._PendingReacquireQueue
+				this._pendingReacquireQueue
 			);
 		}
     }
@@ -136,7 +136,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithNativeLicenseApiFactory : UpdateLicensesRequestWithPendingReacquireFactory
     {
         [Import]
-        private INativeLicenseApi _NativeLicenseApi;
+        private INativeLicenseApi _nativeLicenseApi;
 
 		protected UpdateLicensesRequest CreateRequestWithNativeApi(
 			IComputerIdFactory computerIdFactory,
@@ -146,7 +146,7 @@ namespace TelveVo.Licensor.Internal
 			return this.CreateRequestWithPendingQueue(
 				computerIdFactory,
 				handleStore,
-				this._NativeLicenseApi
+				this._nativeLicenseApi
 			);
 		}
     }
@@ -154,7 +154,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithHandleStoreFactory : UpdateLicensesRequestWithNativeLicenseApiFactory
     {
         [Import]
-        private IHandleStore _HandleStore;
+        private IHandleStore _handleStore;
 
 		protected UpdateLicensesRequest CreateRequestWithHandleStore(
 			IComputerIdFactory computerIdFactory
@@ -162,7 +162,7 @@ namespace TelveVo.Licensor.Internal
 		{
 			return this.CreateRequestWithNativeApi(
 				computerIdFactory,
-				this._HandleStore
+				this._handleStore
 			);
 		}
     }
@@ -174,12 +174,12 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithComputerIdFactory : UpdateLicensesRequestWithHandleStoreFactory
     {
         [Import]
-        private IComputerIdFactory _ComputerIdFactory;
+        private IComputerIdFactory _computerIdFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithComputerId()
 		{
 			return this.CreateRequestWithHandleStore(
-				this._ComputerIdFactory
+				this._computerIdFactory
 			);
 		}
     }

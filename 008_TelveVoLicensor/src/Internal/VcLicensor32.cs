@@ -112,25 +112,22 @@ namespace TelveVo.Licensor.Internal {
     internal class BorrowRequestFactoryWithConnection : BorrowRequestFactoryBase {
 
         [System.ComponentModel.Composition.Import(typeof(IServerConnectionManager))]
-        private IServerConnectionManager _arg;
+        private IServerConnectionManager _serverConnectionManager;
 
         protected IssueRemoteBorrowedLicenseRequest CreateBorrowRequest(INativeBorrowApi nativeBorrowApi) {
-            IServerConnectionManager serverConnectionManager = this._arg;
+            IServerConnectionManager serverConnectionManager = this._serverConnectionManager;
 
             return this.CreateBorrowRequest(nativeBorrowApi, serverConnectionManager);
         }
     }
 
-    /// <summary>
-    /// This _arg hides the base class's field of the same name; each level reads its own import.
-    /// </summary>
     internal class BorrowRequestFactoryWithApi : BorrowRequestFactoryWithConnection {
 
         [System.ComponentModel.Composition.Import(typeof(INativeBorrowApi))]
-        private INativeBorrowApi _arg;
+        private INativeBorrowApi _nativeBorrowApi;
 
         protected IssueRemoteBorrowedLicenseRequest CreateDefaultBorrowRequest() {
-            return this.CreateBorrowRequest(_arg);
+            return this.CreateBorrowRequest(_nativeBorrowApi);
         }
     }
 
@@ -683,10 +680,10 @@ namespace TelveVo.Licensor.Internal {
     internal class LicenseFactoryWithUpdateFactory : LicenseFactoryBase {
 
         [Import(typeof(IFactory<IUpdateLicenseRequest>))]
-        private IFactory<IUpdateLicenseRequest> _arg;
+        private IFactory<IUpdateLicenseRequest> _updateLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory, IFactory<IRequestLicenseRequest> requestLicenseRequestFactory) {
-            IFactory<IUpdateLicenseRequest> updateLicenseRequestFactory = this._arg;
+            IFactory<IUpdateLicenseRequest> updateLicenseRequestFactory = this._updateLicenseRequestFactory;
 
             return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, requestLicenseRequestFactory, updateLicenseRequestFactory);
         }
@@ -695,60 +692,60 @@ namespace TelveVo.Licensor.Internal {
     internal class LicenseFactoryWithRequestFactory : LicenseFactoryWithUpdateFactory {
 
         [Import(typeof(IFactory<IRequestLicenseRequest>))]
-        private IFactory<IRequestLicenseRequest> _arg;
+        private IFactory<IRequestLicenseRequest> _requestLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, _requestLicenseRequestFactory);
         }
     }
 
     internal class LicenseFactoryWithReleaseFactory : LicenseFactoryWithRequestFactory {
 
         [Import(typeof(IFactory<IReleaseLicenseRequest>))]
-        private IFactory<IReleaseLicenseRequest> _arg;
+        private IFactory<IReleaseLicenseRequest> _releaseLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, _releaseLicenseRequestFactory);
         }
     }
 
     internal class LicenseFactoryWithConnection : LicenseFactoryWithReleaseFactory {
 
         [Import(typeof(IServerConnectionManager))]
-        private IServerConnectionManager _arg;
+        private IServerConnectionManager _serverConnectionManager;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, _serverConnectionManager);
         }
     }
 
     internal class LicenseFactoryWithRequestHandler : LicenseFactoryWithConnection {
 
         [Import(typeof(IRequestHandler))]
-        private IRequestHandler _arg;
+        private IRequestHandler _requestHandler;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService) {
-            return this.CreateLicense(clientManager, renewalService, _arg);
+            return this.CreateLicense(clientManager, renewalService, _requestHandler);
         }
     }
 
     internal class LicenseFactoryWithRenewalService : LicenseFactoryWithRequestHandler {
 
         [Import(typeof(IRenewalService))]
-        private IRenewalService _arg;
+        private IRenewalService _renewalService;
 
         protected License CreateLicense(IClientManager clientManager) {
-            return this.CreateLicense(clientManager, _arg);
+            return this.CreateLicense(clientManager, _renewalService);
         }
     }
 
     internal class LicenseFactoryWithClientManager : LicenseFactoryWithRenewalService {
 
         [Import(typeof(IClientManager))]
-        private IClientManager _arg;
+        private IClientManager _clientManager;
 
         protected License CreateLicense() {
-            return this.CreateLicense(_arg);
+            return this.CreateLicense(_clientManager);
         }
     }
 
