@@ -98,9 +98,9 @@ namespace TelveVo.Licensor.Internal {
         }
     }
 
-    internal class BorrowRequestFactoryBase {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryBase {
 
-        protected IssueRemoteBorrowedLicenseRequest CreateBorrowRequest(INativeBorrowApi nativeBorrowApi, IServerConnectionManager serverConnectionManager) {
+        protected IssueRemoteBorrowedLicenseRequest CreateIssueRemoteBorrowedLicenseRequest(INativeBorrowApi nativeBorrowApi, IServerConnectionManager serverConnectionManager) {
             return new IssueRemoteBorrowedLicenseRequest(nativeBorrowApi, serverConnectionManager);
         }
     }
@@ -109,33 +109,33 @@ namespace TelveVo.Licensor.Internal {
     /// Each factory level supplies one MEF-imported dependency and passes it down, so every import
     /// must be satisfied before CreateInstance works.
     /// </summary>
-    internal class BorrowRequestFactoryWithConnection : BorrowRequestFactoryBase {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryWithConnection : IssueRemoteBorrowedLicenseRequestFactoryBase {
 
         [System.ComponentModel.Composition.Import(typeof(IServerConnectionManager))]
         private IServerConnectionManager _serverConnectionManager;
 
-        protected IssueRemoteBorrowedLicenseRequest CreateBorrowRequest(INativeBorrowApi nativeBorrowApi) {
+        protected IssueRemoteBorrowedLicenseRequest CreateIssueRemoteBorrowedLicenseRequest(INativeBorrowApi nativeBorrowApi) {
             IServerConnectionManager serverConnectionManager = this._serverConnectionManager;
 
-            return this.CreateBorrowRequest(nativeBorrowApi, serverConnectionManager);
+            return this.CreateIssueRemoteBorrowedLicenseRequest(nativeBorrowApi, serverConnectionManager);
         }
     }
 
-    internal class BorrowRequestFactoryWithApi : BorrowRequestFactoryWithConnection {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryWithApi : IssueRemoteBorrowedLicenseRequestFactoryWithConnection {
 
         [System.ComponentModel.Composition.Import(typeof(INativeBorrowApi))]
         private INativeBorrowApi _nativeBorrowApi;
 
-        protected IssueRemoteBorrowedLicenseRequest CreateDefaultBorrowRequest() {
-            return this.CreateBorrowRequest(_nativeBorrowApi);
+        protected IssueRemoteBorrowedLicenseRequest CreateDefaultIssueRemoteBorrowedLicenseRequest() {
+            return this.CreateIssueRemoteBorrowedLicenseRequest(_nativeBorrowApi);
         }
     }
 
     [System.ComponentModel.Composition.Export(typeof(IFactory<IIssueRemoteBorrowedLicenseRequest>))]
-    internal class BorrowRequestFactory : BorrowRequestFactoryWithApi, IFactory<IIssueRemoteBorrowedLicenseRequest> {
+    internal class IssueRemoteBorrowedLicenseRequestFactory : IssueRemoteBorrowedLicenseRequestFactoryWithApi, IFactory<IIssueRemoteBorrowedLicenseRequest> {
 
         public virtual IIssueRemoteBorrowedLicenseRequest CreateInstance() {
-            return CreateDefaultBorrowRequest();
+            return CreateDefaultIssueRemoteBorrowedLicenseRequest();
         }
     }
 }
