@@ -35,15 +35,15 @@ namespace TelveVo.Licensor.Internal
 		public GetBorrowedLicenseInfoRequest(INativeInfoApi nativeInfoApi)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _nativeInfoApi = nativeInfoApi;
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }

@@ -43,23 +43,23 @@ namespace TelveVo.Licensor.Internal
 		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// If an assignment throws, the finally block disposes the half-built object;
-		/// cleanupRequired is set only after every field is in place.
+		/// constructed is set only after every field is in place.
 		/// </summary>
 		public GetFeatureInfoRequest(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager,
                                      IFactory<IFeatureInfoImpl> featureInfoImplFactory)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _nativeInfoApi = nativeInfoApi;
                 _serverConnectionManager = serverConnectionManager;
                 _featureInfoImplFactory = featureInfoImplFactory;
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }
@@ -163,7 +163,7 @@ namespace TelveVo.Licensor.Internal
             System.String featureName;
             System.String featureVersion;
             System.Boolean active;
-            System.Boolean oneOnly;
+            System.Boolean readAll;
             System.DateTime now = System.DateTime.Now;
 
             // With both name and version set, only the first record is read; with either missing,
@@ -171,12 +171,12 @@ namespace TelveVo.Licensor.Internal
             if ((null != _featureName) && (null != _featureVersion))
             {
                 archive = 0;
-                oneOnly = false;
+                readAll = false;
             }
             else
             {
                 archive = 0;
-                oneOnly = true;
+                readAll = true;
             }
 
             while (_nativeInfoApi.GetFeatureSummaryInfo(_featureName, _featureVersion, archive, ref summaryInfo))
@@ -241,7 +241,7 @@ namespace TelveVo.Licensor.Internal
 
                 // Applies the single-record rule set above; stops after one record when a specific
                 // feature was named.
-                if (false == oneOnly)
+                if (false == readAll)
                 {
                     break;
                 }

@@ -29,20 +29,20 @@ namespace TelveVo.Licensor.Internal
 
 		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
-		/// Disposes itself if the assignment throws before cleanupRequired is set.
+		/// Disposes itself if the assignment throws before constructed is set.
 		/// </summary>
 		public GetHeldFeatureSourceRequest(IHandleStore handleStore)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _handleStore = handleStore;
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }

@@ -59,7 +59,7 @@ namespace TelveVo.Licensor.Internal
                                      IFactory<ILicenseInfoImpl> licenseInfoImplFactory)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _nativeInfoApi = nativeInfoApi;
@@ -72,11 +72,11 @@ namespace TelveVo.Licensor.Internal
                 _productKey = null;
                 _serverFailed = false;
                 _infoObjects = new List<ILicenseInfoImpl>();
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }
@@ -210,7 +210,7 @@ namespace TelveVo.Licensor.Internal
 
             int archive;
             int instance;
-            bool oneOnly;
+            bool walkArchives;
             bool fetchFeature;
             System.String featureName;
             System.String featureVersion;
@@ -221,15 +221,15 @@ namespace TelveVo.Licensor.Internal
             archive = 0;
             instance = 0;
             fetchFeature = true;
-            oneOnly = true;
+            walkArchives = true;
 
-            // With both name and version set, only the first archive is read (oneOnly false).
+            // With both name and version set, only the first archive is read (walkArchives false).
             // Otherwise an empty name and version are passed and archives are walked.
             if (false == String.IsNullOrEmpty(_featureName) && false == String.IsNullOrEmpty(_featureVersion))
             {
                 featureName = _featureName;
                 featureVersion = _featureVersion;
-                oneOnly = false;
+                walkArchives = false;
             }
             else
             {
@@ -238,7 +238,7 @@ namespace TelveVo.Licensor.Internal
             }
 
             // cont tells whether a failed call should move to the next archive or stop the loop.
-            for (bool cont = oneOnly; ;)
+            for (bool cont = walkArchives; ;)
             {
                 // When walking, a failure moves to the next archive, and a second failure in a row
                 // stops. Example: archive 0 has instances 0 and 1, then fails at 2; archive 1 then
@@ -257,7 +257,7 @@ namespace TelveVo.Licensor.Internal
                 }
                 // A successful call reloads cont, so any archive that returned something allows
                 // moving on.
-                cont = oneOnly;
+                cont = walkArchives;
 
                 //
                 // We only need to fetch the feature info once for a given feature

@@ -36,18 +36,18 @@ namespace TelveVo.Licensor.Internal
                                     IFactory<IServerInfoImpl> serverInfoImplFactory)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _nativeInfoApi = nativeInfoApi;
                 _serverConnectionManager = serverConnectionManager;
                 _serverInfoImplFactory = serverInfoImplFactory;
                 _serverInfo = null;
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }
@@ -80,7 +80,7 @@ namespace TelveVo.Licensor.Internal
             }
 
             NativeServerInfo info = new NativeServerInfo();
-            string[] encryptionMethodStrings;
+            string[] vendorInfoEntries;
             string[] pair;
             string serverVersion;
             // Stays empty when the vendor string has no "version" entry.
@@ -104,10 +104,10 @@ namespace TelveVo.Licensor.Internal
             serverVersion = "";
             // The vendor string is parsed as comma-separated key=value pairs; for example
             // "server=11.2,version=3" gives server "11.2" and crypt version "3".
-            encryptionMethodStrings = info.VendorInfo.Split(new char[] {','});
-            for (int i = 0; i < encryptionMethodStrings.Length; i++)
+            vendorInfoEntries = info.VendorInfo.Split(new char[] {','});
+            for (int i = 0; i < vendorInfoEntries.Length; i++)
             {
-                pair = encryptionMethodStrings[i].Split(new char[] {'='});
+                pair = vendorInfoEntries[i].Split(new char[] {'='});
                 // Entries without exactly one '=' are skipped; if a key repeats, the last one
                 // wins.
                 if (pair.Length == 2)

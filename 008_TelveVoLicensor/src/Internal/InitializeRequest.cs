@@ -32,17 +32,17 @@ namespace TelveVo.Licensor.Internal
 		public InitializeRequest(ILicensorConfiguration licensorConfiguration)
 		#region (cons body)
         {
-            bool cleanupRequired = false;
+            bool constructed = false;
             try
             {
                 _licensorConfiguration = licensorConfiguration;
                 _mode = InitializationMode.Client;
                 _settings = null;
-                cleanupRequired = true;
+                constructed = true;
             }
             finally
             {
-                if (false == cleanupRequired)
+                if (false == constructed)
                 {
                     this.Dispose(true);
                 }

@@ -7,7 +7,7 @@ namespace TelveVo.Licensor.Internal
     partial class RevokeByPermissionRequest : Request, IRevokeByPermissionRequest
     {
         /// <summary>
-        /// Dispose(true) is called only if an assignment throws before passedLock is set.
+        /// Dispose(true) is called only if an assignment throws before constructed is set.
         /// </summary>
         public RevokeByPermissionRequest(
             ILicenseContainer licenseContainer
@@ -15,18 +15,18 @@ namespace TelveVo.Licensor.Internal
             , INativeInfoApi nativeInfoApi
             , IServerConnectionManager serverConnectionManager)
         {
-            bool passedLock = false;
+            bool constructed = false;
             try
             {
                 _licenseContainer       = licenseContainer;
                 _nativeFeaturesApi      = nativeFeaturesApi;
                 _nativeInfoApi          = nativeInfoApi;
                 _serverConnectionManager = serverConnectionManager;
-                passedLock = true;
+                constructed = true;
             }
             finally
             {
-                if (!passedLock)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -23,9 +23,9 @@ namespace TelveVo.Licensor.Internal {
 		private readonly List<DelinquentHandle> _delinquentHandles = new List<DelinquentHandle>();
 
 		public UpdateLicensesRequest( IComputerIdFactory computerIdFactory, IHandleStore handleStore, INativeLicenseApi nativeLicenseApi, IPendingReacquireQueue pendingReacquireQueue, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory, IFactory<IRequestLicenseRequest> requestLicenseRequestFactory ) {
-			// flag is set only after every field is assigned. If anything throws first, the
+			// constructed is set only after every field is assigned. If anything throws first, the
 			// finally disposes the half-built request and the exception still propagates.
-			bool flag = false;
+			bool constructed = false;
 			try {
 				_computerIdFactory = computerIdFactory;
 				_handleStore = handleStore;
@@ -34,10 +34,10 @@ namespace TelveVo.Licensor.Internal {
 				_serverConnectionManager = serverConnectionManager;
 				_releaseLicenseRequestFactory = releaseLicenseRequestFactory;
 				_requestLicenseRequestFactory = requestLicenseRequestFactory;
-				flag = true;
+				constructed = true;
 			}
 			finally {
-				if ( !flag ) {
+				if ( !constructed ) {
 					Dispose( true );
 				}
 			}
