@@ -31,8 +31,7 @@ namespace TelveVo.Licensor.Internal
         protected GetClientsRequest
         BuildClientsRequest(INativeInfoApi nativeInfoApi)
         {
-            IFactory<IClientInfoImpl> clientInfoImplFactory = _clientInfoImplFactory;
-            return new GetClientsRequest(nativeInfoApi, clientInfoImplFactory);
+            return new GetClientsRequest(nativeInfoApi, _clientInfoImplFactory);
         }
 	}
 

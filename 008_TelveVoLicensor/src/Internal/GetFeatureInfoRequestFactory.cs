@@ -38,8 +38,7 @@ namespace TelveVo.Licensor.Internal
         {
             // Reads the imported field at build time, so each request gets whatever MEF has
             // composed into it.
-            IFactory<IFeatureInfoImpl> featureInfoImplFactory = _featureInfoImplFactory;
-            return new GetFeatureInfoRequest(nativeInfoApi, serverConnectionManager, featureInfoImplFactory);
+            return new GetFeatureInfoRequest(nativeInfoApi, serverConnectionManager, _featureInfoImplFactory);
         }
 	}
 

@@ -37,8 +37,7 @@ namespace TelveVo.Licensor.Internal
         {
             // Read at build time, so each request gets the factory MEF has composed into this
             // part.
-            IFactory<ILicenseInfoImpl> licenseInfoImplFactory = _licenseInfoImplFactory;
-            return new GetLicenseInfoRequest(nativeInfoApi, serverConnectionManager, licenseInfoImplFactory);
+            return new GetLicenseInfoRequest(nativeInfoApi, serverConnectionManager, _licenseInfoImplFactory);
         }
 	}
 

@@ -37,8 +37,7 @@ namespace TelveVo.Licensor.Internal
         {
             // Read at build time, so each request gets the factory MEF has composed into this
             // part.
-            IFactory<IServerInfoImpl> serverInfoImplFactory = _serverInfoImplFactory;
-            return new GetServerInfoRequest(nativeInfoApi, serverConnectionManager, serverInfoImplFactory);
+            return new GetServerInfoRequest(nativeInfoApi, serverConnectionManager, _serverInfoImplFactory);
         }
 	}
 

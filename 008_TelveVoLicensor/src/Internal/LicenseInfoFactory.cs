@@ -26,8 +26,7 @@ namespace TelveVo.Licensor.Internal
         private IFactory<IIssueRemoteBorrowedLicenseRequest> _issueRemoteBorrowedLicenseRequestFactory;
         protected LicenseInfo CreateWithIssueRemoteBorrow(ILicenseContainer licenseContainer, IRequestHandler requestHandler, IFactory<IBorrowLicenseRequest> borrowLicenseRequestFactory, IFactory<IReturnLicenseRequest> returnLicenseRequestFactory, IFactory<ICleanExpiredBorrowedLicenseRequest> cleanExpiredBorrowedLicenseRequestFactory, IFactory<IGetClientsRequest> getClientsRequestFactory, IFactory<IGetBorrowedLicenseInfoRequest> getBorrowedLicenseInfoRequestFactory)
         {
-            IFactory<IIssueRemoteBorrowedLicenseRequest> issueRemoteBorrowedLicenseRequestFactory = _issueRemoteBorrowedLicenseRequestFactory;
-            return new LicenseInfo(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, getClientsRequestFactory, getBorrowedLicenseInfoRequestFactory, issueRemoteBorrowedLicenseRequestFactory);
+            return new LicenseInfo(licenseContainer, requestHandler, borrowLicenseRequestFactory, returnLicenseRequestFactory, cleanExpiredBorrowedLicenseRequestFactory, getClientsRequestFactory, getBorrowedLicenseInfoRequestFactory, _issueRemoteBorrowedLicenseRequestFactory);
         }
     }
 

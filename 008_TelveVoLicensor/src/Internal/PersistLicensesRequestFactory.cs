@@ -27,8 +27,7 @@ namespace TelveVo.Licensor.Internal
 
         protected PersistLicensesRequest CreateConfiguredPersistLicensesRequest(ILicenseContainer licenseContainer)
         {
-            var result = this._licensorConfiguration;
-            return new PersistLicensesRequest(licenseContainer, result);
+            return new PersistLicensesRequest(licenseContainer, this._licensorConfiguration);
         }
     }
 

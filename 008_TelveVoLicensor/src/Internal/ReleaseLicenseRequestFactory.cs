@@ -27,8 +27,7 @@ namespace TelveVo.Licensor.Internal
 
         protected ReleaseLicenseRequest CreateNativeApiReleaseLicenseRequest(IComputerIdFactory computerIdFactory, IHandleStore handleStore)
         {
-            var result = this._nativeLicenseApi;
-            return new ReleaseLicenseRequest(computerIdFactory, handleStore, result);
+            return new ReleaseLicenseRequest(computerIdFactory, handleStore, this._nativeLicenseApi);
         }
     }
 
@@ -45,9 +44,8 @@ namespace TelveVo.Licensor.Internal
 
         protected ReleaseLicenseRequest CreateHandleStoreReleaseLicenseRequest(IComputerIdFactory computerIdFactory)
         {
-            var result = this._handleStore;
             return this.CreateNativeApiReleaseLicenseRequest(
-                computerIdFactory, result);
+                computerIdFactory, this._handleStore);
         }
     }
 

@@ -27,8 +27,7 @@ namespace TelveVo.Licensor.Internal
 
         protected RemoveLicenseCodesRequest CreateServerConnectionRemoveLicenseCodesRequest(IClientManager clientManager, ILicenseContainer licenseContainer, INativeFeaturesApi nativeFeaturesApi)
         {
-            var result = this._serverConnectionManager;
-            return new RemoveLicenseCodesRequest(clientManager, licenseContainer, nativeFeaturesApi, result);
+            return new RemoveLicenseCodesRequest(clientManager, licenseContainer, nativeFeaturesApi, this._serverConnectionManager);
         }
     }
 
@@ -46,9 +45,8 @@ namespace TelveVo.Licensor.Internal
 
         protected RemoveLicenseCodesRequest CreateNativeFeaturesRemoveLicenseCodesRequest(IClientManager clientManager, ILicenseContainer licenseContainer)
         {
-            var result = this._nativeFeaturesApi;
             return this.CreateServerConnectionRemoveLicenseCodesRequest(
-                clientManager, licenseContainer, result);
+                clientManager, licenseContainer, this._nativeFeaturesApi);
         }
     }
 

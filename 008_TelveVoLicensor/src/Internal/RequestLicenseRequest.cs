@@ -110,8 +110,7 @@ namespace TelveVo.Licensor.Internal
                 , IProductKeyTracker productKeyTracker
                 , IServerConnectionManager serverConnectionManager)
         {
-            IFactory<IGetLicenseInfoRequest> getLicenseInfoRequestFactory = _getLicenseInfoRequestFactory;
-            return new RequestLicenseRequest(computerIdFactory, handleStore, nativeLicenseApi, pendingReacquireQueue, productKeyTracker, serverConnectionManager, getLicenseInfoRequestFactory);
+            return new RequestLicenseRequest(computerIdFactory, handleStore, nativeLicenseApi, pendingReacquireQueue, productKeyTracker, serverConnectionManager, _getLicenseInfoRequestFactory);
         }
     }
 

@@ -130,8 +130,7 @@ namespace TelveVo.Licensor.Internal
             , INativeFeaturesApi nativeFeaturesApi
             , INativeInfoApi nativeInfoApi)
         {
-            IServerConnectionManager serverConnectionManager = _serverConnectionManager;
-            return new RevokeByPermissionRequest(licenseContainer, nativeFeaturesApi, nativeInfoApi, serverConnectionManager);
+            return new RevokeByPermissionRequest(licenseContainer, nativeFeaturesApi, nativeInfoApi, _serverConnectionManager);
         }
     }
 

@@ -26,8 +26,7 @@ namespace TelveVo.Licensor.Internal
 
 		protected UpdateLicenseRequest CreateRenewalUpdateLicenseRequest(IComputerIdFactory computerIdFactory, INativeLicenseApi nativeLicenseApi)
 		{
-			IRenewalService renewalService = _renewalService;
-			return new UpdateLicenseRequest(computerIdFactory, nativeLicenseApi, renewalService);
+			return new UpdateLicenseRequest(computerIdFactory, nativeLicenseApi, _renewalService);
 		}
 	}
 

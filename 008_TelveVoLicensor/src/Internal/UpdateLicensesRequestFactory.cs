@@ -54,7 +54,6 @@ namespace TelveVo.Licensor.Internal
 			IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory
 		)
 		{
-			IFactory<IRequestLicenseRequest> requestLicenseRequestFactory = this._requestLicenseRequestFactory;
 			return new UpdateLicensesRequest(
 				computerIdFactory,
 				handleStore,
@@ -62,7 +61,7 @@ namespace TelveVo.Licensor.Internal
 				pendingReacquireQueue,
 				serverConnectionManager,
 				releaseLicenseRequestFactory,
-				requestLicenseRequestFactory
+				this._requestLicenseRequestFactory
 			);
 		}
     }

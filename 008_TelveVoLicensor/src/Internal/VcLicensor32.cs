@@ -115,9 +115,7 @@ namespace TelveVo.Licensor.Internal {
         private IServerConnectionManager _serverConnectionManager;
 
         protected IssueRemoteBorrowedLicenseRequest CreateIssueRemoteBorrowedLicenseRequest(INativeBorrowApi nativeBorrowApi) {
-            IServerConnectionManager serverConnectionManager = this._serverConnectionManager;
-
-            return this.CreateIssueRemoteBorrowedLicenseRequest(nativeBorrowApi, serverConnectionManager);
+            return this.CreateIssueRemoteBorrowedLicenseRequest(nativeBorrowApi, this._serverConnectionManager);
         }
     }
 
@@ -683,9 +681,7 @@ namespace TelveVo.Licensor.Internal {
         private IFactory<IUpdateLicenseRequest> _updateLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory, IFactory<IRequestLicenseRequest> requestLicenseRequestFactory) {
-            IFactory<IUpdateLicenseRequest> updateLicenseRequestFactory = this._updateLicenseRequestFactory;
-
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, requestLicenseRequestFactory, updateLicenseRequestFactory);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, requestLicenseRequestFactory, this._updateLicenseRequestFactory);
         }
     }
 
