@@ -123,12 +123,12 @@ namespace TelveVo.Licensor.Internal
 
             // The internal store is read before the network store, and a failure to switch stores
             // just skips it.
-            if (0 != ((int)_locations & (int)LicenseLocations.Internal) &&
+            if (0 != (_locations & LicenseLocations.Internal) &&
                 _serverConnectionManager.TryUseInternalLicenseStore())
             {
                 queryFeatures();
             }
-            if (0 != ((int)_locations & (int)LicenseLocations.Network) &&
+            if (0 != (_locations & LicenseLocations.Network) &&
                 _serverConnectionManager.TryUseNetworkLicenseStore(false))
             {
                 // Only a LicenseServerException is caught, and it is turned into a network status;

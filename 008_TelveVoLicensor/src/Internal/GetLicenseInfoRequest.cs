@@ -172,7 +172,7 @@ namespace TelveVo.Licensor.Internal
             //
             // First check the internal license store...
             //
-            if (0 != ((int)_locations & (int)LicenseLocations.Internal) &&
+            if (0 != (_locations & LicenseLocations.Internal) &&
                 _serverConnectionManager.TryUseInternalLicenseStore())
             {
                 // Internal results are added first, so they come before network results in
@@ -180,7 +180,7 @@ namespace TelveVo.Licensor.Internal
                 queryLicenses();
             }
 
-            if (0 != ((int)_locations & (int)LicenseLocations.Network) &&
+            if (0 != (_locations & LicenseLocations.Network) &&
                 _serverConnectionManager.TryUseNetworkLicenseStore(false))
             {
                 // Only a LicenseServerException counts as a network failure; other exceptions go

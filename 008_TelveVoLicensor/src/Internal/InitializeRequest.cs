@@ -87,7 +87,7 @@ namespace TelveVo.Licensor.Internal
 
             // Only the Client mode passes true; every other mode passes false.
             _licensorConfiguration.Initialize(startTime, 
-                (_mode == InitializationMode.Client) ? true : false, 
+                _mode == InitializationMode.Client, 
                 _settings);
         }
 		#endregion (DoRequest body)
