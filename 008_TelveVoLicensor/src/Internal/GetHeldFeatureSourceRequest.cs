@@ -95,7 +95,7 @@ namespace TelveVo.Licensor.Internal
 		#region (DoRequest body)
         {
             // Reset so that OR-ing starts from no locations on each run.
-            _sourceLocation = 0;
+            _sourceLocation = LicenseLocations.None;
             foreach (HandleEntry entry in _handleStore.Handles)
             {
                 // Uses string equality, so a null name or version matches only handles whose field

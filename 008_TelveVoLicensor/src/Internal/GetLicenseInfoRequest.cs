@@ -66,7 +66,7 @@ namespace TelveVo.Licensor.Internal
                 _serverConnectionManager = serverConnectionManager;
                 _licenseInfoImplFactory = licenseInfoImplFactory;
                 // Zero flags by default, so DoRequest queries no store until Locations is set.
-                _locations = 0;
+                _locations = LicenseLocations.None;
                 _featureName = null;
                 _featureVersion = null;
                 _productKey = null;
