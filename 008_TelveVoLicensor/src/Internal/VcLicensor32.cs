@@ -593,28 +593,28 @@ namespace TelveVo.Licensor {
         /// The handler list is copied to a local first, so a handler removed during the call cannot
         /// cause a null invocation.
         /// </summary>
-        protected virtual void raise_QueryingOperation(object value0, QueryOperationEventArgs value1) {
+        protected virtual void raise_QueryingOperation(object sender, QueryOperationEventArgs e) {
             EventHandler<QueryOperationEventArgs> snap = this.QueryingOperation;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 
         public virtual event EventHandler<OperationEventArgs> StartingOperation;
 
-        protected virtual void raise_StartingOperation(object value0, OperationEventArgs value1) {
+        protected virtual void raise_StartingOperation(object sender, OperationEventArgs e) {
             EventHandler<OperationEventArgs> snap = this.StartingOperation;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 
         public virtual event EventHandler<OperationEventArgs> OperationCompleted;
 
-        protected virtual void raise_OperationCompleted(object value0, OperationEventArgs value1) {
+        protected virtual void raise_OperationCompleted(object sender, OperationEventArgs e) {
             EventHandler<OperationEventArgs> snap = this.OperationCompleted;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 

@@ -4,8 +4,8 @@ namespace TelveVo.Licensor.Internal.API
 	/// Implementations decide whether instances are shared. The update-licenses factory builds a
 	/// new one on each call.
 	/// </summary>
-	internal interface IFactory<Interface_t>
+	internal interface IFactory<T>
 	{
-		Interface_t CreateInstance();
+		T CreateInstance();
 	}
 }
