@@ -13,12 +13,11 @@ namespace TelveVo.Licensor.Internal.API
     internal interface IStorageService
     {
         /// <summary>
-        /// Checks is a file exists.
+        /// Checks if a file exists.
         /// </summary>
         /// <param name="fileName">File name without path.</param>
         /// <param name="useSharedScope">
-        /// Indicates where to store the settings file - can be enabled for all users false, for
-        /// this user true value.
+        /// Indicates where to store the settings file: true for all users, false for this user.
         /// </param>
         /// <returns>
         /// <see langword="true"/> if file exists; otherwise, <see langword="false"/>.
@@ -31,8 +30,7 @@ namespace TelveVo.Licensor.Internal.API
         /// </summary>
         /// <param name="fileName">File name without path.</param>
         /// <param name="useSharedScope">
-        /// Indicates where to store the settings file - can be enabled for all users false, for
-        /// this user true value.
+        /// Indicates where to store the settings file: true for all users, false for this user.
         /// </param>
         /// <param name="mode">File mode.</param>
         /// <param name="access">File access right.</param>
