@@ -138,7 +138,7 @@ namespace TelveVo.Licensor.Internal
     /// This factory imports only INativeInfoApi. The server connection manager comes from its base
     /// class.
     /// </summary>
-    internal class RevokeByPermissionFactory : RevokeByPermissionFactoryWithConnection
+    internal class RevokeByPermissionFactoryWithNativeInfoApi : RevokeByPermissionFactoryWithConnection
     {
         [Import(typeof(INativeInfoApi))]
         private INativeInfoApi _nativeInfoApi;

@@ -8,7 +8,7 @@ namespace TelveVo.Licensor.Internal
 	/// Base of the export chain; MEF fills the native API field after construction, so building a
 	/// request before composition finishes passes a null API along.
 	/// </summary>
-	internal class RevokeRequestFactoryWithNativeApi : RevokeByPermissionFactory
+	internal class RevokeByPermissionFactoryWithNativeFeaturesApi : RevokeByPermissionFactoryWithNativeInfoApi
 	{
 		[Import(typeof(INativeFeaturesApi))]
 		private INativeFeaturesApi _nativeFeaturesApi;
@@ -17,7 +17,7 @@ namespace TelveVo.Licensor.Internal
 			CreateWithNativeInfoApi(licenseContainer, _nativeFeaturesApi);
 	}
 
-	internal class RevokeRequestFactoryWithContainer : RevokeRequestFactoryWithNativeApi
+	internal class RevokeRequestFactoryWithContainer : RevokeByPermissionFactoryWithNativeFeaturesApi
 	{
 		[Import(typeof(ILicenseContainer))]
 		private ILicenseContainer _licenseContainer;
