@@ -9,9 +9,9 @@ using System.Text;
 namespace TelveVo.Licensor.Internal
 {
     [Export(typeof(ILicenseContainer))]
-    partial class LicenseContainer : ILicenseContainer
+    internal class LicenseContainer : ILicenseContainer
     {
-        public partial struct LicenseEntry : IComparable
+        public struct LicenseEntry : IComparable
         {
             /// <summary>
             /// One installed license code, ordered within its feature's list so BinarySearch can

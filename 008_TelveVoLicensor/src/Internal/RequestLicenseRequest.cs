@@ -3,7 +3,7 @@ using TelveVo.Licensor.Internal.API;
 
 namespace TelveVo.Licensor.Internal
 {
-    partial class RequestLicenseRequest : ChallengeResponseRequest, IRequestLicenseRequest
+    internal class RequestLicenseRequest : ChallengeResponseRequest, IRequestLicenseRequest
     {
         public virtual NetworkServerMode NetworkServerMode { get => _networkServerMode; set => _networkServerMode = value; }
         public virtual string FeatureName { get => _featureName; set => _featureName = value; }

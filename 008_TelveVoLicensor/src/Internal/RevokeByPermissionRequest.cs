@@ -4,7 +4,7 @@ using TelveVo.Licensor.Internal.API;
 
 namespace TelveVo.Licensor.Internal
 {
-    partial class RevokeByPermissionRequest : Request, IRevokeByPermissionRequest
+    internal class RevokeByPermissionRequest : Request, IRevokeByPermissionRequest
     {
         /// <summary>
         /// Dispose(true) is called only if an assignment throws before constructed is set.

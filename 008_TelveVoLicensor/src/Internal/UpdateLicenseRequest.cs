@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 
 namespace TelveVo.Licensor.Internal
 {
-	partial class UpdateLicenseRequest : ChallengeResponseRequest, IUpdateLicenseRequest
+	internal class UpdateLicenseRequest : ChallengeResponseRequest, IUpdateLicenseRequest
 	{
 		private IComputerIdFactory _computerIdFactory;
 
