@@ -4,10 +4,10 @@ using TelveVo.Licensor.Internal.API;
 
 namespace TelveVo.Licensor.Internal
 {
-    partial class RevokeByPermissionRequest : Request, IRevokeByPermissionRequest
+    internal class RevokeByPermissionRequest : Request, IRevokeByPermissionRequest
     {
         /// <summary>
-        /// Dispose(true) is called only if an assignment throws before passedLock is set.
+        /// Dispose(true) is called only if an assignment throws before constructed is set.
         /// </summary>
         public RevokeByPermissionRequest(
             ILicenseContainer licenseContainer
@@ -15,18 +15,18 @@ namespace TelveVo.Licensor.Internal
             , INativeInfoApi nativeInfoApi
             , IServerConnectionManager serverConnectionManager)
         {
-            bool passedLock = false;
+            bool constructed = false;
             try
             {
                 _licenseContainer       = licenseContainer;
                 _nativeFeaturesApi      = nativeFeaturesApi;
                 _nativeInfoApi          = nativeInfoApi;
                 _serverConnectionManager = serverConnectionManager;
-                passedLock = true;
+                constructed = true;
             }
             finally
             {
-                if (!passedLock)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -130,8 +130,7 @@ namespace TelveVo.Licensor.Internal
             , INativeFeaturesApi nativeFeaturesApi
             , INativeInfoApi nativeInfoApi)
         {
-            IServerConnectionManager serverConnectionManager = _serverConnectionManager;
-            return new RevokeByPermissionRequest(licenseContainer, nativeFeaturesApi, nativeInfoApi, serverConnectionManager);
+            return new RevokeByPermissionRequest(licenseContainer, nativeFeaturesApi, nativeInfoApi, _serverConnectionManager);
         }
     }
 
@@ -139,7 +138,7 @@ namespace TelveVo.Licensor.Internal
     /// This factory imports only INativeInfoApi. The server connection manager comes from its base
     /// class.
     /// </summary>
-    internal class RevokeByPermissionFactory : RevokeByPermissionFactoryWithConnection
+    internal class RevokeByPermissionFactoryWithNativeInfoApi : RevokeByPermissionFactoryWithConnection
     {
         [Import(typeof(INativeInfoApi))]
         private INativeInfoApi _nativeInfoApi;

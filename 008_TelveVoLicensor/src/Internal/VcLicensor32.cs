@@ -98,9 +98,9 @@ namespace TelveVo.Licensor.Internal {
         }
     }
 
-    internal class BorrowRequestFactoryBase {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryBase {
 
-        protected IssueRemoteBorrowedLicenseRequest CreateBorrowRequest(INativeBorrowApi nativeBorrowApi, IServerConnectionManager serverConnectionManager) {
+        protected IssueRemoteBorrowedLicenseRequest CreateIssueRemoteBorrowedLicenseRequest(INativeBorrowApi nativeBorrowApi, IServerConnectionManager serverConnectionManager) {
             return new IssueRemoteBorrowedLicenseRequest(nativeBorrowApi, serverConnectionManager);
         }
     }
@@ -109,36 +109,31 @@ namespace TelveVo.Licensor.Internal {
     /// Each factory level supplies one MEF-imported dependency and passes it down, so every import
     /// must be satisfied before CreateInstance works.
     /// </summary>
-    internal class BorrowRequestFactoryWithConnection : BorrowRequestFactoryBase {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryWithConnection : IssueRemoteBorrowedLicenseRequestFactoryBase {
 
         [System.ComponentModel.Composition.Import(typeof(IServerConnectionManager))]
-        private IServerConnectionManager _arg;
+        private IServerConnectionManager _serverConnectionManager;
 
-        protected IssueRemoteBorrowedLicenseRequest CreateBorrowRequest(INativeBorrowApi nativeBorrowApi) {
-            IServerConnectionManager serverConnectionManager = this._arg;
-
-            return this.CreateBorrowRequest(nativeBorrowApi, serverConnectionManager);
+        protected IssueRemoteBorrowedLicenseRequest CreateIssueRemoteBorrowedLicenseRequest(INativeBorrowApi nativeBorrowApi) {
+            return this.CreateIssueRemoteBorrowedLicenseRequest(nativeBorrowApi, this._serverConnectionManager);
         }
     }
 
-    /// <summary>
-    /// This _arg hides the base class's field of the same name; each level reads its own import.
-    /// </summary>
-    internal class BorrowRequestFactoryWithApi : BorrowRequestFactoryWithConnection {
+    internal class IssueRemoteBorrowedLicenseRequestFactoryWithApi : IssueRemoteBorrowedLicenseRequestFactoryWithConnection {
 
         [System.ComponentModel.Composition.Import(typeof(INativeBorrowApi))]
-        private INativeBorrowApi _arg;
+        private INativeBorrowApi _nativeBorrowApi;
 
-        protected IssueRemoteBorrowedLicenseRequest CreateDefaultBorrowRequest() {
-            return this.CreateBorrowRequest(_arg);
+        protected IssueRemoteBorrowedLicenseRequest CreateDefaultIssueRemoteBorrowedLicenseRequest() {
+            return this.CreateIssueRemoteBorrowedLicenseRequest(_nativeBorrowApi);
         }
     }
 
     [System.ComponentModel.Composition.Export(typeof(IFactory<IIssueRemoteBorrowedLicenseRequest>))]
-    internal class BorrowRequestFactory : BorrowRequestFactoryWithApi, IFactory<IIssueRemoteBorrowedLicenseRequest> {
+    internal class IssueRemoteBorrowedLicenseRequestFactory : IssueRemoteBorrowedLicenseRequestFactoryWithApi, IFactory<IIssueRemoteBorrowedLicenseRequest> {
 
         public virtual IIssueRemoteBorrowedLicenseRequest CreateInstance() {
-            return CreateDefaultBorrowRequest();
+            return CreateDefaultIssueRemoteBorrowedLicenseRequest();
         }
     }
 }
@@ -598,28 +593,28 @@ namespace TelveVo.Licensor {
         /// The handler list is copied to a local first, so a handler removed during the call cannot
         /// cause a null invocation.
         /// </summary>
-        protected virtual void raise_QueryingOperation(object value0, QueryOperationEventArgs value1) {
+        protected virtual void raise_QueryingOperation(object sender, QueryOperationEventArgs e) {
             EventHandler<QueryOperationEventArgs> snap = this.QueryingOperation;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 
         public virtual event EventHandler<OperationEventArgs> StartingOperation;
 
-        protected virtual void raise_StartingOperation(object value0, OperationEventArgs value1) {
+        protected virtual void raise_StartingOperation(object sender, OperationEventArgs e) {
             EventHandler<OperationEventArgs> snap = this.StartingOperation;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 
         public virtual event EventHandler<OperationEventArgs> OperationCompleted;
 
-        protected virtual void raise_OperationCompleted(object value0, OperationEventArgs value1) {
+        protected virtual void raise_OperationCompleted(object sender, OperationEventArgs e) {
             EventHandler<OperationEventArgs> snap = this.OperationCompleted;
             if (snap != null) {
-                snap(value0, value1);
+                snap(sender, e);
             }
         }
 
@@ -683,72 +678,70 @@ namespace TelveVo.Licensor.Internal {
     internal class LicenseFactoryWithUpdateFactory : LicenseFactoryBase {
 
         [Import(typeof(IFactory<IUpdateLicenseRequest>))]
-        private IFactory<IUpdateLicenseRequest> _arg;
+        private IFactory<IUpdateLicenseRequest> _updateLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory, IFactory<IRequestLicenseRequest> requestLicenseRequestFactory) {
-            IFactory<IUpdateLicenseRequest> updateLicenseRequestFactory = this._arg;
-
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, requestLicenseRequestFactory, updateLicenseRequestFactory);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, requestLicenseRequestFactory, this._updateLicenseRequestFactory);
         }
     }
 
     internal class LicenseFactoryWithRequestFactory : LicenseFactoryWithUpdateFactory {
 
         [Import(typeof(IFactory<IRequestLicenseRequest>))]
-        private IFactory<IRequestLicenseRequest> _arg;
+        private IFactory<IRequestLicenseRequest> _requestLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager, IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, releaseLicenseRequestFactory, _requestLicenseRequestFactory);
         }
     }
 
     internal class LicenseFactoryWithReleaseFactory : LicenseFactoryWithRequestFactory {
 
         [Import(typeof(IFactory<IReleaseLicenseRequest>))]
-        private IFactory<IReleaseLicenseRequest> _arg;
+        private IFactory<IReleaseLicenseRequest> _releaseLicenseRequestFactory;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler, IServerConnectionManager serverConnectionManager) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, serverConnectionManager, _releaseLicenseRequestFactory);
         }
     }
 
     internal class LicenseFactoryWithConnection : LicenseFactoryWithReleaseFactory {
 
         [Import(typeof(IServerConnectionManager))]
-        private IServerConnectionManager _arg;
+        private IServerConnectionManager _serverConnectionManager;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService, IRequestHandler requestHandler) {
-            return this.CreateLicense(clientManager, renewalService, requestHandler, _arg);
+            return this.CreateLicense(clientManager, renewalService, requestHandler, _serverConnectionManager);
         }
     }
 
     internal class LicenseFactoryWithRequestHandler : LicenseFactoryWithConnection {
 
         [Import(typeof(IRequestHandler))]
-        private IRequestHandler _arg;
+        private IRequestHandler _requestHandler;
 
         protected License CreateLicense(IClientManager clientManager, IRenewalService renewalService) {
-            return this.CreateLicense(clientManager, renewalService, _arg);
+            return this.CreateLicense(clientManager, renewalService, _requestHandler);
         }
     }
 
     internal class LicenseFactoryWithRenewalService : LicenseFactoryWithRequestHandler {
 
         [Import(typeof(IRenewalService))]
-        private IRenewalService _arg;
+        private IRenewalService _renewalService;
 
         protected License CreateLicense(IClientManager clientManager) {
-            return this.CreateLicense(clientManager, _arg);
+            return this.CreateLicense(clientManager, _renewalService);
         }
     }
 
     internal class LicenseFactoryWithClientManager : LicenseFactoryWithRenewalService {
 
         [Import(typeof(IClientManager))]
-        private IClientManager _arg;
+        private IClientManager _clientManager;
 
         protected License CreateLicense() {
-            return this.CreateLicense(_arg);
+            return this.CreateLicense(_clientManager);
         }
     }
 

@@ -43,7 +43,7 @@ namespace TelveVo.Licensor.Internal
         /// imports use implicitly.
         /// </summary>
         [Import(typeof(IFactory<IRequestLicenseRequest>))]
-		private IFactory<IRequestLicenseRequest> _RequestLicenseRequestFactory;
+		private IFactory<IRequestLicenseRequest> _requestLicenseRequestFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithRequestLicenseFactory(
 			IComputerIdFactory computerIdFactory,
@@ -54,7 +54,6 @@ namespace TelveVo.Licensor.Internal
 			IFactory<IReleaseLicenseRequest> releaseLicenseRequestFactory
 		)
 		{
-			IFactory<IRequestLicenseRequest> requestLicenseRequestFactory = this._RequestLicenseRequestFactory;
 			return new UpdateLicensesRequest(
 				computerIdFactory,
 				handleStore,
@@ -62,7 +61,7 @@ namespace TelveVo.Licensor.Internal
 				pendingReacquireQueue,
 				serverConnectionManager,
 				releaseLicenseRequestFactory,
-				requestLicenseRequestFactory
+				this._requestLicenseRequestFactory
 			);
 		}
     }
@@ -70,7 +69,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithReleaseLicenseFactory : UpdateLicensesRequestWithRequestLicenseFactory
     {
         [Import]
-        private IFactory<IReleaseLicenseRequest> _ReleaseLicenseRequestFactory;
+        private IFactory<IReleaseLicenseRequest> _releaseLicenseRequestFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithReleaseFactory(
 			IComputerIdFactory computerIdFactory,
@@ -86,7 +85,7 @@ namespace TelveVo.Licensor.Internal
 				nativeLicenseApi,
 				pendingReacquireQueue,
 				serverConnectionManager,
-				this._ReleaseLicenseRequestFactory
+				this._releaseLicenseRequestFactory
 			);
 		}
     }
@@ -94,7 +93,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithServerConnectionFactory : UpdateLicensesRequestWithReleaseLicenseFactory
     {
         [Import]
-        private IServerConnectionManager _ServerConnectionManager;
+        private IServerConnectionManager _serverConnectionManager;
 
 		protected UpdateLicensesRequest CreateRequestWithServerConnection(
 			IComputerIdFactory computerIdFactory,
@@ -108,7 +107,7 @@ namespace TelveVo.Licensor.Internal
 				handleStore,
 				nativeLicenseApi,
 				pendingReacquireQueue,
-				this._ServerConnectionManager
+				this._serverConnectionManager
 			);
 		}
     }
@@ -116,7 +115,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithPendingReacquireFactory : UpdateLicensesRequestWithServerConnectionFactory
     {
         [Import]
-        private IPendingReacquireQueue _PendingReacquireQueue;
+        private IPendingReacquireQueue _pendingReacquireQueue;
 
 		protected UpdateLicensesRequest CreateRequestWithPendingQueue(
 			IComputerIdFactory computerIdFactory,
@@ -128,7 +127,7 @@ namespace TelveVo.Licensor.Internal
 				computerIdFactory,
 				handleStore,
 				nativeLicenseApi,
-				this._PendingReacquireQueue
+				this._pendingReacquireQueue
 			);
 		}
     }
@@ -136,7 +135,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithNativeLicenseApiFactory : UpdateLicensesRequestWithPendingReacquireFactory
     {
         [Import]
-        private INativeLicenseApi _NativeLicenseApi;
+        private INativeLicenseApi _nativeLicenseApi;
 
 		protected UpdateLicensesRequest CreateRequestWithNativeApi(
 			IComputerIdFactory computerIdFactory,
@@ -146,7 +145,7 @@ namespace TelveVo.Licensor.Internal
 			return this.CreateRequestWithPendingQueue(
 				computerIdFactory,
 				handleStore,
-				this._NativeLicenseApi
+				this._nativeLicenseApi
 			);
 		}
     }
@@ -154,7 +153,7 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithHandleStoreFactory : UpdateLicensesRequestWithNativeLicenseApiFactory
     {
         [Import]
-        private IHandleStore _HandleStore;
+        private IHandleStore _handleStore;
 
 		protected UpdateLicensesRequest CreateRequestWithHandleStore(
 			IComputerIdFactory computerIdFactory
@@ -162,7 +161,7 @@ namespace TelveVo.Licensor.Internal
 		{
 			return this.CreateRequestWithNativeApi(
 				computerIdFactory,
-				this._HandleStore
+				this._handleStore
 			);
 		}
     }
@@ -174,12 +173,12 @@ namespace TelveVo.Licensor.Internal
     internal class UpdateLicensesRequestWithComputerIdFactory : UpdateLicensesRequestWithHandleStoreFactory
     {
         [Import]
-        private IComputerIdFactory _ComputerIdFactory;
+        private IComputerIdFactory _computerIdFactory;
 
 		protected UpdateLicensesRequest CreateRequestWithComputerId()
 		{
 			return this.CreateRequestWithHandleStore(
-				this._ComputerIdFactory
+				this._computerIdFactory
 			);
 		}
     }
