@@ -1,6 +1,6 @@
 using System;
 
-namespace bravatia.cppcli.attributes.bq
+namespace vc.cppcli.attributes.bq
 {
     /// <summary>
     /// Applies at assembly level and may appear many times, once per namespace.
