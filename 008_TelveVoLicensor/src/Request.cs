@@ -230,7 +230,7 @@ namespace TelveVo.Licensor
 		public Request()
 		{
 			_lock = new object();
-			_requestState = RequestState.Idle;
+			_requestState = RequestState.Created;
 			_completedEvent = null;
 		}
 
@@ -267,7 +267,7 @@ namespace TelveVo.Licensor
 
 		/// <summary>
 		/// Errors from DoRequest are stored rather than thrown, and the state always ends as
-		/// Completed, so waiters are released either way.
+		/// Executed, so waiters are released either way.
 		/// </summary>
 		public void Execute()
 		{
@@ -284,13 +284,13 @@ namespace TelveVo.Licensor
 			}
 			finally
 			{
-				SetState(RequestState.Completed);
+				SetState(RequestState.Executed);
 			}
 		}
 
 		/// <summary>
 		/// Blocks until the request completes; it returns at once if it is already completed and
-		/// throws InvalidOperationException while it is still Idle.
+		/// throws InvalidOperationException while it is still Created.
 		/// </summary>
 		public void WaitForCompletion()
 		{
@@ -301,8 +301,8 @@ namespace TelveVo.Licensor
 				RequestState requestState = _requestState;
 				switch (requestState)
 				{
-				case RequestState.Processing:
-				case RequestState.Requested:
+				case RequestState.Executing:
+				case RequestState.Queued:
 					{
 						EventWaitHandle completedEvent = _completedEvent;
 						// The event is created lazily, only when a caller actually waits; it
@@ -318,7 +318,7 @@ namespace TelveVo.Licensor
 						waitHandle = _completedEvent;
 						break;
 					}
-				case RequestState.Completed:
+				case RequestState.Executed:
 					{
 						waitHandle = null;
 						break;
@@ -357,7 +357,7 @@ namespace TelveVo.Licensor
 					Monitor.Enter(_lock);
 					try
 					{
-						bool flag2 = _requestState == RequestState.Completed;
+						bool flag2 = _requestState == RequestState.Executed;
 						if (flag2)
 						{
 							break;
@@ -390,7 +390,7 @@ namespace TelveVo.Licensor
 		}
 
 		/// <summary>
-		/// The event changes only when the request crosses between active (Processing or Requested)
+		/// The event changes only when the request crosses between active (Executing or Queued)
 		/// and inactive: leaving active sets it, and entering active resets it.
 		/// </summary>
 		public void SetState(RequestState state)
@@ -399,8 +399,8 @@ namespace TelveVo.Licensor
 			try
 			{
 				RequestState requestState = _requestState;
-				bool flag = requestState == RequestState.Processing || requestState == RequestState.Requested;
-				bool flag2 = state == RequestState.Processing || state == RequestState.Requested;
+				bool flag = requestState == RequestState.Executing || requestState == RequestState.Queued;
+				bool flag2 = state == RequestState.Executing || state == RequestState.Queued;
 				_requestState = state;
 				EventWaitHandle completedEvent = _completedEvent;
 				bool flag3 = completedEvent != null && flag != flag2;
@@ -423,14 +423,14 @@ namespace TelveVo.Licensor
 		}
 
 		/// <summary>
-		/// Always marks the request Completed and signals waiters, whatever the previous state was.
+		/// Always marks the request Executed and signals waiters, whatever the previous state was.
 		/// </summary>
 		public void SetError(Exception exception)
 		{
 			Monitor.Enter(_lock);
 			try
 			{
-				_requestState = RequestState.Completed;
+				_requestState = RequestState.Executed;
 				_licenseException = exception;
 				EventWaitHandle completedEvent = _completedEvent;
 				bool flag = completedEvent != null;

@@ -98,12 +98,12 @@ namespace TelveVo.Licensor
                     // Update hasn't been attempted
                     updateReq = new UpdateLicensesRequest();
                     // Queued with scheduleExecution set, so the request runs on the background
-                    // task. It usually will not be Completed yet when checked below, and then it
+                    // task. It usually will not be Executed yet when checked below, and then it
                     // is stored and polled on the next one-second tick.
                     QueueRequest(updateReq, true);
                 }
 
-                if (updateReq.GetState() == RequestState.Completed)
+                if (updateReq.GetState() == RequestState.Executed)
                 {
                     // Renewal counts as successful only when there was no exception and no handle
                     // was reported delinquent. Anything else starts the grace period.
@@ -213,7 +213,7 @@ namespace TelveVo.Licensor
             {
                 // We're still in the grace period, so have to take time out of it
 
-                bool updateRequestCompleted = (updateReq.GetState() == RequestState.Completed);
+                bool updateRequestCompleted = (updateReq.GetState() == RequestState.Executed);
                 bool queueUpdateRequest;
 
                 if (updateRequestCompleted)
@@ -744,8 +744,8 @@ namespace TelveVo.Licensor
 		/// </summary>
 		static public void QueueRequest(Request request, [MarshalAs(UnmanagedType.U1)] bool scheduleExecution)
         {
-            // A request can be queued only once, from the Pending state. Resubmitting one throws.
-            if (request.GetState() != RequestState.Pending)
+            // A request can be queued only once, from the Created state. Resubmitting one throws.
+            if (request.GetState() != RequestState.Created)
             {
                 throw new InvalidOperationException();
             }
