@@ -38,13 +38,13 @@ namespace TelveVo.Licensor
         protected override void DoRequest()
         {
             string s;
-            string licenseString = (string)null;
-            string numString = (string)null;
+            string licenseString = null;
+            string numString = null;
             switch (this._inputFormat)
             {
                 case InputFormat.Normal:
-                    licenseString = (string)null;
-                    numString = (string)null;
+                    licenseString = null;
+                    numString = null;
                     // Only the returned string is hashed; the two out values are discarded.
                     s = Licensor.DecodeLicenseString(this._code, out licenseString, out numString);
                     break;

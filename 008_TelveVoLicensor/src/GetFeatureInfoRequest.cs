@@ -39,8 +39,8 @@ namespace TelveVo.Licensor
             bool s = false;
             try
             {
-                this._featureName = (string)null;
-                this._featureVersion = (string)null;
+                this._featureName = null;
+                this._featureVersion = null;
                 this._featureInfoMap = new Dictionary<string, FeatureInfo>();
                 this._locations = locations;
                 s = true;

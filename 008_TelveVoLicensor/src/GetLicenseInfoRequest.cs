@@ -23,7 +23,7 @@ namespace TelveVo.Licensor
                 this._locations = locations;
                 this._featureName = featureName;
                 this._featureVersion = featureVersion;
-                this._productKey = (string)null;
+                this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
                 s = true;
@@ -45,8 +45,8 @@ namespace TelveVo.Licensor
             try
             {
                 this._locations = locations;
-                this._featureName = (string)null;
-                this._featureVersion = (string)null;
+                this._featureName = null;
+                this._featureVersion = null;
                 this._productKey = K30.FilterKey(productKey);
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
@@ -68,9 +68,9 @@ namespace TelveVo.Licensor
             try
             {
                 this._locations = locations;
-                this._featureName = (string)null;
-                this._featureVersion = (string)null;
-                this._productKey = (string)null;
+                this._featureName = null;
+                this._featureVersion = null;
+                this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
                 s = true;

@@ -40,7 +40,7 @@ namespace TelveVo.Licensor
             get
             {
                 GetLockCodeFromMachineIdRequest request = new GetLockCodeFromMachineIdRequest(this._idPart);
-                RequestHandler.ExecuteRequest((Request)request);
+                RequestHandler.ExecuteRequest(request);
                 return request.GetLockCode();
             }
         }

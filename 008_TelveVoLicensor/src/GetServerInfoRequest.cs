@@ -12,7 +12,7 @@ namespace TelveVo.Licensor
             bool s = false;
             try
             {
-                this.serverInfo = (IServerInfo)null;
+                this.serverInfo = null;
                 s = true;
             }
             finally

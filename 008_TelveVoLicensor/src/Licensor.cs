@@ -294,7 +294,7 @@ namespace TelveVo.Licensor
         /// </summary>
         public virtual void ReadConfigurationSettings()
         {
-            ((ILicenseStore)_licenseStoreImpl).LoadConfiguration();
+            _licenseStoreImpl.LoadConfiguration();
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace TelveVo.Licensor
         {
             get
             {
-                return TimeSpan.FromSeconds((double)RequestHandler.GetNetworkLicenseTimeout());
+                return TimeSpan.FromSeconds(RequestHandler.GetNetworkLicenseTimeout());
             }
             set
             {

@@ -15,7 +15,7 @@ namespace TelveVo.Licensor
     internal partial class MachineId : IMachineId
     {
         private static object _thisMachineLock = new object();
-        private static MachineId _thisMachine = (MachineId)null;
+        private static MachineId _thisMachine = null;
         private string _hostName;
         private string _idPart;
         private string _secret;
@@ -66,10 +66,10 @@ namespace TelveVo.Licensor
             int length = strArray.Length;
             if (length != 3 && length != 4)
             {
-                dest = (MachineId)null;
+                dest = null;
                 return false;
             }
-            dest = length != 3 ? new MachineId(strArray[0], strArray[1], strArray[2], strArray[3]) : new MachineId((string)null, strArray[0], strArray[1], strArray[2]);
+            dest = length != 3 ? new MachineId(strArray[0], strArray[1], strArray[2], strArray[3]) : new MachineId(null, strArray[0], strArray[1], strArray[2]);
             return true;
         }
 
@@ -91,7 +91,7 @@ namespace TelveVo.Licensor
             // An empty secret is stored as null, so "id::sum" parses to an id with no secret and
             // HasSecret is false.
             if (secret != null && secret.Length == 0)
-                secret = (string)null;
+                secret = null;
             this._secret = secret;
             this._checksum = checksum;
         }
@@ -177,7 +177,7 @@ namespace TelveVo.Licensor
         /// </summary>
         public virtual IMachineId RemoveSecret()
         {
-            return (IMachineId)new MachineId(this._hostName, this._idPart, (string)null, this._checksum);
+            return new MachineId(this._hostName, this._idPart, null, this._checksum);
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace TelveVo.Licensor
         {
             get
             {
-                return (IMachineId)MachineId.ThisMachine;
+                return MachineId.ThisMachine;
             }
         }
 
@@ -37,15 +37,15 @@ namespace TelveVo.Licensor
         /// </summary>
         public virtual IMachineId Parse(string idString)
         {
-            return (IMachineId)MachineId.Parse(idString);
+            return MachineId.Parse(idString);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool TryParse(string idString, out IMachineId dest)
         {
-            MachineId dest1 = (MachineId)null;
+            MachineId dest1 = null;
             bool parsed = MachineId.TryParse(idString, out dest1);
-            dest = (IMachineId)dest1;
+            dest = dest1;
             return parsed;
         }
 

@@ -39,7 +39,7 @@ namespace TelveVo.Licensor
                     throw;
             }
             // Keeps this request reachable until the native call and error handling have finished.
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
     }
 }
