@@ -49,8 +49,7 @@ namespace TelveVo.Licensor
 		/// </summary>
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				ReleaseResources();
 			}

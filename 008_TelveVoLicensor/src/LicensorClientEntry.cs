@@ -111,9 +111,7 @@ namespace TelveVo.Licensor
 			
 			try
 			{
-				bool taskRunning = _taskRunning;
-				
-				if (taskRunning)
+				if (_taskRunning)
 				{
 					_delinquentHandles = Array.Empty<DelinquentHandle>();
 					
@@ -213,11 +211,9 @@ namespace TelveVo.Licensor
 			
 			try
 			{
-				bool taskRunning = _taskRunning;
-				
 				// At most one worker per entry; the flag is set under the lock right after
 				// queueing it.
-				if (!taskRunning)
+				if (!_taskRunning)
 				{
 					ThreadPool.QueueUserWorkItem(NotificationTask);
 					

@@ -237,8 +237,7 @@ namespace TelveVo.Licensor
 		private void DisposeCompletedEvent()
 		{
 			EventWaitHandle completedEvent = this._completedEvent;
-			bool flag = completedEvent != null;
-			if (flag)
+			if (completedEvent != null)
 			{
 				completedEvent.Dispose();
 				this._completedEvent = null;
@@ -334,8 +333,7 @@ namespace TelveVo.Licensor
 				Monitor.Exit(_lock);
 			}
 
-			bool flag = waitHandle != null;
-			if (flag)
+			if (waitHandle != null)
 			{
 				// The wait happens outside the lock. After each wake-up the state is checked again
 				// under the lock, because SetState can reset the event when the request re-enters
@@ -357,8 +355,7 @@ namespace TelveVo.Licensor
 					Monitor.Enter(_lock);
 					try
 					{
-						bool flag2 = _requestState == RequestState.Executed;
-						if (flag2)
+						if (_requestState == RequestState.Executed)
 						{
 							break;
 						}
@@ -399,14 +396,13 @@ namespace TelveVo.Licensor
 			try
 			{
 				RequestState requestState = _requestState;
-				bool flag = requestState == RequestState.Executing || requestState == RequestState.Queued;
-				bool flag2 = state == RequestState.Executing || state == RequestState.Queued;
+				bool wasActive = requestState == RequestState.Executing || requestState == RequestState.Queued;
+				bool isActive = state == RequestState.Executing || state == RequestState.Queued;
 				_requestState = state;
 				EventWaitHandle completedEvent = _completedEvent;
-				bool flag3 = completedEvent != null && flag != flag2;
-				if (flag3)
+				if (completedEvent != null && wasActive != isActive)
 				{
-					if (flag)
+					if (wasActive)
 					{
 						completedEvent.Set();
 					}
@@ -433,8 +429,7 @@ namespace TelveVo.Licensor
 				_requestState = RequestState.Executed;
 				_licenseException = exception;
 				EventWaitHandle completedEvent = _completedEvent;
-				bool flag = completedEvent != null;
-				if (flag)
+				if (completedEvent != null)
 				{
 					completedEvent.Set();
 				}
@@ -447,8 +442,7 @@ namespace TelveVo.Licensor
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				DisposeCompletedEvent();
 			}
