@@ -12,16 +12,16 @@ namespace TelveVo.Licensor
 		/// </summary>
 		public AddCommuterLicenseRequest(string commuterLicenseString)
 		{
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				_commuterLicenseString = commuterLicenseString;
 				_commuterLicenseWasAdded = false;
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 					base.Dispose(true);
 			}
 		}

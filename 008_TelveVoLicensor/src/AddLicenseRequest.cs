@@ -13,18 +13,18 @@ namespace TelveVo.Licensor
 
         public AddLicenseRequest(string licenseString)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._licenseString = licenseString;
                 this._licenseWasAdded = false;
-                s = true;
+                constructed = true;
             }
             finally
             {
                 // If the constructor body threw, the base resources are released here, because a
                 // half-built object never reaches a caller who could dispose it.
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

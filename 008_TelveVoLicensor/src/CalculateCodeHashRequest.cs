@@ -8,17 +8,17 @@ namespace TelveVo.Licensor
 
         public CalculateCodeHashRequest(string code, InputFormat inputFormat)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._code = code;
                 this._inputFormat = inputFormat;
                 this._hash = null;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -37,7 +37,7 @@ namespace TelveVo.Licensor
         /// </summary>
         protected override void DoRequest()
         {
-            string s;
+            string hashInput;
             string licenseString = null;
             string numString = null;
             switch (this._inputFormat)
@@ -46,13 +46,13 @@ namespace TelveVo.Licensor
                     licenseString = null;
                     numString = null;
                     // Only the returned string is hashed; the two out values are discarded.
-                    s = Licensor.DecodeLicenseString(this._code, out licenseString, out numString);
+                    hashInput = Licensor.DecodeLicenseString(this._code, out licenseString, out numString);
                     break;
                 default:
-                    s = this._code;
+                    hashInput = this._code;
                     break;
             }
-            this._hash = Request.CalculateHash(s);
+            this._hash = Request.CalculateHash(hashInput);
         }
     }
 }

@@ -11,16 +11,16 @@ namespace TelveVo.Licensor
 
         public CheckOutLicenseRequest(LicenseInfo licenseInfo, int requestedDuration)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._licenseInfo = licenseInfo;
                 this._requestedDuration = requestedDuration;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -12,15 +12,15 @@ namespace TelveVo.Licensor
 
         public GetClientsRequest(ILicenseInfo licenseInfo)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._licenseInfo = licenseInfo;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

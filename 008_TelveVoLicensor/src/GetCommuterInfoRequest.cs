@@ -12,16 +12,16 @@ namespace TelveVo.Licensor
 
         public GetCommuterInfoRequest(string featureName, string featureVersion)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._featureName = featureName;
                 this._featureVersion = featureVersion;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

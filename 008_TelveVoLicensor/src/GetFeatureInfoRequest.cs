@@ -15,18 +15,18 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetFeatureInfoRequest(LicenseLocations locations, string featureName, string featureVersion)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._featureName = featureName;
                 this._featureVersion = featureVersion;
                 this._featureInfoMap = new Dictionary<string, FeatureInfo>();
                 this._locations = locations;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -36,18 +36,18 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetFeatureInfoRequest(LicenseLocations locations)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._featureName = null;
                 this._featureVersion = null;
                 this._featureInfoMap = new Dictionary<string, FeatureInfo>();
                 this._locations = locations;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

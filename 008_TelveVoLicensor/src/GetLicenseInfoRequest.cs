@@ -17,7 +17,7 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations, string featureName, string featureVersion)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
@@ -26,11 +26,11 @@ namespace TelveVo.Licensor
                 this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -41,7 +41,7 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations, string productKey)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
@@ -50,11 +50,11 @@ namespace TelveVo.Licensor
                 this._productKey = K30.FilterKey(productKey);
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -64,7 +64,7 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
@@ -73,11 +73,11 @@ namespace TelveVo.Licensor
                 this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -102,7 +102,7 @@ namespace TelveVo.Licensor
             bool flag = false;
             if ((this._locations & LicenseLocations.Network) != 0 && RequestHandler.TryUseNetworkLicenseStore(flag))
             {
-                bool flag1 = true;
+                bool accessSucceeded = true;
                 try
                 {
                     this.queryLicenses();
@@ -112,10 +112,10 @@ namespace TelveVo.Licensor
                     // The server failure is kept on the request, and licenses already gathered
                     // locally stay in the list.
                     this._serverFailed = true;
-                    flag1 = false;
+                    accessSucceeded = false;
                 }
                 // The outcome of the network attempt is recorded whether it succeeded or failed.
-                RequestHandler.SetLastNetworkAccessStatus(flag1);
+                RequestHandler.SetLastNetworkAccessStatus(accessSucceeded);
             }
         }
     }

@@ -11,15 +11,15 @@ namespace TelveVo.Licensor
 
         public GetLockCodeFromMachineIdRequest(string machineId)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._machineId = machineId;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

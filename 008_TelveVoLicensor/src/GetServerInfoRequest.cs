@@ -9,15 +9,15 @@ namespace TelveVo.Licensor
 
         public GetServerInfoRequest()
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this.serverInfo = null;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

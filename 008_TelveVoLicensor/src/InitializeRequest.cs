@@ -10,15 +10,15 @@ namespace TelveVo.Licensor
 
         public InitializeRequest(InitializationMode mode)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._mode = mode;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

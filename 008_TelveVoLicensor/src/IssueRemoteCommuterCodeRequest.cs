@@ -13,17 +13,17 @@ namespace TelveVo.Licensor
 
         public IssueRemoteCommuterCodeRequest(ILicenseInfo licenseInfo, string targetMachineLockCode, int checkOutTimeDays)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._licenseInfo = licenseInfo;
                 this._targetMachineLockCode = targetMachineLockCode;
                 this._checkOutTimeDays = checkOutTimeDays;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -62,14 +62,14 @@ namespace TelveVo.Licensor
         {
             // A host name or any field that contains a colon changes the field count, so it cannot
             // round-trip.
-            string[] strArray = idString.Split(':');
-            int length = strArray.Length;
+            string[] fields = idString.Split(':');
+            int length = fields.Length;
             if (length != 3 && length != 4)
             {
                 dest = null;
                 return false;
             }
-            dest = length != 3 ? new MachineId(strArray[0], strArray[1], strArray[2], strArray[3]) : new MachineId(null, strArray[0], strArray[1], strArray[2]);
+            dest = length != 3 ? new MachineId(fields[0], fields[1], fields[2], fields[3]) : new MachineId(null, fields[0], fields[1], fields[2]);
             return true;
         }
 

@@ -43,9 +43,9 @@ namespace TelveVo.Licensor
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool TryParse(string idString, out IMachineId dest)
         {
-            MachineId dest1 = null;
-            bool parsed = MachineId.TryParse(idString, out dest1);
-            dest = dest1;
+            MachineId machineId = null;
+            bool parsed = MachineId.TryParse(idString, out machineId);
+            dest = machineId;
             return parsed;
         }
 

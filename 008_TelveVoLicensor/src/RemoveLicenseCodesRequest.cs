@@ -13,15 +13,15 @@ namespace TelveVo.Licensor
         /// </summary>
         public RemoveLicenseCodesRequest(IEnumerable<ILicenseInfo> codesToRemove)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._codesToRemove = codesToRemove.ToArray<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -14,18 +14,18 @@ namespace TelveVo.Licensor
 
         public RequestLicenseRequest(NetworkServerMode networkServerMode, string featureName, string featureVersion, License backgroundLicenseInstance)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._networkServerMode = networkServerMode;
                 this._featureName = featureName;
                 this._featureVersion = featureVersion;
                 this._backgroundLicenseInstance = backgroundLicenseInstance;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -15,16 +15,16 @@ namespace TelveVo.Licensor
 
         public RevokeByPermissionRequest(string permissionTicket, FeatureEntry[] affectedFeatures)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._permissionTicket = permissionTicket;
                 this._affectedFeatures = affectedFeatures;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -14,17 +14,17 @@ namespace TelveVo.Licensor
 
         public SetNetworkServerRequest([MarshalAs(UnmanagedType.U1)] bool useNetworkServer, string serverHost, int serverPort)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._useNetworkServer = useNetworkServer;
                 this._serverHost = serverHost;
                 this._serverPort = serverPort;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -8,15 +8,15 @@ namespace TelveVo.Licensor
 
         public UpdateLicenseRequest(uint handle)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._handle = handle;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
