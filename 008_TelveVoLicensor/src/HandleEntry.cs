@@ -3,7 +3,7 @@ using System;
 namespace TelveVo.Licensor
 {
 	/// <summary>
-	/// Represents one license handle manager by the LicensorServer.exe
+	/// Represents one license handle managed by the LicensorServer.exe
 	/// </summary>
 	struct HandleEntry
 	{
@@ -21,7 +21,7 @@ namespace TelveVo.Licensor
 		/// </summary>
 		public string FeatureVersion;
 		/// <summary>
-		/// From where the this license was loaded
+		/// Where this license was loaded from
 		/// </summary>
 		public LicenseLocations Source;
 	}

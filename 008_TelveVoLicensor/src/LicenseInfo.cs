@@ -156,7 +156,7 @@ namespace TelveVo.Licensor
                 // so the next read fetches again.
                 if (_borrowedLicenseCount < 0)
                 {
-                    //bost not been fetched, get the info
+                    // Not fetched yet, so fetch it now.
                     getClients();
                 }
                     // The same fetch fills both the count and Clients, so one server round trip
@@ -304,7 +304,7 @@ namespace TelveVo.Licensor
                 // completed fetch is therefore not requested again.
                 if (_borrowedLicenseCount < 0)
                 {
-                    //bost not been fetched, get the info
+                    // Not fetched yet, so fetch it now.
                     getClients();
                 }
                 // This is an array exposed as IList. Add or Remove throws NotSupportedException.
