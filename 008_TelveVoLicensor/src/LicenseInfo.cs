@@ -159,9 +159,9 @@ namespace TelveVo.Licensor
                     // Not fetched yet, so fetch it now.
                     getClients();
                 }
-                    // The same fetch fills both the count and Clients, so one server round trip
-                    // covers both properties.
-                    return _borrowedLicenseCount;
+                // The same fetch fills both the count and Clients, so one server round trip
+                // covers both properties.
+                return _borrowedLicenseCount;
             }
         }
 

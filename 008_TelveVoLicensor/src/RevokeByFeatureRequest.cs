@@ -1,5 +1,3 @@
-using TelveVo.Licensor.Shared;
-
 namespace TelveVo.Licensor
 {
 	#region RevokeByFeatureRequest
@@ -15,7 +13,7 @@ namespace TelveVo.Licensor
 		   string featureName,
 		   string featureVersion,
 		   int count,
-     string revocationPassword)
+		   string revocationPassword)
 		{
 			bool constructorThrew = true;
 			try
