@@ -8,7 +8,7 @@ namespace vc.cppcli.attributes.ac {
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -20,7 +20,7 @@ namespace vc.cppcli.attributes.ay {
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -28,7 +28,7 @@ namespace vc.cppcli.attributes.ay {
 namespace vc.cppcli.attributes.bh {
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -36,7 +36,7 @@ namespace vc.cppcli.attributes.bh {
 namespace vc.cppcli.attributes.bl {
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -44,7 +44,7 @@ namespace vc.cppcli.attributes.bl {
 namespace vc.cppcli.attributes.c {
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -52,7 +52,7 @@ namespace vc.cppcli.attributes.c {
 namespace vc.cppcli.attributes.ak {
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
@@ -60,7 +60,7 @@ namespace vc.cppcli.attributes.ak {
 namespace vc.cppcli.attributes.ar {
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute {
-		public CppInlineNamespaceAttribute(System.String A_0) {
+		public CppInlineNamespaceAttribute(System.String arg) {
 		}
 	}
 }
