@@ -54,15 +54,12 @@ namespace b {
 		public const String Nested = "A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n";
 
 		protected ModuleLoadException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) {
-			return;
 		}
 
 		public ModuleLoadException(String message, System.Exception innerException) : base(message, innerException) {
-			return;
 		}
 
 		public ModuleLoadException(String message) : base(message) {
-			return;
 		}
 	}
 
@@ -85,17 +82,14 @@ namespace b {
     internal class Exception : System.Exception {
         protected Exception(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
             : base(info, context) {
-			return;
         }
 
         public Exception(System.String message, System.Exception innerException)
             : base(message, innerException) {
-			return;
         }
 
         public Exception(System.String message)
             : base(message) {
-			return;
         }
     }
 
