@@ -33,10 +33,9 @@ namespace TelveVo.Licensor
                 while (enumerator.MoveNext())
                 {
                     handleEntry = enumerator.Current;
-                    string featureName = handleEntry.FeatureName;
                     // Sources are ORed, so a feature held both locally and over the network
                     // reports both flags; no match leaves None.
-                    if (featureName == this._featureName && handleEntry.FeatureVersion == this._featureVersion)
+                    if (handleEntry.FeatureName == this._featureName && handleEntry.FeatureVersion == this._featureVersion)
                         this._sourceLocation = this._sourceLocation | handleEntry.Source;
                 }
             }
