@@ -2,12 +2,12 @@ using System;
 
 namespace TelveVo.Licensor
 {
+    /// <summary>
+    /// Revokes the listed features using a permission ticket; the revocation ticket and any
+    /// error are kept to be read after the request.
+    /// </summary>
     internal partial class RevokeByPermissionRequest : Request
     {
-        /// <summary>
-        /// Revokes the listed features using a permission ticket; the revocation ticket and any
-        /// error are kept to be read after the request.
-        /// </summary>
         private string _permissionTicket;
         private FeatureEntry[] _affectedFeatures;
         private string _revocationTicket;
