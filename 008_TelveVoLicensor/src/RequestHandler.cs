@@ -623,16 +623,16 @@ namespace TelveVo.Licensor
             }
             finally { Monitor.Exit(_licenseServerInfoLock); }
         }
-        static public String FindLicenseCode(String hashCode, FeatureEntry featureVersion)
+        static public String FindLicenseCode(String hashCode, FeatureEntry feature)
         {
             String result = null;
             Monitor.Enter(_licenseServerInfoLock);
             try
             {
-                if (_installedLicenses.ContainsKey(featureVersion))
+                if (_installedLicenses.ContainsKey(feature))
                 {
-                    List<LicenseEntry> es = _installedLicenses[featureVersion];
-                    foreach (var le in es)
+                    List<LicenseEntry> featureLicenses = _installedLicenses[feature];
+                    foreach (var le in featureLicenses)
                     {
                         // Returns the first entry with a matching hash. A null hash matches
                         // entries that have no hash code.
@@ -651,21 +651,21 @@ namespace TelveVo.Licensor
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        static public bool RemoveLicenseCode(String hashCode, FeatureEntry featureVersion)
+        static public bool RemoveLicenseCode(String hashCode, FeatureEntry feature)
         {
            Monitor.Enter(_licenseServerInfoLock);
            try
             {
-                if (_installedLicenses.ContainsKey(featureVersion))
+                if (_installedLicenses.ContainsKey(feature))
                 {
-                    List<LicenseEntry> es = _installedLicenses[featureVersion];
-                    for (int i = 0; i < es.Count; ++i)
+                    List<LicenseEntry> featureLicenses = _installedLicenses[feature];
+                    for (int i = 0; i < featureLicenses.Count; ++i)
                     {
-                        if (es[i].HashCode == hashCode)
+                        if (featureLicenses[i].HashCode == hashCode)
                         {
                             // Removes only the first match. An empty list is left under its
                             // feature key.
-                            es.RemoveAt(i);
+                            featureLicenses.RemoveAt(i);
                             return true;
                         }
                     }
@@ -697,18 +697,18 @@ namespace TelveVo.Licensor
 		 *	This variable and methods may be considered service protected --
 		 *	only code in licensor requests and the Licensor class will use these methods
 		 */
-		static public IList<LicenseEntry> GetLicenseCodesForFeature(FeatureEntry featureVersion)
+		static public IList<LicenseEntry> GetLicenseCodesForFeature(FeatureEntry feature)
         {
             IList<LicenseEntry> result = new LicenseEntry[0];
-            List<LicenseEntry> es = null;
+            List<LicenseEntry> featureLicenses = null;
             Monitor.Enter(_licenseServerInfoLock);
             try
             {
-                es = null;
-                if (_installedLicenses.TryGetValue(featureVersion, out es))
+                featureLicenses = null;
+                if (_installedLicenses.TryGetValue(feature, out featureLicenses))
                 {
                     // Returns a copy, so callers can enumerate it without holding the lock.
-                    result = es.ToArray();
+                    result = featureLicenses.ToArray();
                 }
                 else
                 {
