@@ -914,7 +914,7 @@ namespace TelveVo.Licensor
             ExecuteRequest(request);
             ConfigurationChanged?.Invoke(null, EventArgs.Empty);
         }
-        public static unsafe event EventHandler ConfigurationChanged;
+        public static event EventHandler ConfigurationChanged;
 
         /// <summary>
         /// This method may be considered user-protected --

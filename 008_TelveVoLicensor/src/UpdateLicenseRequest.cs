@@ -25,7 +25,7 @@ namespace TelveVo.Licensor
         /// A server failure is ignored while the grace period lasts; once it has run out, the
         /// exception propagates to the caller.
         /// </summary>
-        protected unsafe override void DoRequest()
+        protected override void DoRequest()
         {
             try
             {
