@@ -25,7 +25,7 @@ namespace TelveVo.Licensor
         /// A server failure is ignored while the grace period lasts; once it has run out, the
         /// exception propagates to the caller.
         /// </summary>
-        protected override void DoRequest()
+        protected unsafe override void DoRequest()
         {
             try
             {
@@ -39,7 +39,7 @@ namespace TelveVo.Licensor
                     throw;
             }
             // Keeps this request reachable until the native call and error handling have finished.
-            GC.KeepAlive(this);
+            GC.KeepAlive((object)this);
         }
     }
 }
