@@ -118,7 +118,7 @@ namespace TelveVo.Licensor
         /// Initializes Licensor session to standalone mode.
         /// </summary>
         ///
-        /// <param name="settings">Settings for license request or renew procotol. See
+        /// <param name="settings">Settings for license request or renew protocol. See
         /// LicensorSessionSettings.</param>
         public virtual void Initialize(ILicensorSessionSettings settings)
         {
@@ -325,7 +325,7 @@ namespace TelveVo.Licensor
         }
 
         /// <summary>
-        /// Provides read-only access to settings what were used during initialization.
+        /// Provides read-only access to settings that were used during initialization.
         /// </summary>
         public virtual ILicensorSessionSettings SessionSettings => _currentLicensorSessionSettings;
 

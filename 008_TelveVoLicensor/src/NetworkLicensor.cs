@@ -56,7 +56,7 @@ namespace TelveVo.Licensor
         /// </summary>
         /// 
         /// <param name="portNumber">Port number to which the server will bind.</param>
-        /// <param name="settings">Settings for license request or renew procotol. See
+        /// <param name="settings">Settings for license request or renew protocol. See
         /// LicensorSessionSettings.</param>
         public virtual void Initialize(int portNumber, ILicensorSessionSettings settings)
         {

@@ -452,7 +452,7 @@ namespace TelveVo.Licensor
 		/// </summary>
 		/// <returns>true if the licensor only uses a pre-existing license cache file, false if the
 		/// licensor installs all new licenses in a cache, then periodically updates those licenses through a
-		/// local network network license server
+		/// local network license server
 		/// </returns>
 		[return: MarshalAs(UnmanagedType.U1)]
 		static public bool IsLocalMode()
