@@ -17,20 +17,20 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations, string featureName, string featureVersion)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
                 this._featureName = featureName;
                 this._featureVersion = featureVersion;
-                this._productKey = (string)null;
+                this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -41,20 +41,20 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations, string productKey)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
-                this._featureName = (string)null;
-                this._featureVersion = (string)null;
+                this._featureName = null;
+                this._featureVersion = null;
                 this._productKey = K30.FilterKey(productKey);
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -64,20 +64,20 @@ namespace TelveVo.Licensor
         /// </summary>
         public GetLicenseInfoRequest(LicenseLocations locations)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._locations = locations;
-                this._featureName = (string)null;
-                this._featureVersion = (string)null;
-                this._productKey = (string)null;
+                this._featureName = null;
+                this._featureVersion = null;
+                this._productKey = null;
                 this._serverFailed = false;
                 this._infoObjects = new List<ILicenseInfo>();
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -102,7 +102,7 @@ namespace TelveVo.Licensor
             bool flag = false;
             if ((this._locations & LicenseLocations.Network) != 0 && RequestHandler.TryUseNetworkLicenseStore(flag))
             {
-                bool flag1 = true;
+                bool accessSucceeded = true;
                 try
                 {
                     this.queryLicenses();
@@ -112,10 +112,10 @@ namespace TelveVo.Licensor
                     // The server failure is kept on the request, and licenses already gathered
                     // locally stay in the list.
                     this._serverFailed = true;
-                    flag1 = false;
+                    accessSucceeded = false;
                 }
                 // The outcome of the network attempt is recorded whether it succeeded or failed.
-                RequestHandler.SetLastNetworkAccessStatus(flag1);
+                RequestHandler.SetLastNetworkAccessStatus(accessSucceeded);
             }
         }
     }

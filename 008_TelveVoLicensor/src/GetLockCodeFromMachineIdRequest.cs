@@ -11,15 +11,15 @@ namespace TelveVo.Licensor
 
         public GetLockCodeFromMachineIdRequest(string machineId)
         {
-            bool s = false;
+            bool constructed = false;
             try
             {
                 this._machineId = machineId;
-                s = true;
+                constructed = true;
             }
             finally
             {
-                if (!s)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -40,7 +40,7 @@ namespace TelveVo.Licensor
             get
             {
                 GetLockCodeFromMachineIdRequest request = new GetLockCodeFromMachineIdRequest(this._idPart);
-                RequestHandler.ExecuteRequest((Request)request);
+                RequestHandler.ExecuteRequest(request);
                 return request.GetLockCode();
             }
         }

@@ -230,15 +230,14 @@ namespace TelveVo.Licensor
 		public Request()
 		{
 			_lock = new object();
-			_requestState = RequestState.Idle;
+			_requestState = RequestState.Created;
 			_completedEvent = null;
 		}
 
 		private void DisposeCompletedEvent()
 		{
 			EventWaitHandle completedEvent = this._completedEvent;
-			bool flag = completedEvent != null;
-			if (flag)
+			if (completedEvent != null)
 			{
 				completedEvent.Dispose();
 				this._completedEvent = null;
@@ -267,7 +266,7 @@ namespace TelveVo.Licensor
 
 		/// <summary>
 		/// Errors from DoRequest are stored rather than thrown, and the state always ends as
-		/// Completed, so waiters are released either way.
+		/// Executed, so waiters are released either way.
 		/// </summary>
 		public void Execute()
 		{
@@ -284,13 +283,13 @@ namespace TelveVo.Licensor
 			}
 			finally
 			{
-				SetState(RequestState.Completed);
+				SetState(RequestState.Executed);
 			}
 		}
 
 		/// <summary>
 		/// Blocks until the request completes; it returns at once if it is already completed and
-		/// throws InvalidOperationException while it is still Idle.
+		/// throws InvalidOperationException while it is still Created.
 		/// </summary>
 		public void WaitForCompletion()
 		{
@@ -301,8 +300,8 @@ namespace TelveVo.Licensor
 				RequestState requestState = _requestState;
 				switch (requestState)
 				{
-				case RequestState.Processing:
-				case RequestState.Requested:
+				case RequestState.Executing:
+				case RequestState.Queued:
 					{
 						EventWaitHandle completedEvent = _completedEvent;
 						// The event is created lazily, only when a caller actually waits; it
@@ -318,7 +317,7 @@ namespace TelveVo.Licensor
 						waitHandle = _completedEvent;
 						break;
 					}
-				case RequestState.Completed:
+				case RequestState.Executed:
 					{
 						waitHandle = null;
 						break;
@@ -334,8 +333,7 @@ namespace TelveVo.Licensor
 				Monitor.Exit(_lock);
 			}
 
-			bool flag = waitHandle != null;
-			if (flag)
+			if (waitHandle != null)
 			{
 				// The wait happens outside the lock. After each wake-up the state is checked again
 				// under the lock, because SetState can reset the event when the request re-enters
@@ -357,8 +355,7 @@ namespace TelveVo.Licensor
 					Monitor.Enter(_lock);
 					try
 					{
-						bool flag2 = _requestState == RequestState.Completed;
-						if (flag2)
+						if (_requestState == RequestState.Executed)
 						{
 							break;
 						}
@@ -390,7 +387,7 @@ namespace TelveVo.Licensor
 		}
 
 		/// <summary>
-		/// The event changes only when the request crosses between active (Processing or Requested)
+		/// The event changes only when the request crosses between active (Executing or Queued)
 		/// and inactive: leaving active sets it, and entering active resets it.
 		/// </summary>
 		public void SetState(RequestState state)
@@ -399,14 +396,13 @@ namespace TelveVo.Licensor
 			try
 			{
 				RequestState requestState = _requestState;
-				bool flag = requestState == RequestState.Processing || requestState == RequestState.Requested;
-				bool flag2 = state == RequestState.Processing || state == RequestState.Requested;
+				bool wasActive = requestState == RequestState.Executing || requestState == RequestState.Queued;
+				bool isActive = state == RequestState.Executing || state == RequestState.Queued;
 				_requestState = state;
 				EventWaitHandle completedEvent = _completedEvent;
-				bool flag3 = completedEvent != null && flag != flag2;
-				if (flag3)
+				if (completedEvent != null && wasActive != isActive)
 				{
-					if (flag)
+					if (wasActive)
 					{
 						completedEvent.Set();
 					}
@@ -423,18 +419,17 @@ namespace TelveVo.Licensor
 		}
 
 		/// <summary>
-		/// Always marks the request Completed and signals waiters, whatever the previous state was.
+		/// Always marks the request Executed and signals waiters, whatever the previous state was.
 		/// </summary>
 		public void SetError(Exception exception)
 		{
 			Monitor.Enter(_lock);
 			try
 			{
-				_requestState = RequestState.Completed;
+				_requestState = RequestState.Executed;
 				_licenseException = exception;
 				EventWaitHandle completedEvent = _completedEvent;
-				bool flag = completedEvent != null;
-				if (flag)
+				if (completedEvent != null)
 				{
 					completedEvent.Set();
 				}
@@ -447,8 +442,7 @@ namespace TelveVo.Licensor
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				DisposeCompletedEvent();
 			}

@@ -98,12 +98,12 @@ namespace TelveVo.Licensor
                     // Update hasn't been attempted
                     updateReq = new UpdateLicensesRequest();
                     // Queued with scheduleExecution set, so the request runs on the background
-                    // task. It usually will not be Completed yet when checked below, and then it
+                    // task. It usually will not be Executed yet when checked below, and then it
                     // is stored and polled on the next one-second tick.
                     QueueRequest(updateReq, true);
                 }
 
-                if (updateReq.GetState() == RequestState.Completed)
+                if (updateReq.GetState() == RequestState.Executed)
                 {
                     // Renewal counts as successful only when there was no exception and no handle
                     // was reported delinquent. Anything else starts the grace period.
@@ -213,7 +213,7 @@ namespace TelveVo.Licensor
             {
                 // We're still in the grace period, so have to take time out of it
 
-                bool updateRequestCompleted = (updateReq.GetState() == RequestState.Completed);
+                bool updateRequestCompleted = (updateReq.GetState() == RequestState.Executed);
                 bool queueUpdateRequest;
 
                 if (updateRequestCompleted)
@@ -452,7 +452,7 @@ namespace TelveVo.Licensor
 		/// </summary>
 		/// <returns>true if the licensor only uses a pre-existing license cache file, false if the
 		/// licensor installs all new licenses in a cache, then periodically updates those licenses through a
-		/// local network network license server
+		/// local network license server
 		/// </returns>
 		[return: MarshalAs(UnmanagedType.U1)]
 		static public bool IsLocalMode()
@@ -623,16 +623,16 @@ namespace TelveVo.Licensor
             }
             finally { Monitor.Exit(_licenseServerInfoLock); }
         }
-        static public String FindLicenseCode(String hashCode, FeatureEntry featureVersion)
+        static public String FindLicenseCode(String hashCode, FeatureEntry feature)
         {
             String result = null;
             Monitor.Enter(_licenseServerInfoLock);
             try
             {
-                if (_installedLicenses.ContainsKey(featureVersion))
+                if (_installedLicenses.ContainsKey(feature))
                 {
-                    List<LicenseEntry> es = _installedLicenses[featureVersion];
-                    foreach (var le in es)
+                    List<LicenseEntry> featureLicenses = _installedLicenses[feature];
+                    foreach (var le in featureLicenses)
                     {
                         // Returns the first entry with a matching hash. A null hash matches
                         // entries that have no hash code.
@@ -651,21 +651,21 @@ namespace TelveVo.Licensor
             return result;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        static public bool RemoveLicenseCode(String hashCode, FeatureEntry featureVersion)
+        static public bool RemoveLicenseCode(String hashCode, FeatureEntry feature)
         {
            Monitor.Enter(_licenseServerInfoLock);
            try
             {
-                if (_installedLicenses.ContainsKey(featureVersion))
+                if (_installedLicenses.ContainsKey(feature))
                 {
-                    List<LicenseEntry> es = _installedLicenses[featureVersion];
-                    for (int i = 0; i < es.Count; ++i)
+                    List<LicenseEntry> featureLicenses = _installedLicenses[feature];
+                    for (int i = 0; i < featureLicenses.Count; ++i)
                     {
-                        if (es[i].HashCode == hashCode)
+                        if (featureLicenses[i].HashCode == hashCode)
                         {
                             // Removes only the first match. An empty list is left under its
                             // feature key.
-                            es.RemoveAt(i);
+                            featureLicenses.RemoveAt(i);
                             return true;
                         }
                     }
@@ -697,18 +697,18 @@ namespace TelveVo.Licensor
 		 *	This variable and methods may be considered service protected --
 		 *	only code in licensor requests and the Licensor class will use these methods
 		 */
-		static public IList<LicenseEntry> GetLicenseCodesForFeature(FeatureEntry featureVersion)
+		static public IList<LicenseEntry> GetLicenseCodesForFeature(FeatureEntry feature)
         {
             IList<LicenseEntry> result = new LicenseEntry[0];
-            List<LicenseEntry> es = null;
+            List<LicenseEntry> featureLicenses = null;
             Monitor.Enter(_licenseServerInfoLock);
             try
             {
-                es = null;
-                if (_installedLicenses.TryGetValue(featureVersion, out es))
+                featureLicenses = null;
+                if (_installedLicenses.TryGetValue(feature, out featureLicenses))
                 {
                     // Returns a copy, so callers can enumerate it without holding the lock.
-                    result = es.ToArray();
+                    result = featureLicenses.ToArray();
                 }
                 else
                 {
@@ -744,8 +744,8 @@ namespace TelveVo.Licensor
 		/// </summary>
 		static public void QueueRequest(Request request, [MarshalAs(UnmanagedType.U1)] bool scheduleExecution)
         {
-            // A request can be queued only once, from the Pending state. Resubmitting one throws.
-            if (request.GetState() != RequestState.Pending)
+            // A request can be queued only once, from the Created state. Resubmitting one throws.
+            if (request.GetState() != RequestState.Created)
             {
                 throw new InvalidOperationException();
             }
@@ -914,7 +914,7 @@ namespace TelveVo.Licensor
             ExecuteRequest(request);
             ConfigurationChanged?.Invoke(null, EventArgs.Empty);
         }
-        public static unsafe event EventHandler ConfigurationChanged;
+        public static event EventHandler ConfigurationChanged;
 
         /// <summary>
         /// This method may be considered user-protected --
