@@ -1,15 +1,7 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Looks up the issuing server of a borrowed feature, keyed by the feature name and version set
@@ -17,7 +9,6 @@ namespace TelveVo.Licensor.Internal
 	/// </summary>
 	internal class GetBorrowedLicenseInfoRequest : Request, IGetBorrowedLicenseInfoRequest
 	{
-		#region (member vars inserted by Code-O-Delete tool)
         private INativeInfoApi _nativeInfoApi;
 
         private string _featureName;
@@ -25,15 +16,12 @@ namespace TelveVo.Licensor.Internal
         private string _featureVersion;
         
         private string _issuingServer;
-		#endregion (member vars inserted by Code-O-Delete tool)
 
-		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// The try/finally runs Dispose(true) only if the assignment throws, so a half-built
 		/// request does not stay alive.
 		/// </summary>
 		public GetBorrowedLicenseInfoRequest(INativeInfoApi nativeInfoApi)
-		#region (cons body)
         {
             bool constructed = false;
             try
@@ -49,10 +37,7 @@ namespace TelveVo.Licensor.Internal
                 }
             }
         }
-		#endregion (cons body)
-		#endregion (cons / dest inserted by Code-O-Delete tool)
 		public virtual string FeatureName
-		#region (FeatureName property body)
 		{
             get
             {
@@ -63,9 +48,7 @@ namespace TelveVo.Licensor.Internal
                 _featureName = value;
             }
 		}
-		#endregion (FeatureName property body)
 		public virtual string FeatureVersion
-		#region (FeatureVersion property body)
 		{
             get
             {
@@ -76,24 +59,19 @@ namespace TelveVo.Licensor.Internal
                 _featureVersion = value;
             }
 		}
-		#endregion (FeatureVersion property body)
 		/// <summary>
 		/// Read-only; it is null until DoRequest finds a borrowed entry for the feature.
 		/// </summary>
 		public virtual string IssuingServer
-		#region (IssuingServer property body)
 		{
             get
             {
                 return _issuingServer;
             }
 		}
-		#endregion (IssuingServer property body)
 
-		#region (member functions inserted by Code-O-Delete tool)
         protected override void
         DoRequest()
-		#region (DoRequest body)
         {
             NativeBorrowedFeatureInfo info = new NativeBorrowedFeatureInfo();
 
@@ -107,7 +85,5 @@ namespace TelveVo.Licensor.Internal
                 _issuingServer = info.IssuingServer;
             }
         }
-		#endregion (DoRequest body)
-		#endregion (member functions inserted by Code-O-Delete tool)
 	}
 }

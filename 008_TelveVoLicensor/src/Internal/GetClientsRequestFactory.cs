@@ -1,15 +1,7 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Base for the clients request factory; holds the imported client info factory that every
@@ -57,16 +49,10 @@ namespace TelveVo.Licensor.Internal
 	[Export(typeof(IFactory<IGetClientsRequest>))]
 	internal class GetClientsRequestFactory : GetClientsRequestCreatorWithNativeApi, IFactory<IGetClientsRequest>
 	{
-        #region (member class inits inserted by Code-O-Delete tool)
-		#region (CreateInstance method inserted by Code-O-Delete tool)
         public virtual IGetClientsRequest
         CreateInstance()
-		#region (CreateInstance method body)
         {
 		    return BuildClientsRequestFromNativeApi();
         }
-		#endregion (CreateInstance method body)
-		#endregion (CreateInstance method inserted by Code-O-Delete tool)
-		#endregion (member class inits inserted by Code-O-Delete tool)
 	}
 }

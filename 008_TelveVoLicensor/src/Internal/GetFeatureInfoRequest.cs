@@ -1,17 +1,9 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System;
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
     using System.Collections.Generic;
-	#endregion
 
 	/// <summary>
 	/// Gathers license counts per feature from the internal store, the network store, or both, as
@@ -19,7 +11,6 @@ namespace TelveVo.Licensor.Internal
 	/// </summary>
 	internal class GetFeatureInfoRequest : Request, IGetFeatureInfoRequest
 	{
-		#region (member vars inserted by Code-O-Delete tool)
         private string _featureName;
 
         private string _featureVersion;
@@ -38,16 +29,13 @@ namespace TelveVo.Licensor.Internal
 
         private IFactory<IFeatureInfoImpl> _featureInfoImplFactory;
 
-		#endregion (member vars inserted by Code-O-Delete tool)
 
-		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// If an assignment throws, the finally block disposes the half-built object;
 		/// constructed is set only after every field is in place.
 		/// </summary>
 		public GetFeatureInfoRequest(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager,
                                      IFactory<IFeatureInfoImpl> featureInfoImplFactory)
-		#region (cons body)
         {
             bool constructed = false;
             try
@@ -65,14 +53,11 @@ namespace TelveVo.Licensor.Internal
                 }
             }
         }
-		#endregion (cons body)
-		#endregion (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// A flags value; DoRequest tests the Internal and Network bits separately, so setting both
 		/// queries both stores.
 		/// </summary>
 		public virtual LicenseLocations Locations
-		#region (Locations property body)
 		{
             get
             {
@@ -83,9 +68,7 @@ namespace TelveVo.Licensor.Internal
                 _locations = value;
             }
 		}
-		#endregion (Locations property body)
 		public virtual string FeatureName
-		#region (FeatureName property body)
 		{
             get
             {
@@ -96,9 +79,7 @@ namespace TelveVo.Licensor.Internal
                 _featureName = value;
             }
 		}
-		#endregion (FeatureName property body)
 		public virtual string FeatureVersion
-		#region (FeatureVersion property body)
 		{
             get
             {
@@ -109,14 +90,11 @@ namespace TelveVo.Licensor.Internal
                 _featureVersion = value;
             }
 		}
-		#endregion (FeatureVersion property body)
 
 		public virtual IFeatureInfo[] InfoObjects => new List<IFeatureInfo>(_featureInfoMap.Values).ToArray();
 
-		#region (member functions inserted by Code-O-Delete tool)
         protected override void
         DoRequest()
-		#region (DoRequest body)
         {
             // A new map on every run, so counts from an earlier run are not added in twice.
             _featureInfoMap = new Dictionary<System.String, IFeatureInfoImpl>();
@@ -145,11 +123,9 @@ namespace TelveVo.Licensor.Internal
                 _serverConnectionManager.SetLastNetworkAccessStatus(networkIsOk);
             }
         }
-		#endregion (DoRequest body)
 
         private void
         queryFeatures()
-		#region (queryFeatures body)
         {
             // Reused for every record, so each native call overwrites the previous one.
             NativeFeatureSummaryInfo summaryInfo = new NativeFeatureSummaryInfo();
@@ -247,7 +223,5 @@ namespace TelveVo.Licensor.Internal
                 }
             }
         }
-		#endregion (queryFeatures body)
-		#endregion (member functions inserted by Code-O-Delete tool)
 	}
 }

@@ -1,15 +1,7 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Builds feature info requests from explicitly given dependencies.
@@ -81,16 +73,10 @@ namespace TelveVo.Licensor.Internal
 	[Export(typeof(IFactory<IGetFeatureInfoRequest>))]
 	internal class GetFeatureInfoRequestFactory : GetFeatureInfoRequestCreatorWithNativeApi, IFactory<IGetFeatureInfoRequest>
 	{
-        #region (member class inits inserted by Code-O-Delete tool)
-		#region (CreateInstance method inserted by Code-O-Delete tool)
         public virtual IGetFeatureInfoRequest
         CreateInstance()
-		#region (CreateInstance method body)
         {
 		    return BuildFeatureInfoRequestFromNativeApi();
         }
-		#endregion (CreateInstance method body)
-		#endregion (CreateInstance method inserted by Code-O-Delete tool)
-		#endregion (member class inits inserted by Code-O-Delete tool)
 	}
 }

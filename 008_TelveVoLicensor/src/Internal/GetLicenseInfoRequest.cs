@@ -1,18 +1,10 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System;
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
     using TelveVo.Licensor.Utility;
     using System.Collections.Generic;
-	#endregion
 
 	/// <summary>
 	/// Lists license records from the stores picked by Locations, optionally kept only when their
@@ -20,7 +12,6 @@ namespace TelveVo.Licensor.Internal
 	/// </summary>
 	internal class GetLicenseInfoRequest : Request, IGetLicenseInfoRequest
 	{
-		#region (member vars inserted by Code-O-Delete tool)
         private INativeInfoApi _nativeInfoApi;
 
         private IServerConnectionManager _serverConnectionManager;
@@ -48,16 +39,13 @@ namespace TelveVo.Licensor.Internal
         private bool _serverFailed;
 
         private List<ILicenseInfoImpl> _infoObjects;
-		#endregion (member vars inserted by Code-O-Delete tool)
 
-		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// Puts every field in a known default; disposes itself if something throws before setup is
 		/// finished.
 		/// </summary>
 		public GetLicenseInfoRequest(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager,
                                      IFactory<ILicenseInfoImpl> licenseInfoImplFactory)
-		#region (cons body)
         {
             bool constructed = false;
             try
@@ -82,10 +70,7 @@ namespace TelveVo.Licensor.Internal
                 }
             }
         }
-		#endregion (cons body)
-		#endregion (cons / dest inserted by Code-O-Delete tool)
 		public virtual LicenseLocations Locations
-		#region (Locations property body)
 		{
             get
             {
@@ -96,13 +81,11 @@ namespace TelveVo.Licensor.Internal
                 _locations = value;
             }
 		}
-		#endregion (Locations property body)
 		/// <summary>
 		/// The setter also updates _filteredKey; a null or empty key is stored as is and turns off
 		/// key matching.
 		/// </summary>
 		public virtual string ProductKey
-		#region (ProductKey property body)
 		{
             get
             {
@@ -121,9 +104,7 @@ namespace TelveVo.Licensor.Internal
                 }
             }
 		}
-		#endregion (ProductKey property body)
 		public virtual string FeatureName
-		#region (FeatureName property body)
 		{
             get
             {
@@ -134,9 +115,7 @@ namespace TelveVo.Licensor.Internal
                 _featureName = value;
             }
 		}
-		#endregion (FeatureName property body)
 		public virtual string FeatureVersion
-		#region (FeatureVersion property body)
 		{
             get
             {
@@ -147,24 +126,19 @@ namespace TelveVo.Licensor.Internal
                 _featureVersion = value;
             }
 		}
-		#endregion (FeatureVersion property body)
 		/// <summary>
 		/// Returns a copy, so callers cannot change the collected list.
 		/// </summary>
 		public virtual ILicenseInfoImpl[] Licenses
-		#region (Licenses property body)
 		{
             get
             {
                 return _infoObjects.ToArray();
             }
 		}
-		#endregion (Licenses property body)
 
-		#region (member functions inserted by Code-O-Delete tool)
         protected override void
         DoRequest()
-		#region (DoRequest body)
         {
             // A second run collects the licenses afresh.
             _infoObjects.Clear();
@@ -198,11 +172,9 @@ namespace TelveVo.Licensor.Internal
                 _serverConnectionManager.SetLastNetworkAccessStatus(networkStatus);
             }
         }
-		#endregion (DoRequest body)
 
         private void
         queryLicenses()
-		#region (queryLicenses body)
         {
             NativeLicenseInfo info = new NativeLicenseInfo();
             NativeFeatureSummaryInfo featureInfo = new NativeFeatureSummaryInfo();
@@ -308,7 +280,5 @@ namespace TelveVo.Licensor.Internal
             }
 
         }
-		#endregion (queryLicenses body)
-		#endregion (member functions inserted by Code-O-Delete tool)
 	}
 }

@@ -1,23 +1,14 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System;
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Reads the host name, address and versions of the network license server.
 	/// </summary>
 	internal class GetServerInfoRequest : Request, IGetServerInfoRequest
 	{
-		#region (member vars inserted by Code-O-Delete tool)
         private INativeInfoApi _nativeInfoApi;
 
         private IServerConnectionManager _serverConnectionManager;
@@ -26,15 +17,12 @@ namespace TelveVo.Licensor.Internal
 
         private IServerInfo _serverInfo;
 
-		#endregion (member vars inserted by Code-O-Delete tool)
 
-		#region (cons / dest inserted by Code-O-Delete tool)
 		/// <summary>
 		/// Starts with ServerInfo null; disposes itself if the setup throws.
 		/// </summary>
 		public GetServerInfoRequest(INativeInfoApi nativeInfoApi, IServerConnectionManager serverConnectionManager,
                                     IFactory<IServerInfoImpl> serverInfoImplFactory)
-		#region (cons body)
         {
             bool constructed = false;
             try
@@ -53,22 +41,16 @@ namespace TelveVo.Licensor.Internal
                 }
             }
         }
-		#endregion (cons body)
-		#endregion (cons / dest inserted by Code-O-Delete tool)
 		public virtual IServerInfo ServerInfo
-		#region (ServerInfo property body)
 		{
             get
             {
                 return _serverInfo;
             }
 		}
-		#endregion (ServerInfo property body)
 
-		#region (member functions inserted by Code-O-Delete tool)
         protected override void
         DoRequest()
-		#region (DoRequest body)
         {
             //
             // Check the server status first
@@ -130,7 +112,5 @@ namespace TelveVo.Licensor.Internal
             // Set only after Initialize returns, so a failure leaves ServerInfo unchanged.
             _serverInfo = newServerInfo;
         }
-		#endregion (DoRequest body)
-		#endregion (member functions inserted by Code-O-Delete tool)
 	}
 }

@@ -1,15 +1,7 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Builds server info requests from explicitly given dependencies.
@@ -79,16 +71,10 @@ namespace TelveVo.Licensor.Internal
 	[Export(typeof(IFactory<IGetServerInfoRequest>))]
 	internal class GetServerInfoRequestFactory : GetServerInfoRequestCreatorWithNativeApi, IFactory<IGetServerInfoRequest>
 	{
-        #region (member class inits inserted by Code-O-Delete tool)
-		#region (CreateInstance method inserted by Code-O-Delete tool)
         public virtual IGetServerInfoRequest
         CreateInstance()
-		#region (CreateInstance method body)
         {
 		    return BuildServerInfoRequestFromNativeApi();
         }
-		#endregion (CreateInstance method body)
-		#endregion (CreateInstance method inserted by Code-O-Delete tool)
-		#endregion (member class inits inserted by Code-O-Delete tool)
 	}
 }

@@ -1,15 +1,7 @@
 namespace TelveVo.Licensor.Internal
 {
-	#region (C++ namespace aliases inserted by Code-O-Delete tool)
-	#endregion
-	#region (extern class declarations inserted by Code-O-Delete tool)
-	#endregion
-	#region (includes inserted by Code-O-Delete tool)
-	#endregion
 	using System.ComponentModel.Composition;
 	using TelveVo.Licensor.Internal.API;
-	#region (using directives inserted by Code-O-Delete tool)
-	#endregion
 
 	/// <summary>
 	/// Builds initialize requests around a given configuration.
@@ -45,16 +37,10 @@ namespace TelveVo.Licensor.Internal
 	[Export(typeof(IFactory<IInitializeRequest>))]
 	internal class InitializeRequestFactory : InitializeRequestCreatorWithConfiguration, IFactory<IInitializeRequest>
 	{
-        #region (member class inits inserted by Code-O-Delete tool)
-		#region (CreateInstance method inserted by Code-O-Delete tool)
         public virtual IInitializeRequest
         CreateInstance()
-		#region (CreateInstance method body)
         {
 		    return BuildInitializeRequestFromConfiguration();
         }
-		#endregion (CreateInstance method body)
-		#endregion (CreateInstance method inserted by Code-O-Delete tool)
-		#endregion (member class inits inserted by Code-O-Delete tool)
 	}
 }
