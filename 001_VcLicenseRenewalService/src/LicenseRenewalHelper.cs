@@ -56,7 +56,6 @@ namespace VcLicenseRenewalService
         {
             try
             {
-                DateTime startTime = DateTime.UtcNow;
                 // Started before the lock is taken, so the 30 minute limit also counts any time
                 // spent waiting for the lock.
                 Task timeoutTask = Task.Delay(1800000);  // 30 min
@@ -202,27 +201,27 @@ namespace VcLicenseRenewalService
         private void _manager_UpdateErrorOccurred(object sender, VcLicenseServerModule.ErrorEventArgs e)
         {
             int id;
-            EventLogEntryType tp;
+            EventLogEntryType entryType;
             string prefix;
             switch (e.ErrorLevel)
             {
                 case ErrorLevel.Info:
                     id = 15557;
-                    tp = EventLogEntryType.Information;
+                    entryType = EventLogEntryType.Information;
                     prefix = "Updating license info:\n\n";
                     break;
                 case ErrorLevel.Warning:
                     id = 25556;
-                    tp = EventLogEntryType.Warning;
+                    entryType = EventLogEntryType.Warning;
                     prefix = "Warning occurred when updating license info:\n\n";
                     break;
                 default:
                     id = 35551;
-                    tp = EventLogEntryType.Error;
+                    entryType = EventLogEntryType.Error;
                     prefix = "Error occurred when updating license info:\n\n";
                     break;
             }
-            EventLog.WriteEntry("VcLicenseRenewalService", prefix + e.ErrorMessage, tp, id);
+            EventLog.WriteEntry("VcLicenseRenewalService", prefix + e.ErrorMessage, entryType, id);
         }
 
         /// <summary>
@@ -272,9 +271,9 @@ namespace VcLicenseRenewalService
                                     failedCount++;
                             }, (key, ix, tot, err) => true);
                         LicenseData d2 = _manager.LicenseData.ReadDataOrThrow();
-                        var r = _manager.GetKeyBatch(d2, BatchOperation.RenewOnline,
+                        var batch = _manager.GetKeyBatch(d2, BatchOperation.RenewOnline,
                             keysNeedingRenewal.Select(k => k.Item1), today);
-                        await _manager.RenewBatch(r.KeysToRenew, null,
+                        await _manager.RenewBatch(batch.KeysToRenew, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("renew", key, err))
@@ -285,7 +284,7 @@ namespace VcLicenseRenewalService
                         LicenseData d3 = _manager.LicenseData.ReadDataOrThrow();
                         // Deactivation permission is requested before DeactivateBatch, which
                         // confirms offline only.
-                        string[] keysToGetPermission = _manager.GetKeysToGetPermission(d3, r.KeysToDeactivate, today);
+                        string[] keysToGetPermission = _manager.GetKeysToGetPermission(d3, batch.KeysToDeactivate, today);
                         await _manager.GetPermissionBatch(keysToGetPermission, null,
                             (key, ix, tot, err) =>
                             {
@@ -294,7 +293,7 @@ namespace VcLicenseRenewalService
                                 else
                                     failedCount++;
                             }, (key, ix, tot, err) => true);
-                        await _manager.DeactivateBatch(r.KeysToDeactivate, DeactivationConfirmationMode.OfflineOnly, null,
+                        await _manager.DeactivateBatch(batch.KeysToDeactivate, DeactivationConfirmationMode.OfflineOnly, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("deactivate", key, err))
@@ -303,7 +302,7 @@ namespace VcLicenseRenewalService
                                     failedCount++;
                             }, (key, ix, tot, err) => true);
                         // Activation runs last, after the old activations have been deactivated.
-                        await _manager.ActivateBatch(r.KeysToActivate, null,
+                        await _manager.ActivateBatch(batch.KeysToActivate, null,
                             (key, ix, tot, err) =>
                             {
                                 if (MakeLogEntry("activate", key, err))
@@ -359,7 +358,7 @@ namespace VcLicenseRenewalService
             var sb = new StringBuilder();
             EventLogEntryType type;
             int logID = 15554;
-            bool cond;
+            bool isSuccess;
             // For example "renew" becomes "renewed" and "deactivate" becomes "deactivated".
             string opEd = op + (op.EndsWith("e") ? "d" : "ed");
             // Only an empty result string counts as success; any other text is logged as the
@@ -371,7 +370,7 @@ namespace VcLicenseRenewalService
                 else
                     sb.AppendLine($"Product key {TelveVo.Licensor.Utility.K30.FormatKey(keyString)} {prop} {opEd}.");
                 type = EventLogEntryType.Information;
-                cond = true;
+                isSuccess = true;
             }
             else
             {
@@ -382,10 +381,10 @@ namespace VcLicenseRenewalService
                 sb.AppendLine(result);
                 type = EventLogEntryType.Warning;
                 logID += 10000;
-                cond = false;
+                isSuccess = false;
             }
             EventLog.WriteEntry("VcLicenseRenewalService", sb.ToString(), type, logID);
-            return cond;
+            return isSuccess;
         }
     }
 }
